@@ -1,0 +1,12 @@
+namespace CaldeLix.StateMachines
+{
+    /// <summary>
+    /// NONE is first, so it is the default value of this enum.
+    /// </summary>
+    public enum GoalStateType
+    {
+        NONE,
+        IDLE,
+        KILLENEMY
+    }
+}

@@ -1,0 +1,12 @@
+namespace CaldeLix.StateMachines
+{
+    /// <summary>
+    /// Stage of a goal state being handled.
+    /// </summary>
+    public enum HandleType
+    {
+        UPDATE,
+        EXIT,
+        ENTER
+    }
+}

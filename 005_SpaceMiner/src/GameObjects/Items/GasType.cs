@@ -1,0 +1,10 @@
+namespace SpaceMiner.GameObjects.Items {
+    /// <summary>
+    /// Gas kinds.
+    /// </summary>
+    public enum GasType {
+        Oxygen,
+        Hydrogen,
+        Helium,
+    };
+}

@@ -1,0 +1,23 @@
+namespace SpaceMiner
+{
+    #region
+
+    using Microsoft.Xna.Framework.Input;
+
+    using Prilerel.Audio;
+
+    #endregion
+
+    public class PressureReleaseEgg : InputEasterEgg
+    {
+        /// <summary>
+        /// Sets the pressure-release timer to 4 and records it as the total too.
+        /// </summary>
+        public override void Award()
+        {
+            AudioManager.PlayCue(SoundType.Menu30, null, true);
+            GameWorld.GAMEWORLD.prTime = 4;
+            GameWorld.GAMEWORLD.totalPRTime = GameWorld.GAMEWORLD.prTime;
+        }
+    }
+}
