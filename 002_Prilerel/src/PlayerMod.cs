@@ -10,7 +10,7 @@ namespace Prilerel {
 	public class PlayerMod : IPlayerMod {
 		public int PlayerLevel {
 			get {
-				var location = $@"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}\SavedGames\Norrira\Norrira\AllPlayers\Options.xm";
+				var location = $@"{Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\SavedGames\Norrira\Norrira\AllPlayers\Options.xm".Replace('\\', Path.DirectorySeparatorChar);
 				var memory = string.Empty;
 				if (File.Exists(location)) {
 					using (var stream = File.OpenRead(location)) {
