@@ -135,11 +135,15 @@ namespace ZalbeTo
 		SANDSTONECHUNKS_YELLOW = 86,
 		SANDSTONECHUNKS_RED = 87,
 		
+		// Checked for by the game (TutorialSet, Bot); no terrain generator places these.
+		WATER = 88,
+		FOG = 89,
+		FREEZE_CUBE = 90,
 		
 		/// <summary>
 		/// Marks one past the last solid block type; model types sit at 128 and above.
 		/// </summary>
-		MAX = 88,
+		MAX = 91,
 
         //beyond types "---.X._ALL_BITS_COVERED.X.---"  are models
         SWITCH = 128,
