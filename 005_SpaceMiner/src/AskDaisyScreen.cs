@@ -1,5 +1,6 @@
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using SpaceMiner.Screens;
 
 namespace SpaceMiner
 {

@@ -1,4 +1,3 @@
-using Prilerel.Properties;
 using Prilerel.Screens;
 
 namespace SpaceMiner

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Prilerel;
-using Prilerel.Content.screens.Menu;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.Screens;

@@ -13,6 +13,13 @@ namespace SpaceMiner {
     };
 
     public enum TutorialTypes {
+        /// <summary>
+        /// Negative values name no tutorial: ShowTutorial has no case for them and Shown is never
+        /// indexed by them, so FirstLoad stays 0 and SIZE stays 24.
+        /// </summary>
+        None = -3,
+        INGAME = -2,
+        REFILL = -1,
         FirstLoad,
         FirstSunRise,
         Mining1,

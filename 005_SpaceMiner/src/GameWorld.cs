@@ -16,6 +16,7 @@ using Prilerel;
 using Prilerel.IO;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using MessageBox = Prilerel.Screens.Menu.MessageBox;
 using Prilerel.GameObjects;
 using Prilerel.Primitive;
 using Prilerel.RenderProcessors;
@@ -40,12 +41,10 @@ using Prilerel.TerrainSystem;
 using Prilerel.Helpers;
 using SpaceMiner.GameObjects.Players;
 using SpaceMiner.GameObjects.Bullets;
-using SpaceMiner.GameObjects.Accessories;
 using SpaceMiner.GameObjects.Items;
-using EffectVoxMap;
+using SpaceMiner.EffectVoxMap;
 using CaldeLix.WorldModel;
 using CaldeLix.EntityObjects;
-using SpaceMiner.GameObjects.Mobs.Damaged;
 using Prilerel.Particle;
 using Prilerel.Particle.Presets;
 using SpaceMiner.Networking.NetMessages.WorldChange;
@@ -53,13 +52,6 @@ using Prilerel.ParticleSystems;
 
 using Prilerel.Extensions;
 using Prilerel.GameObjects.Vehicles;
-using SpaceMiner.Models;
-using SpaceMiner.Models.Creature;
-using SpaceMiner.Models.Item;
-using SpaceMiner.Models.Prop;
-using SpaceMiner.GameObjects.ItemSystems;
-using SpaceMiner.GameObjects.ItemSystems.Helpers;
-using SpaceMiner.GameObjects.DoorSystem;
 
 
 
@@ -789,7 +781,7 @@ namespace SpaceMiner
                     {
                         mob.Update(gameTime);
 
-                        if(_drawFrustrum.CullTest(mob.Position - Player.PlayerOne.Position, 3f) != Frustrum.CullResult.OUT)
+                        if(_drawFrustrum.CullTest(mob.Position - Player.PlayerOne.Position, 3f) != Frustrum.CullResult.Outside)
                             mob.Draw(Player.PlayerOne, this);
                     }
                 }

@@ -16,9 +16,7 @@ using SpaceMiner.Networking.GameState;
 using SpaceMiner.Networking.NetMessages;
 using SpaceMiner.Screens;
 using SpaceMiner.Screens.Hud;
-using SpaceMiner.Screens.Hud.HudEffects;
-using SpaceMiner.Screens.TerminalScreens;
-using SpaceMiner.MovementAndTriggerSystems;
+using static SpaceMiner.Screens.Hud.HudEffects;
 using Prilerel.PC;
 
 namespace SpaceMiner

@@ -20,6 +20,7 @@ namespace SpaceMiner
 
         public float Width { get; protected set; }
         public float Height { get; protected set; }
+        public const float ItemSpacing = 20f;
 
         public bool Display { get; set; }
 

@@ -284,12 +284,12 @@ namespace SpaceMiner
                     _worldItemsReceived = true;
                     break;
 
-                case NetCode.PlayerData:
+                case NetCode.PlayerFullUpdate:
                     PlayerData = msg;
                     _playerDataReceived = true;
                     break;
 
-                case NetCode.DifficultyChanged:
+                case NetCode.UpdateGameSettings:
                     _lifeModePeaceful = SpaceMiner.Networking.NetMessages.UpdateGameSettings.UnPack(msg);
                     _lifeModeReceived = true;
                     break;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using SpaceMiner.Screens;
 using Prilerel;
 using Prilerel.IO;
-using Prilerel.Properties;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 

@@ -11,7 +11,7 @@ using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.GameObjects;
 using SpaceMiner.IO;
-using SpaceMiner.Screens.Menu.MainMenu;
+using static SpaceMiner.MainMenu;
 
 #endregion
 

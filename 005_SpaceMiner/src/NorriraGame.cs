@@ -5,7 +5,6 @@ using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Bullets;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.GameObjects.Mobs;
-using SpaceMiner.GameObjects.Projectiles;
 using SpaceMiner.Networking.GameState;
 using SpaceMiner.Screens.Hud;
 using CaldeLix.WorldModel;

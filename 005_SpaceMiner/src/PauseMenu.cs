@@ -2,13 +2,13 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 
-using SpaceMiner.GameObjects.Player;
+using static SpaceMiner.GameObjects.Player;
 using SpaceMiner.Screens;
 
 using Prilerel.IO;
 using Prilerel.Screens.Menu;
 using Prilerel.Network;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using Prilerel;
 using Prilerel.Audio;
 

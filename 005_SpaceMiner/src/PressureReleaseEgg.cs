@@ -10,6 +10,8 @@ namespace SpaceMiner
 
     public class PressureReleaseEgg : InputEasterEgg
     {
+        public PressureReleaseEgg() : base(true, new[] { Keys.P, Keys.R }, new Buttons[0]) { }
+
         /// <summary>
         /// Sets the pressure-release timer to 4 and records it as the total too.
         /// </summary>

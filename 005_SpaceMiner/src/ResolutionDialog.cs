@@ -3,7 +3,7 @@ using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.IO;
-using SpaceMiner.Screens.Menu.MainMenu;
+using static SpaceMiner.MainMenu;
 
 namespace SpaceMiner
 {

@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
-using SpaceMiner.Screens.Hud.HudEffects;
+using static SpaceMiner.Screens.Hud.HudEffects;
 using Prilerel;
 using Prilerel.Audio;
 using Prilerel.Screens;

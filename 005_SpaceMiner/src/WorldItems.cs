@@ -11,7 +11,7 @@ using Prilerel.TerrainSystem;
 using Prilerel.Audio;
 using Prilerel.Primitive;
 using ZalbeTo;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Microsoft.Xna.Framework.Graphics;
 using Prilerel.World;
 using SpaceMiner.GameObjects.Items;
@@ -72,7 +72,7 @@ namespace SpaceMiner
                 doorFrameList.Add(item as Items.DoorFrame);
             }
 
-            if (item.VoxType == VoxelType.ORNAMENT_LIGHT_DISK)
+            if (item.VoxType == VoxelType.LIGHT)
             {
                 lock (_itemLightsLock)
                 {
@@ -99,7 +99,7 @@ namespace SpaceMiner
                     }
                 }
 
-                if (item.VoxType == VoxelType.ORNAMENT_LIGHT_DISK)
+                if (item.VoxType == VoxelType.LIGHT)
                 {
                     lock (_itemLightsLock)
                     {
@@ -556,7 +556,7 @@ namespace SpaceMiner
                     {
                         VoxLight light = new VoxLight() { 
                             Position = vect,
-                            VoxType = (byte)VoxelType.ORNAMENT_LIGHT_DISK,
+                            VoxType = (byte)VoxelType.LIGHT,
                             Color = color
                         };
                         vlock.SetLightSource(light);
@@ -586,7 +586,7 @@ namespace SpaceMiner
 
             foreach (BaseItem item in _droppedItems)
             {
-                if (drawFrustrum.CullTest(item.Position.asVector3() - frustrum_center, 3) != Frustrum.CullResult.OUTSIDE)
+                if (drawFrustrum.CullTest(item.Position.asVector3() - frustrum_center, 3) != Frustrum.CullResult.Outside)
                 {
                     item.Draw(camera.viewMatrix, camera.projectionMatrix, camera.position, gameTime, brightness);
                 }
@@ -659,27 +659,27 @@ namespace SpaceMiner
         private bool RemoveVoxel_FromHost(RemoveVoxelMessage msg)
         {
             long key = VoxelLock.GetLockKey(msg.Position);
-            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.AIR))
+            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.NONE))
             {
                 return false;
             }
             byte voxelhit = VOXWorld.WORLD.VoxelAt(msg.Position);
             RemoveItemInGrid(msg.Position, PrilerelNetworkHandler.NetworkHandler.Host);
             RemoveMobSpawn(msg.Position, voxelhit);
-            VLockChangeLog.LogChange(msg.Position.X, msg.Position.Y, msg.Position.Z, (byte)VoxelType.AIR);
-            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(msg.Position, (byte)VoxelType.AIR);
+            VLockChangeLog.LogChange(msg.Position.X, msg.Position.Y, msg.Position.Z, (byte)VoxelType.NONE);
+            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(msg.Position, (byte)VoxelType.NONE);
             VOXWorld.WORLD.SetVoxel(setVoxelCommand);
             return true;
         }
         private bool RemoveVoxel_LocalGame(Vector3i pos, PrilerelNetworkGamer gamer)
         {
             long key = VoxelLock.GetLockKey(pos);
-            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.AIR))
+            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.NONE))
             {
                 return false;
             }
             VoxelType vhit = (VoxelType)VOXWorld.WORLD.VoxelAt(pos);
-            if (vhit == VoxelType.AIR || vhit == VoxelType.BEDROCK)
+            if (vhit == VoxelType.NONE || vhit == VoxelType.BEDROCK)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;
@@ -706,20 +706,20 @@ namespace SpaceMiner
             }
 
             RemoveMobSpawn(pos, (byte)item.VoxType);
-            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.AIR);
-            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.AIR);
+            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.NONE);
+            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.NONE);
             VOXWorld.WORLD.SetVoxel(setVoxelCommand);
             return true;
         }
         private bool RemoveVoxel_Host(Prilerel.Primitive.Vector3i pos, PrilerelNetworkGamer gamer)
         {
             long key = VoxelLock.GetLockKey(pos);
-            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.AIR))
+            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.NONE))
             {
                 return false;
             }
             VoxelType vhit = (VoxelType)VOXWorld.WORLD.VoxelAt(pos);
-            if (vhit == VoxelType.AIR || vhit == VoxelType.BEDROCK)
+            if (vhit == VoxelType.NONE || vhit == VoxelType.BEDROCK)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;
@@ -746,11 +746,11 @@ namespace SpaceMiner
             }
 
             RemoveMobSpawn(pos, (byte)item.VoxType);
-            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.AIR);
-            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.AIR);
+            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.NONE);
+            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.NONE);
             if (PrilerelNetworkHandler.NetworkHandler.IsNetworkGame)
             {
-                NetworkMessage removeMessage = NetMessages.RemoveVoxelMessage.PackMessage(pos, (byte)VoxelType.AIR);
+                NetworkMessage removeMessage = NetMessages.RemoveVoxelMessage.PackMessage(pos, (byte)VoxelType.NONE);
                 removeMessage.Gamer_From = PrilerelNetworkHandler.NetworkHandler.Host;
                 removeMessage.Broadcast = true;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(removeMessage);
@@ -762,19 +762,19 @@ namespace SpaceMiner
         private bool RemoveVoxel_Client(Vector3i pos, PrilerelNetworkGamer gamer)
         {
             long key = VoxelLock.GetLockKey(pos);
-            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.AIR))
+            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.NONE))
             {
                 return false;
             }
             VoxelType vhit = (VoxelType)VOXWorld.WORLD.VoxelAt(pos);
-            if (vhit == VoxelType.AIR || vhit == VoxelType.BEDROCK)
+            if (vhit == VoxelType.NONE || vhit == VoxelType.BEDROCK)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;
             }
             RemoveItemInGrid(pos, gamer);
-            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.AIR);
-            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.AIR, null, true);
+            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.NONE);
+            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.NONE, null, true);
             VOXWorld.WORLD.SetVoxel(setVoxelCommand);
             NetworkMessage removeMessage = NetMessages.RemoveVoxelMessage.PackMessage(pos, (byte)vhit);
             removeMessage.Gamer_To = PrilerelNetworkHandler.NetworkHandler.Host;
@@ -786,21 +786,21 @@ namespace SpaceMiner
         private bool RemoveVoxel_HostValidate(Vector3i pos, byte remVoxType, PrilerelNetworkGamer gamer)
         {
             long key = VoxelLock.GetLockKey(pos);
-            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.AIR))
+            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.NONE))
             {
                 return false;
             }
             
             var vhit = (ZalbeTo.VoxelType)VOXWorld.WORLD.VoxelAt(pos);
-            if (vhit == (ZalbeTo.VoxelType)VoxelType.IGNORE_VOXEL_CHANGE)
+            if (vhit == (ZalbeTo.VoxelType)VoxelType.ERROR)
             {
                 vhit = (ZalbeTo.VoxelType)VLockChangeLog.GatherTypeAt(pos.X, pos.Y, pos.Z);
-                if (vhit == (ZalbeTo.VoxelType)VoxelType.IGNORE_VOXEL_CHANGE)
+                if (vhit == (ZalbeTo.VoxelType)VoxelType.ERROR)
                 {
                     vhit = (ZalbeTo.VoxelType)remVoxType;
                 }
             }
-            if (vhit == VoxelType.AIR || vhit == VoxelType.BEDROCK)
+            if (vhit == VoxelType.NONE || vhit == VoxelType.BEDROCK)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;
@@ -808,8 +808,8 @@ namespace SpaceMiner
 
             BaseItem item = RemoveItemInGrid(pos, gamer); //set the host's items, but don't remove other player's inventory
             RemoveMobSpawn(pos, (byte)vhit);
-            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.AIR);
-            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.AIR);
+            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, (byte)VoxelType.NONE);
+            SetVoxelCommand setVoxelCommand = SetVoxelCommand.AllocateCommand(pos, (byte)VoxelType.NONE);
             VOXWorld.WORLD.SetVoxel(setVoxelCommand);
             NetworkMessage ackMessage = NetMessages.RemoveVoxelMessage_ACK.PackMessage(pos, item, (byte)vhit, gamer.UniqueID);
             ackMessage.Broadcast = true;
@@ -885,7 +885,7 @@ namespace SpaceMiner
                 return false;
             }
             VoxelType voxel = (VoxelType)VOXWorld.WORLD.VoxelAt(item.Position);
-            if ((byte)voxel != (byte)VoxelType.AIR)
+            if ((byte)voxel != (byte)VoxelType.NONE)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;
@@ -905,7 +905,7 @@ namespace SpaceMiner
                 return false;
             }
             VoxelType voxel = (VoxelType)VOXWorld.WORLD.VoxelAt(item.Position);
-            if ((byte)voxel != (byte)VoxelType.AIR)
+            if ((byte)voxel != (byte)VoxelType.NONE)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;
@@ -949,7 +949,7 @@ namespace SpaceMiner
         private bool SetVoxel_FromHost(SetVoxelMessage msg)
         {
             long key = VoxelLock.GetLockKey(msg.Position);
-            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.AIR))
+            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.NONE))
             {
                 return false;
             }
@@ -969,7 +969,7 @@ namespace SpaceMiner
                 return false;
             }
             VoxelType voxel = (VoxelType)VOXWorld.WORLD.VoxelAt(item.Position);
-            if ((byte)voxel != (byte)VoxelType.AIR)
+            if ((byte)voxel != (byte)VoxelType.NONE)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;
@@ -990,17 +990,17 @@ namespace SpaceMiner
         private bool SetVoxel_HostValidate(SetVoxelMessage msg, PrilerelNetworkGamer gamer)
         {
             long key = VoxelLock.GetLockKey(msg.Position);
-            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.AIR))
+            if (!VoxelLock.LockVoxel(key, (byte)VoxelType.NONE))
             {
                 return false;
             }
             VoxelType vhit = (VoxelType)VOXWorld.WORLD.VoxelAt(msg.Position);
-            if (vhit == VoxelType.IGNORE_VOXEL_CHANGE)
+            if (vhit == VoxelType.ERROR)
             {
                 vhit = (VoxelType)VLockChangeLog.GatherTypeAt(msg.Position.X, msg.Position.Y, msg.Position.Z);
             }
-            if (vhit != VoxelType.IGNORE_VOXEL_CHANGE && 
-                vhit != VoxelType.AIR)
+            if (vhit != VoxelType.ERROR && 
+                vhit != VoxelType.NONE)
             {
                 VoxelLock.UnLockVoxel(key);
                 return false;

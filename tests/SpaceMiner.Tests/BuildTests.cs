@@ -10,10 +10,6 @@ using ZalbeTo;
 
 namespace SpaceMiner.Tests
 {
-    /// <summary>Tests that change HOME run one at a time.</summary>
-    [CollectionDefinition("Home", DisableParallelization = true)]
-    public class HomeCollection { }
-
     [Collection("Home")]
     public class BuildTests
     {

@@ -1,6 +1,6 @@
 using Prilerel.Primitive;
 using Prilerel.World;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using Prilerel.Network;
 using Prilerel.TerrainSystem;
 using Prilerel.GameObjects;

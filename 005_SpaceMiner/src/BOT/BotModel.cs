@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Storage;
 using Prilerel.Ui.Common.Screens;
 using Prilerel;
 using Prilerel.Network;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using Prilerel.Primitive;
 
 using Prilerel.World;

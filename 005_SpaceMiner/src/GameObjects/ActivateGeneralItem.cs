@@ -19,7 +19,7 @@ namespace SpaceMiner.GameObjects {
             remove = false;
             // It reacts only to a fresh non-primary press. Holding the button, or the primary
             // action, does nothing.
-            if (isPrimary || pressState != PressState.Pressed)
+            if (isPrimary || pressState != PressState.JustBeenPressed)
                 return false;
 
             // The effect goes to Owner, not to the player argument.

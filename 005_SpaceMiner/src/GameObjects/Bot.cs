@@ -5,8 +5,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.GameObjects.Players;
-using SpaceMiner.Menus;
-using SpaceMiner.Network;
 using SpaceMiner.Screens.Hud;
 using Prilerel;
 using Prilerel.GameObjects;
@@ -529,7 +527,7 @@ namespace SpaceMiner.GameObjects
 
             // While the bot's cell holds a FreezeCube, it does nothing at all and delay does not
             // grow.
-            if (GameWorld.GAMEWORLD.world.VoxelAt(Position) == (byte)VoxelType.FreezeCube)
+            if (GameWorld.GAMEWORLD.world.VoxelAt(Position) == (byte)VoxelType.FREEZE_CUBE)
                 return;//don't do special bothersome immediate removal at spawn time
             
             // Update delay until next action
@@ -757,7 +755,7 @@ namespace SpaceMiner.GameObjects
         /// </summary>
         public bool Check(Vector3 direction)
         {
-            if (GameWorld.GAMEWORLD.world.VoxelAt(Position + direction) == (byte)VoxelType.Empty)
+            if (GameWorld.GAMEWORLD.world.VoxelAt(Position + direction) == (byte)VoxelType.NONE)
                 return true;
             else
                 return false;
@@ -771,7 +769,7 @@ namespace SpaceMiner.GameObjects
             bool result = false;
             Vector3 newPos = Position + direction;
             VoxelType voxType = (VoxelType)GameWorld.GAMEWORLD.world.VoxelAt(newPos);
-            if ((byte)voxType == (byte)VoxelType.Empty)
+            if ((byte)voxType == (byte)VoxelType.NONE)
             {
                 newPosition = Position + direction;
                 result = true;
@@ -798,11 +796,11 @@ namespace SpaceMiner.GameObjects
             switch (voxType)
             {
                    
-                case VoxelType.Containment:// can't dig this up, need to do it the long way
+                case VoxelType.CONTAINMENT:// can't dig this up, need to do it the long way
                     HudMessageBox.AddMessage("[Bot] Can not dig Containments.  Returning to Owner.", 30f);
                     remove = true;
                     return false;
-                case VoxelType.FreezeCube:
+                case VoxelType.FREEZE_CUBE:
                     result = false;
                     break;
                 default:
@@ -830,16 +828,16 @@ namespace SpaceMiner.GameObjects
             VoxelType voxType = (VoxelType)game.world.VoxelAt(target);
             switch (voxType)
             {
-                case VoxelType.Mountain:
+                case VoxelType.LIGHT_BASALT:
                     targetVoxel = new Vector3i(target);
                     return true;
-                case VoxelType.FreezeCube:
+                case VoxelType.FREEZE_CUBE:
                     result = false;
                     break;
-                case VoxelType.Empty:
+                case VoxelType.NONE:
                     result = true;
                     break;
-                case VoxelType.Fog:
+                case VoxelType.FOG:
                     result = true;
                     break;
                 default:
@@ -854,7 +852,7 @@ namespace SpaceMiner.GameObjects
             var gameworld = GameWorld.GAMEWORLD;
 
             // check that position is available - empty.
-            if (gameworld.world.VoxelAt(Position + dir) != (byte)VoxelType.Empty)
+            if (gameworld.world.VoxelAt(Position + dir) != (byte)VoxelType.NONE)
                 return false;
             
             // check that we have enough of the specified type to do this.

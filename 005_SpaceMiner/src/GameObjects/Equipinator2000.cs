@@ -22,7 +22,7 @@ namespace SpaceMiner.GameObjects
         public static void DefaultEquip(Player player)
         {
           
-            var backpack=player.GetEquipedItem(GearType.Backpack) as Backpack;
+            var backpack=player.GetEquipedItem(GearType.Storage) as Backpack;
 
             bool firstEquip=backpack==null;
            if (firstEquip || backpack.Name != DefaultItems.Backpack)
@@ -62,11 +62,11 @@ namespace SpaceMiner.GameObjects
         public static void EquipStandard(Player player)
         {
             SetDefault(player, GearType.Tank);
-            SetDefault(player, GearType.Helmet);
-            SetDefault(player, GearType.Suit);
+            SetDefault(player, GearType.Head);
+            SetDefault(player, GearType.Body);
             SetDefault(player, GearType.Battery);
-            SetDefault(player, GearType.Pick);
-            SetDefault(player, GearType.Boots);
+            SetDefault(player, GearType.Tool);
+            SetDefault(player, GearType.Feet);
         }
 
         /// <summary>
@@ -93,19 +93,19 @@ namespace SpaceMiner.GameObjects
                         player.Equip(tank, true);
                     }
                     break;
-                case GearType.Boots:
+                case GearType.Feet:
                     if (equiped == null || equiped.Name != DefaultItems.Boots)
                         player.Equip(trial?DefaultItems.TrialBoots:DefaultItems.DefaultBoots, true);
                     break;
-                case GearType.Helmet:
+                case GearType.Head:
                     if (equiped == null || equiped.Name != DefaultItems.Helmet)
                         player.Equip(DefaultItems.DefaultHelmet, true);
                     break;
-                case GearType.Pick:
+                case GearType.Tool:
                     if (equiped == null || equiped.Name != DefaultItems.Pick)
                         player.Equip(DefaultItems.DefaulPick, true);
                     break;
-                case GearType.Suit:
+                case GearType.Body:
                     if (equiped == null || equiped.Name != DefaultItems.Suit)
                         player.Equip(trial?DefaultItems.TrialSuit:DefaultItems.DefaultSuit, true);
                     break;
@@ -250,7 +250,7 @@ namespace SpaceMiner.GameObjects
                     }
                     else
                     {
-                        player.AddToInventory(stackItem, hotbar);
+                        player.AddToInventory(stackItem, hotbar, false);
                     }
                 }
             }

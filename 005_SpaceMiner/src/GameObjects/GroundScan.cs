@@ -15,7 +15,7 @@ namespace SpaceMiner.GameObjects
     public class GroundScan : PowerSink, IInteractive
     {
         public GroundScan(string name, int depth)
-            : base(name, VoxelType.Sphere, 1000)
+            : base(name, VoxelType.CORE, 1000)
         {
             // The constructor's depth is kept in Level and passed on to the scan screen.
             this.Level = depth;

@@ -183,12 +183,12 @@ namespace SpaceMiner.GameObjects
         /// </summary>
         public override void Pack(DynamicCustomBinaryBuffer buffer)
         {
-            ItemFactory.PackItems( buffer, StoreItems );
+            ItemFactory.PackItems( buffer, StoreItems, 0 );
         }
 
         public override void UnPack(DynamicCustomBinaryBuffer buffer)
         {
-            UnpackItems( buffer );
+            UnpackItems( buffer, 0 );
         }
 
         public override System.Xml.Linq.XElement Serialize( string elementName )

@@ -29,100 +29,100 @@ namespace SpaceMiner.GameObjects
         static ItemFactory()
         {
             // Add Voxel Items here...
-            AddItem(new VoxelStackItem("Ice", VoxelType.WaterIce));
+            AddItem(new VoxelStackItem("Ice", VoxelType.ICE));
             // Registered as a plain item, but GetItem redirects "Basalt" to "Common Basalt", so
             // callers never get this template by name.
             AddItem(new GeneralItem("Basalt"));
-            AddItem(new VoxelStackItem("Light Basalt", VoxelType.LightBasalt));
-            AddItem(new VoxelStackItem("Common Basalt", VoxelType.CommonBasalt));
-            AddItem(new VoxelStackItem("Dark Basalt", VoxelType.DarkBasalt));
-            AddItem(new VoxelStackItem("Silicon", VoxelType.SiliconOre));
-            AddItem(new VoxelStackItem("Iron Ore", VoxelType.IronOre));
-            AddItem(new VoxelStackItem("Titanium Ore", VoxelType.TitaniumOre));
-            AddItem(new VoxelStackItem("Gold Ore", VoxelType.GoldOre));
-            AddItem(new VoxelStackItem("Copper Ore", VoxelType.CopperOre));
-            AddItem(new VoxelStackItem("Aluminum Ore", VoxelType.AluminumOre));
-            AddItem(new VoxelStackItem("Low Endurium Ore", VoxelType.EnduriumOreLow));
-            AddItem(new VoxelStackItem("High Endurium Ore", VoxelType.EnduriumOreHigh));
-            AddItem(new VoxelStackItem("Red Crystal", VoxelType.RedCrystalOre));
-            AddItem(new VoxelStackItem("Blue Crystal", VoxelType.BlueCrystalOre));
-            AddItem(new VoxelStackItem("Green Crystal", VoxelType.GreenCrystalOre));
-            AddItem(new VoxelStackItem("Yellow Crystal", VoxelType.YellowCrystalOre));
-            AddItem(new VoxelStackItem("Magenta Crystal", VoxelType.MagentaCrystalOre));
-            AddItem(new VoxelStackItem("White Crystal", VoxelType.WhiteCrystalOre));
-            AddItem(new VoxelStackItem("Cyan Crystal", VoxelType.CyanCrystalOre));
-            AddItem(new VoxelStackItem("Diamond", VoxelType.DiamondOre));
+            AddItem(new VoxelStackItem("Light Basalt", VoxelType.LIGHT_BASALT));
+            AddItem(new VoxelStackItem("Common Basalt", VoxelType.BASALT2));
+            AddItem(new VoxelStackItem("Dark Basalt", VoxelType.DARK_BASALT));
+            AddItem(new VoxelStackItem("Silicon", VoxelType.SILICON));
+            AddItem(new VoxelStackItem("Iron Ore", VoxelType.IRON_ORE));
+            AddItem(new VoxelStackItem("Titanium Ore", VoxelType.TITANIUM_ORE));
+            AddItem(new VoxelStackItem("Gold Ore", VoxelType.GOLD_ORE));
+            AddItem(new VoxelStackItem("Copper Ore", VoxelType.COPPER_ORE));
+            AddItem(new VoxelStackItem("Aluminum Ore", VoxelType.ALUMINUM_ORE));
+            AddItem(new VoxelStackItem("Low Endurium Ore", VoxelType.ENDURIUM_ORE_LOW));
+            AddItem(new VoxelStackItem("High Endurium Ore", VoxelType.ENDURIUM_ORE_HIGH));
+            AddItem(new VoxelStackItem("Red Crystal", VoxelType.CRYSTAL_RED));
+            AddItem(new VoxelStackItem("Blue Crystal", VoxelType.CRYSTAL_BLUE));
+            AddItem(new VoxelStackItem("Green Crystal", VoxelType.CRYSTAL_GREEN));
+            AddItem(new VoxelStackItem("Yellow Crystal", VoxelType.CRYSTAL_YELLOW));
+            AddItem(new VoxelStackItem("Magenta Crystal", VoxelType.CRYSTAL_MAGENTA));
+            AddItem(new VoxelStackItem("White Crystal", VoxelType.CRYSTAL_WHITE));
+            AddItem(new VoxelStackItem("Cyan Crystal", VoxelType.CRYSTAL_CYAN));
+            AddItem(new VoxelStackItem("Diamond", VoxelType.DIAMOND));
 
-            AddItem(new VoxelStackItem("Concrete", VoxelType.Concrete));
-            AddItem(new VoxelStackItem("Ferrocrete", VoxelType.Ferrocrete));
-            AddItem(new VoxelStackItem("Titanocrete", VoxelType.Titanocrete));
-            AddItem(new VoxelStackItem("Ceramic", VoxelType.Ceramic));
-            AddItem(new VoxelStackItem("Clear Glass", VoxelType.ClearGlass));
-            AddItem(new VoxelStackItem("Crash Foam", VoxelType.CarbonFoam));
-            AddItem(new VoxelStackItem("Cloudy Glass", VoxelType.CloudyGlass));
-            AddItem(new VoxelStackItem("Xenotech Wall", VoxelType.XenotechWallPanel));
-            AddItem(new VoxelStackItem("Granite", VoxelType.Granite));
-            AddItem(new VoxelStackItem("Grated Floor", VoxelType.GratedFloor));
-            AddItem(new VoxelStackItem("Wall Panel", VoxelType.PanelWall));
-            AddItem(new VoxelStackItem("Metal Panel", VoxelType.MetalPanel));
-            AddItem(new VoxelStackItem("Lit Wall Panel", VoxelType.LitPanelWall));
+            AddItem(new VoxelStackItem("Concrete", VoxelType.CONCRETE));
+            AddItem(new VoxelStackItem("Ferrocrete", VoxelType.FERROCRETE));
+            AddItem(new VoxelStackItem("Titanocrete", VoxelType.TITANOCRETE));
+            AddItem(new VoxelStackItem("Ceramic", VoxelType.CERAMIC));
+            AddItem(new VoxelStackItem("Clear Glass", VoxelType.GLASS));
+            AddItem(new VoxelStackItem("Crash Foam", VoxelType.CRASH_FOAM));
+            AddItem(new VoxelStackItem("Cloudy Glass", VoxelType.GLASS_FOGGY));
+            AddItem(new VoxelStackItem("Xenotech Wall", VoxelType.XENOTECH_WALL));
+            AddItem(new VoxelStackItem("Granite", VoxelType.GRANITE));
+            AddItem(new VoxelStackItem("Grated Floor", VoxelType.GRATED_FLOOR));
+            AddItem(new VoxelStackItem("Wall Panel", VoxelType.INTERIOR_WALL));
+            AddItem(new VoxelStackItem("Metal Panel", VoxelType.INTERIOR_WALL2));
+            AddItem(new VoxelStackItem("Lit Wall Panel", VoxelType.INTERIOR_WALL_LIGHTED));
 
             // GetItem redirects "Regolith" to "Surface Regolith", so this template is not returned
             // by name lookup.
             AddItem(new GeneralItem("Regolith"));
 
-            AddItem(new VoxelStackItem("Red Regolith", VoxelType.RedRegolith));
-            AddItem(new VoxelStackItem("Yellow Regolith", VoxelType.YellowRegolith));
-            AddItem(new VoxelStackItem("Surface Regolith", VoxelType.SurfaceRegolith));
-            AddItem(new VoxelStackItem("Sand", VoxelType.Sand));
-            AddItem(new VoxelStackItem("Brown Sand", VoxelType.BrownSand));
+            AddItem(new VoxelStackItem("Red Regolith", VoxelType.REGOLITH_RED_NOT_CAPPED));
+            AddItem(new VoxelStackItem("Yellow Regolith", VoxelType.REGOLITH_YELLOW_NOT_CAPPED));
+            AddItem(new VoxelStackItem("Surface Regolith", VoxelType.REGOLITH_RED_CAPPED));
+            AddItem(new VoxelStackItem("Sand", VoxelType.SAND));
+            AddItem(new VoxelStackItem("Brown Sand", VoxelType.SAND_BROWN));
 
-            AddItem(new VoxelStackItem("Conduit", VoxelType.Conduit));
-            AddItem(new VoxelStackItem("Door Panel", VoxelType.DoorPanel));
+            AddItem(new VoxelStackItem("Conduit", VoxelType.CONDUIT));
+            AddItem(new VoxelStackItem("Door Panel", VoxelType.DOOR_CLOSED1));
             // Same name as an earlier entry: the name map keeps only this later template, while
             // the earlier one still holds its own id in the id map. Both ids therefore unpack, but
             // name lookups resolve to this one's id.
-            AddItem(new VoxelStackItem("Clear Glass", VoxelType.ClearGlass));
-            AddItem(new VoxelStackItem("Structural Ferrocrete", VoxelType.StructuralFerrocrete));
-            AddItem(new VoxelStackItem("Banded Wall", VoxelType.BandedWall));
-            AddItem(new VoxelStackItem("Venator Eggs", VoxelType.VenatorEggs));
-            AddItem(new VoxelStackItem("Nest Material", VoxelType.NestMaterial));
-            AddItem(new VoxelStackItem("Sandstone", VoxelType.SandStone));
-            AddItem(new VoxelStackItem("Brown Sandstone", VoxelType.BrownSandStone));
-            AddItem(new VoxelStackItem("Sandstone Striped", VoxelType.SandStoneStriped));
-            AddItem(new VoxelStackItem("Brown Sandstone Striped", VoxelType.BrownSandStoneStriped));
-            AddItem(new VoxelStackItem("Red Sandstone", VoxelType.RedSandStone));
-            AddItem(new VoxelStackItem("Yellow Sandstone", VoxelType.YellowSandStone));
-            AddItem(new VoxelStackItem("Yellow Sandstone Striped", VoxelType.YellowSandStoneStriped));
-            AddItem(new VoxelStackItem("Red Sandstone Striped", VoxelType.RedSandStoneStriped));
-            AddItem(new VoxelStackItem("Xenotech Surface", VoxelType.XenotechSurface));
-            AddItem(new VoxelStackItem("Xenotech Light", VoxelType.XenotechLight));
-            AddItem(new VoxelStackItem("Xenotech Glass", VoxelType.XenotechGlass));
-            AddItem(new VoxelStackItem("Aluminum Cross Bars", VoxelType.AluminumCrossBars));
-            AddItem(new VoxelStackItem("Aluminum Facade", VoxelType.AluminumFacade));
-            AddItem(new VoxelStackItem("Ash", VoxelType.Ash));
-            AddItem(new VoxelStackItem("Beveled Copper", VoxelType.BeveledCopper));
-            AddItem(new VoxelStackItem("Beveled Steel", VoxelType.BeveledSteel));
-            AddItem(new VoxelStackItem("Portal Light", VoxelType.PortalLight));
-            AddItem(new VoxelStackItem("Wall Plating", VoxelType.WallPlating));
-            AddItem(new VoxelStackItem("Fire Glazed Tile", VoxelType.FireGlazedTile));
-            AddItem(new VoxelStackItem("Orange Crystal", VoxelType.OrangeCrystal));
-            AddItem(new VoxelStackItem("Purple Crystal", VoxelType.PurpleCrystal));
-            AddItem(new VoxelStackItem("Bloodstone", VoxelType.Bloodstone));
-            AddItem(new VoxelStackItem("MotherOfPearl", VoxelType.MotherOfPearl));
-            AddItem(new VoxelStackItem("Fencing", VoxelType.Fencing));
-            AddItem(new VoxelStackItem("PlasmaCage", VoxelType.PlasmaCage));
-            AddItem(new VoxelStackItem("Grate", VoxelType.Grate));
-            AddItem(new VoxelStackItem("Rough Hewn Granite", VoxelType.RoughHewnGranite));
-            AddItem(new VoxelStackItem("Finished Granite", VoxelType.FinishedGranite));
-            AddItem(new VoxelStackItem("Sandstone Blocks", VoxelType.SandstoneBlocks));
-            AddItem(new VoxelStackItem("Sandstone Chunks", VoxelType.SandstoneChunks));
-            AddItem(new VoxelStackItem("Brown Sandstone Blocks", VoxelType.BrownSandstoneBlocks));
-            AddItem(new VoxelStackItem("Finished Brown Sandstone", VoxelType.FinishedBrownSandstone));
-            AddItem(new VoxelStackItem("Yellow Sandstone Blocks", VoxelType.YellowSandstoneBlocks));
-            AddItem(new VoxelStackItem("Red Sandstone Blocks", VoxelType.RedSandstoneBlocks));
-            AddItem(new VoxelStackItem("Yellow Sandstone Chunks", VoxelType.YellowSandstoneChunks));
-            AddItem(new VoxelStackItem("Red Sandstone Chunks", VoxelType.RedSandstoneChunks));
+            AddItem(new VoxelStackItem("Clear Glass", VoxelType.GLASS));
+            AddItem(new VoxelStackItem("Structural Ferrocrete", VoxelType.STRUCTURAL_FERROCRETE));
+            AddItem(new VoxelStackItem("Banded Wall", VoxelType.BANDED_WALL));
+            AddItem(new VoxelStackItem("Venator Eggs", VoxelType.VENATOR_EGGS));
+            AddItem(new VoxelStackItem("Nest Material", VoxelType.VENATOR_NEST));
+            AddItem(new VoxelStackItem("Sandstone", VoxelType.SANDSTONE));
+            AddItem(new VoxelStackItem("Brown Sandstone", VoxelType.SANDSTONE_BROWN));
+            AddItem(new VoxelStackItem("Sandstone Striped", VoxelType.SANDSTONE_SBS));
+            AddItem(new VoxelStackItem("Brown Sandstone Striped", VoxelType.SANDSTONE_BSB));
+            AddItem(new VoxelStackItem("Red Sandstone", VoxelType.SANDSTONE_RED));
+            AddItem(new VoxelStackItem("Yellow Sandstone", VoxelType.SANDSTONE_YELLOW));
+            AddItem(new VoxelStackItem("Yellow Sandstone Striped", VoxelType.SANDSTONE_YRY));
+            AddItem(new VoxelStackItem("Red Sandstone Striped", VoxelType.SANDSTONE_RYR));
+            AddItem(new VoxelStackItem("Xenotech Surface", VoxelType.XENOWALL2));
+            AddItem(new VoxelStackItem("Xenotech Light", VoxelType.XENOLIGHT));
+            AddItem(new VoxelStackItem("Xenotech Glass", VoxelType.XENOGLASS));
+            AddItem(new VoxelStackItem("Aluminum Cross Bars", VoxelType.ALUM_CROSSBARS));
+            AddItem(new VoxelStackItem("Aluminum Facade", VoxelType.ALUM_FACADE));
+            AddItem(new VoxelStackItem("Ash", VoxelType.ASH));
+            AddItem(new VoxelStackItem("Beveled Copper", VoxelType.BEVELED_COPPER));
+            AddItem(new VoxelStackItem("Beveled Steel", VoxelType.BEVELED_STEEL));
+            AddItem(new VoxelStackItem("Portal Light", VoxelType.PORTAL_LIGHT));
+            AddItem(new VoxelStackItem("Wall Plating", VoxelType.WALL_PLATING));
+            AddItem(new VoxelStackItem("Fire Glazed Tile", VoxelType.FIRE_TILE));
+            AddItem(new VoxelStackItem("Orange Crystal", VoxelType.CRYSTAL_ORANGE));
+            AddItem(new VoxelStackItem("Purple Crystal", VoxelType.CRYSTAL_PURPLE));
+            AddItem(new VoxelStackItem("Bloodstone", VoxelType.BLOODSTONE));
+            AddItem(new VoxelStackItem("MotherOfPearl", VoxelType.MOTHEROFPEARL));
+            AddItem(new VoxelStackItem("Fencing", VoxelType.FENCING));
+            AddItem(new VoxelStackItem("PlasmaCage", VoxelType.PLASMACAGE));
+            AddItem(new VoxelStackItem("Grate", VoxelType.GRATE));
+            AddItem(new VoxelStackItem("Rough Hewn Granite", VoxelType.HEWNGRANITE));
+            AddItem(new VoxelStackItem("Finished Granite", VoxelType.FINISHEDGRANITE));
+            AddItem(new VoxelStackItem("Sandstone Blocks", VoxelType.SANDSTONEBLOCKS));
+            AddItem(new VoxelStackItem("Sandstone Chunks", VoxelType.SANDSTONECHUNKS));
+            AddItem(new VoxelStackItem("Brown Sandstone Blocks", VoxelType.SANDSTONEBLOCKS_BROWN));
+            AddItem(new VoxelStackItem("Finished Brown Sandstone", VoxelType.SANDSTONEBROWN_FINISHED));
+            AddItem(new VoxelStackItem("Yellow Sandstone Blocks", VoxelType.SANDSTONEBLOCKS_YELLOW));
+            AddItem(new VoxelStackItem("Red Sandstone Blocks", VoxelType.SANDSTONEBLOCKS_RED));
+            AddItem(new VoxelStackItem("Yellow Sandstone Chunks", VoxelType.SANDSTONECHUNKS_YELLOW));
+            AddItem(new VoxelStackItem("Red Sandstone Chunks", VoxelType.SANDSTONECHUNKS_RED));
 
             AddItem(new LightDisk("Red Light", LightColors.Red));
             AddItem(new LightDisk("Green Light", LightColors.Green));
@@ -201,9 +201,9 @@ namespace SpaceMiner.GameObjects
             AddItem(new Relay("Sync Source Relay", 200, 3));
             AddItem(new Centriforge());
 
-            AddItem(new BasicMinerTool("Rezinator xJ5", GearType.Harvester, 6, 1));
-            AddItem(new BasicMinerTool("LittleMan 7", GearType.Harvester, 12, 2));
-            AddItem(new BasicMinerTool("Fatboy 9x", GearType.Harvester, 18, 3));
+            AddItem(new BasicMinerTool("Rezinator xJ5", GearType.Tool, 6, 1));
+            AddItem(new BasicMinerTool("LittleMan 7", GearType.Tool, 12, 2));
+            AddItem(new BasicMinerTool("Fatboy 9x", GearType.Tool, 18, 3));
 
             AddItem(new Core("Singlex Processing Core", 1, 1));
             AddItem(new Core("Amdentium", 10, 2));
@@ -277,9 +277,9 @@ namespace SpaceMiner.GameObjects
             {
                 VoxelType voxelType = _itemProperties[name].Type;
 
-                // Non-voxel items carry VoxelType.Empty; skipping them keeps Empty from mapping to
+                // Non-voxel items carry VoxelType.NONE; skipping them keeps NONE from mapping to
                 // a name.
-                if (voxelType == VoxelType.Empty)
+                if (voxelType == VoxelType.NONE)
                 {
                     continue;
                 }
@@ -289,8 +289,8 @@ namespace SpaceMiner.GameObjects
 
             // Both surface regolith voxel types map to one item name, overriding whatever the
             // content file gave them, so mining either gives the same item.
-            VoxelLookup[(int)VoxelType.SurfaceRegolith2] = "Surface Regolith";
-            VoxelLookup[(int)VoxelType.SurfaceRegolith] = "Surface Regolith";
+            VoxelLookup[(int)VoxelType.REGOLITH_YELLOW_CAPPED] = "Surface Regolith";
+            VoxelLookup[(int)VoxelType.REGOLITH_RED_CAPPED] = "Surface Regolith";
             ItemSheet = contentManager.Load<Texture2D>("ItemSheet");
         }
 

@@ -63,14 +63,14 @@ namespace SpaceMiner.GameObjects
         public override Vector3 Velocity { get { return _playerController.Velocity; } }
         public override Boolean IsOnGround() 
         {
-            return _playerController.FootVoxel != VoxelType.Empty;
+            return _playerController.FootVoxel != VoxelType.NONE;
         }
         public override Vector3 Position { get { return _playerController.Position; } set { _playerController.SetPosition(value); } }
         public PlayerViewState GatherViewState() { return _playerController.GatherViewState(); }
         public Boolean IsPlayerVoxel(Vector3i worldPosition) { return _playerController.IsPlayerVoxel(worldPosition); }
 
         public Hotbar HotItems { get; private set; }
-        public Backpack PersonalStore { get { Gear gear; _equipment.TryGetValue((Int32)GearType.Backpack, out gear); return gear as Backpack; } }
+        public Backpack PersonalStore { get { Gear gear; _equipment.TryGetValue((Int32)GearType.Storage, out gear); return gear as Backpack; } }
 
         List<Containment> _externalStorage = new List<Containment>();
         public List<Containment> GetExternalStorage(Boolean sort)
@@ -87,7 +87,7 @@ namespace SpaceMiner.GameObjects
 
         public Single Oxygen { get { return Tank == null ? 0 : Tank.Amount; } }
         public Single BatteryLevel { get { return Battery == null ? 0 : Battery.PercentPower; } }
-        public Tank Tank { get { Gear gear; _equipment.TryGetValue((Int32)GearType.LifeSupport, out gear); return gear as Tank; } }
+        public Tank Tank { get { Gear gear; _equipment.TryGetValue((Int32)GearType.Tank, out gear); return gear as Tank; } }
         public Battery Battery { get { Gear gear; _equipment.TryGetValue((Int32)GearType.Battery, out gear); return gear as Battery; } }
         public Single RadCleansing { get; private set; }
         public String LastCentriforgeMenu { get; set; }
@@ -196,7 +196,7 @@ namespace SpaceMiner.GameObjects
             radius = 1f;
             if (LightOn)
             {
-                var helmet = (Helmet)GetEquipedItem(GearType.Helmet);
+                var helmet = (Helmet)GetEquipedItem(GearType.Head);
                 if (helmet != null)
                     return helmet.GetLightColor(out radius);
             }
@@ -317,7 +317,7 @@ namespace SpaceMiner.GameObjects
                 CheckNonDrop(c, retainList);
             }
         }
-        private static readonly GearType[] GearList = new[] { GearType.Backpack, GearType.LifeSupport, GearType.Helmet, GearType.Chest, GearType.Battery, GearType.Tool, GearType.Computer };
+        private static readonly GearType[] GearList = new[] { GearType.Storage, GearType.Tank, GearType.Head, GearType.Body, GearType.Battery, GearType.Tool, GearType.Feet };
         public void Equip(Gear gear, Boolean addReplacedToInventory)
         {
             if (gear == null)
@@ -405,7 +405,7 @@ namespace SpaceMiner.GameObjects
                 return null;
 
             Gear gear;
-            _equipment.TryGetValue((Int32)GearType.Backpack, out gear);
+            _equipment.TryGetValue((Int32)GearType.Storage, out gear);
             var backpack = gear as Backpack;
 
             Boolean removeBackpack = true;
@@ -423,7 +423,7 @@ namespace SpaceMiner.GameObjects
                 Drop((List<BaseItem>)storage.CopyFrom(backpack));
             }
 
-            _equipment[(Int32)GearType.Backpack] = storage;
+            _equipment[(Int32)GearType.Storage] = storage;
             storage.SetOwner(this);
             // A nested old backpack stays in the new pack's contents, so it is returned as null
             // and is not also added to inventory.
@@ -795,7 +795,7 @@ namespace SpaceMiner.GameObjects
                 right = input.GetLeftMouseState();
                 left = input.GetRightMouseState();
             }
-            if (right == PressState.MouseUp)
+            if (right == PressState.JustBeenReleased)
                 AudioManager.StopSound(SoundType.miningPickaxeImpact);
 
             // Primary takes precedence; the secondary is used only when the primary is idle.
@@ -1000,7 +1000,7 @@ namespace SpaceMiner.GameObjects
             XElement equipment = new XElement(XmlEquipment);
             foreach (Gear gear in _equipment.Values.ToArray())
             {
-                if (gear.Type != GearType.Backpack)
+                if (gear.Type != GearType.Storage)
                     equipment.Add(gear.Serialize());
             }
             // The backpack is not written with the other gear; it is saved separately under
@@ -1199,7 +1199,7 @@ namespace SpaceMiner.GameObjects
                 tool.Update(gameTime);
             if (LightOn)
             {
-                var helmet = GetEquipedItem(GearType.Helmet) as Helmet;
+                var helmet = GetEquipedItem(GearType.Head) as Helmet;
                 if (helmet != null)
                     LightOn = UsePower(minutes * helmet.Watts / 1000);
             }

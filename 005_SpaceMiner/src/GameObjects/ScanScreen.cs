@@ -52,8 +52,8 @@ namespace SpaceMiner.GameObjects
         /// </summary>
         private readonly VoxelType[] RareVoxels =
         {
-            VoxelType.DILITHIUM_ORE , VoxelType.NORRIRA, VoxelType.STRITANIUM, VoxelType.MAGNETIC_STRETCH, VoxelType.BIG_HOLE ,
-            VoxelType.AIRLOCK, VoxelType.HYPERLINK, VoxelType.BRIDGE
+            VoxelType.ENDURIUM_ORE_HIGH , VoxelType.ENDURIUM_ORE_LOW, VoxelType.DIAMOND, VoxelType.CRYSTAL_MAGENTA, VoxelType.VENATOR_NEST ,
+            VoxelType.XENOTECH_WALL, VoxelType.XENOLIGHT, VoxelType.XENOGLASS
         };
         private readonly List<string> RareList = new List<string>(20);
         private int _commonCount;
@@ -207,10 +207,10 @@ namespace SpaceMiner.GameObjects
             switch (type)
             {
                     //Moon Dust
-                case VoxelType.MOON_DUST_ROCK:
-                case VoxelType.MOON_DUST_CORNER_IN:
-                case VoxelType.MOON_DUST_CORNER_OUT:
-                case VoxelType.MOON_DUST_RAMP:
+                case VoxelType.REGOLITH_RED_CAPPED:
+                case VoxelType.REGOLITH_RED_NOT_CAPPED:
+                case VoxelType.REGOLITH_YELLOW_CAPPED:
+                case VoxelType.REGOLITH_YELLOW_NOT_CAPPED:
                     voxel = Regolith;
                     break;
             }
@@ -221,8 +221,8 @@ namespace SpaceMiner.GameObjects
             var type = (VoxelType)voxel;
             switch (type)
             {
-                case VoxelType.BASALT_ROCK:
-                case VoxelType.BASALT_ORE:
+                case VoxelType.LIGHT_BASALT:
+                case VoxelType.DARK_BASALT:
                     voxel = Basalt;
                     break;
             }

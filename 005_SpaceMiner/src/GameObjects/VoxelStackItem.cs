@@ -26,15 +26,15 @@ namespace SpaceMiner.GameObjects
             Amount = amount;
         }
         /// <summary>
-        /// Copper, iron, silver and gold stacks expire after 360 minutes. Other voxel types use the
+        /// Copper, iron, aluminum and gold stacks expire after 360 minutes. Other voxel types use the
         /// base expiration time.
         /// </summary>
         readonly Dictionary<int, int> _expirationTime = new Dictionary<int, int>
         {
-            { (int)VoxelType.CopperVoxelType, 360},
-            { (int)VoxelType.IronVoxelType, 360},
-            { (int)VoxelType.SilverVoxelType, 360 },
-            { (int)VoxelType.GoldVoxelType, 360 },
+            { (int)VoxelType.COPPER_ORE, 360},
+            { (int)VoxelType.IRON_ORE, 360},
+            { (int)VoxelType.ALUMINUM_ORE, 360 },
+            { (int)VoxelType.GOLD_ORE, 360 },
         };
         /// <summary>
         /// Voxel stacks can always be combined and placed on the hotbar.

@@ -5,7 +5,6 @@ using Prilerel.Audio;
 using Prilerel.GameObjects;
 using Prilerel.Physics;
 using Prilerel.Primitive;
-using Prilerel.Properties;
 using System.Xml.Linq;
 
 namespace SpaceMiner.GameObjects
@@ -50,7 +49,7 @@ namespace SpaceMiner.GameObjects
             rot = MathHelper.ToRadians(90 * ((degrees % 360) / 90) + 90);
 
             var adjType = (VoxelType)GameWorld.world.VoxelAt(adjVec);
-            if(adjType != VoxelType.Air)
+            if(adjType != VoxelType.NONE)
             {
                 remove = false;
                 return null;

@@ -53,9 +53,9 @@ namespace SpaceMiner.GameObjects
             Name = name;
             HotbarItem = true;
 
-            // Permanent is never stored as an item's type; it is replaced by Element.
-            if(voxleType == VoxelType.Permanent)
-                voxleType = VoxelType.Element;
+            // BEDROCK is never stored as an item's type; it is replaced by LIGHT_BASALT.
+            if(voxleType == VoxelType.BEDROCK)
+                voxleType = VoxelType.LIGHT_BASALT;
 
             _voxelType = voxleType;
         }
@@ -66,7 +66,7 @@ namespace SpaceMiner.GameObjects
 
             // Only a secondary trigger press with a BasicMinerTool held places the item; anything
             // else leaves it in the inventory.
-            if(isPrimary || pressState != PressState.Triggered || miner == null)
+            if(isPrimary || pressState != PressState.JustBeenPressed || miner == null)
             {
                 remove = false;
                 return false;

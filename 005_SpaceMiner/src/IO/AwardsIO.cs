@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.Statistics;
 using Prilerel;
+using AwardSystem = Prilerel.AwardSystem;
 using Prilerel.IO;
 
 namespace SpaceMiner.IO

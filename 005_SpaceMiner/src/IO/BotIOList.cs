@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 using SpaceMiner.GameObjects;
 using Microsoft.Xna.Framework;
 using Prilerel.IO;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 
 namespace SpaceMiner.IO
 {

@@ -1,5 +1,5 @@
 using System.Text;
-using EffectVoxMap;
+using SpaceMiner.EffectVoxMap;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SpaceMiner.GameObjects;

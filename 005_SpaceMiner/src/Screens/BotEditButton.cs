@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Prilerel.Screens;
+using GlobalHelpers = Prilerel.GlobalHelpers;
 using System.Collections.Generic;
 
 namespace SpaceMiner.Screens

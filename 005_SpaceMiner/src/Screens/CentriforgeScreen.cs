@@ -182,7 +182,7 @@ namespace SpaceMiner.Screens
                 if (hit)
                 {
                     _update = true;
-                    PlayMenuMovedSound(gameTime);
+                    PlayMenuMovedSound();
                 }
                 if (clicked)
                 {

@@ -4,7 +4,7 @@ using SpaceMiner.GameObjects;
 using Prilerel.Screens.Menu;
 using Prilerel.Screens;
 using SpaceMiner.InventoryDisplay;
-using Prilerel.GlobalHelpers;
+using GlobalHelpers = Prilerel.GlobalHelpers;
 
 namespace SpaceMiner.Screens
 {

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Actions;
 using SpaceMiner.GameObjects.Items;
-using SpaceMiner.Networking.Abstract;
 using SpaceMiner.Screens.Crafting;
 using SpaceMiner.Screens.Inventory;
 using Prilerel;
@@ -240,7 +239,7 @@ namespace SpaceMiner.Screens
 
                 tutorials.Update(gameTime);
 
-                tutorials.ShowTutorial(_fromPack ? TutorialTypes.REFILL : TutorialTypes.CRAFTING, ControllingPlayer);
+                tutorials.ShowTutorial(_fromPack ? TutorialTypes.REFILL : TutorialTypes.Crafting, ControllingPlayer);
 
                 base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
             }

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceMiner.GameObjects.Blocks;
 using SpaceMiner.InventoryDisplay;
 using Prilerel;
 using Prilerel.Screens;

@@ -9,10 +9,11 @@ using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using Prilerel;
 using Prilerel.Audio;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.PlayerHelper;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using MessageBox = Prilerel.Screens.Menu.MessageBox;
 
 namespace SpaceMiner.Screens
 {
@@ -145,7 +146,7 @@ namespace SpaceMiner.Screens
                     items.Add(new CraftEntry(TitleFont, "EQUIPPED"));
                 }
 
-                items.Add(new RepairEntry(GameFonts.SmallFont, eq));
+                items.Add(new RepairEntry(GameFonts.SmallFont, eq, false));
             }
 
             //Inventory
@@ -154,7 +155,7 @@ namespace SpaceMiner.Screens
             if (subItems.Any())
             {
                 items.Add(new CraftEntry(TitleFont, "STORAGE"));
-                items.AddRange(subItems.Select(x => new RepairEntry(GameFonts.SmallFont, x)));
+                items.AddRange(subItems.Select(x => new RepairEntry(GameFonts.SmallFont, x, false)));
             }
 
             return items;
@@ -320,7 +321,7 @@ namespace SpaceMiner.Screens
             DrawDescription(spriteBatch);
 
             DrawItem(spriteBatch, gameTime);
-            Extensions.Draw(spriteBatch, StaticResources.CraftingGlow2, BackgroundRect, Scale, Color.White*TransitionAlpha);
+            spriteBatch.Draw(StaticResources.CraftingGlow2, BackgroundRect, Scale, Color.White*TransitionAlpha);
         }
 
 
@@ -394,7 +395,7 @@ namespace SpaceMiner.Screens
                     foreach (var mat in SelectedRecipe.Items)
                     {
                         int reclaimCost = GetReclaimAmount(mat, item, SelectedRecipe.Amount);
-                        _reclaimData.Add(GetCostData(mat.Item, reclaimCost));
+                        _reclaimData.Add(GetCostData(mat.Item, reclaimCost, -1));
                     }
                     break;
                 }

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Prilerel;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
-using Prilerel.Screens.Menu.Text;
+using static Prilerel.Screens.Menu.Text;
 
 using XnaExtensions = Prilerel.XnaExtensions;
 

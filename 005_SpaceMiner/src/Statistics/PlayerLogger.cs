@@ -139,14 +139,14 @@ namespace SpaceMiner.Statistics
 
             TotalBlocksRemoved++;
 
-            if (block == VoxelType._Ore_Endurium || block == VoxelType._Ore_Yellorium)
+            if (block == VoxelType.ENDURIUM_ORE_LOW || block == VoxelType.ENDURIUM_ORE_HIGH)
             {
                 GameWorld.ShowTutorial(TutorialTypes.Endurium);
             }
 
             // This reads the first player's logger, not necessarily this instance, and needs more
             // than 3 copper ore removed.
-            if (GameObjects.Player.PlayerOne.Logger.BlockTypesRemoved[(int)VoxelType._Copper_Ore] > 3)
+            if (GameObjects.Player.PlayerOne.Logger.BlockTypesRemoved[(int)VoxelType.COPPER_ORE] > 3)
             {
                 // The forge tutorial also needs either tutorial slot 3 already shown or a game
                 // clock past 22 hours.

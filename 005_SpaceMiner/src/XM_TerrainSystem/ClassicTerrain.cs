@@ -7,7 +7,6 @@ namespace SpaceMiner.XM_TerrainSystem {
     using Prilerel.World;
     using Microsoft.Xna.Framework;
     using SpaceMiner.GameObjects;
-    using SpaceMiner.WorldObjects;
     using ZalbeTo;
 
     /// <summary>
@@ -457,21 +456,21 @@ namespace SpaceMiner.XM_TerrainSystem {
                             surfaceOreFactor = (1 - island) * surfaceOreFactor * dist12 * density;
 
                             // Sand and dirt cap the islands: sand more than 3 above densityMax,
-                            // dirt up to 3 above it. A band of stone_ore10 sits at densityMax when
+                            // dirt up to 3 above it. A band of ENDURIUM_ORE_HIGH sits at densityMax when
                             // island < 0.03. Strong densities (|d| > 0.4) become air.
                             if (inLockY < densityMax + 6 + Math.Abs(density * 6) && surfaceOreFactor > 0.01) {
 
 
                                 if (density > 0.4 || density < -0.4) {
 
-                                    voxType = VoxelType.air;
+                                    voxType = VoxelType.NONE;
 
                                 } else if (inLockY > densityMax + 3) {
-                                    voxType = VoxelType.sand;
+                                    voxType = VoxelType.SAND;
                                 } else if (inLockY > densityMax) {
-                                    voxType = VoxelType.dirt;
+                                    voxType = VoxelType.REGOLITH_RED_NOT_CAPPED;
                                 } else if (inLockY >= densityMax - 1 && island < 0.03) {
-                                    voxType = VoxelType.stone_ore10;
+                                    voxType = VoxelType.ENDURIUM_ORE_HIGH;
                                 } else {
 
                                     // Trilinear interpolation of each ore field at this voxel, in
@@ -525,23 +524,23 @@ namespace SpaceMiner.XM_TerrainSystem {
 
                                 }
                             } else {
-                                voxType = VoxelType.air;
+                                voxType = VoxelType.NONE;
                             }
 
                         } else if (inLockY > terrainTopValue) {
-                            voxType = VoxelType.air;
+                            voxType = VoxelType.NONE;
                         }
                         //terrain
                         else {
                             // Three density bands carve caves and overhangs. None of them apply in
                             // the crash-site chunk, so its floor stays solid.
                             if (density + inLockY / 128f < -0.2 && density + inLockY / 128f > -0.5 && structType != StructureType.CrashSite) {
-                                voxType = VoxelType.air;
+                                voxType = VoxelType.NONE;
 
                             } else if (density < -0.25 && density > -0.40 && structType != StructureType.CrashSite) {
-                                voxType = VoxelType.air;
+                                voxType = VoxelType.NONE;
                             } else if (density > 0.4 && inLockY > GROUNDHEIGHT - density * 5 && structType != StructureType.CrashSite) {
-                                voxType = VoxelType.air;
+                                voxType = VoxelType.NONE;
                             } else if (setFirstPass) {
 
                                 VoxelType terrainType;
@@ -575,29 +574,29 @@ namespace SpaceMiner.XM_TerrainSystem {
                                         SetPlayerSpawnHeight(inLockY);
                                 }
 
-                                // The flat core of the spawn area gets stone_ore9 as its surface.
+                                // The flat core of the spawn area gets CRASH_FOAM as its surface.
                                 if (vlock.VLockX == GlobalHelpers.Spawn && vlock.VLockZ == GlobalHelpers.Spawn && scale == 1) {
-                                    terrainType = VoxelType.stone_ore9;
+                                    terrainType = VoxelType.CRASH_FOAM;
                                 } else if (s12 > 0.6 && inLockY < GROUNDHEIGHT + density * 3) {
-                                    terrainType = VoxelType.stone;
+                                    terrainType = VoxelType.LIGHT_BASALT;
                                 } else if (islandCraters <= 0.1f && dist12 > 0.5) {
                                     if (island > 0.9) {
-                                        terrainType = VoxelType.team_green;
+                                        terrainType = VoxelType.REGOLITH_YELLOW_CAPPED;
                                     } else {
-                                        terrainType = VoxelType.green_small;
+                                        terrainType = VoxelType.SAND_BROWN;
                                     }
                                 } else if (islandCraters <= 0.1f && dist32 > 0.5) {
                                     if (island > 0.9) {
-                                        terrainType = VoxelType.team_red;
+                                        terrainType = VoxelType.SANDSTONE_RED;
                                     } else {
-                                        terrainType = VoxelType.red_small;
+                                        terrainType = VoxelType.ASH;
                                     }
                                 } else if (inLockY > GROUNDHEIGHT + 12 + density * 4) {
-                                    terrainType = VoxelType.stone;
+                                    terrainType = VoxelType.LIGHT_BASALT;
                                 } else if (inLockY > GROUNDHEIGHT + 5) {
-                                    terrainType = VoxelType.grass;
+                                    terrainType = VoxelType.REGOLITH_RED_CAPPED;
                                 } else {
-                                    terrainType = VoxelType.sand;
+                                    terrainType = VoxelType.SAND;
                                 }
 
                                 depth++;
@@ -606,13 +605,13 @@ namespace SpaceMiner.XM_TerrainSystem {
                                 voxType = terrainType;
                             } else {
                                 // The first two voxels under the surface are dirt above
-                                // GROUNDHEIGHT + 5 and stone_ore7 below it. Ore selection starts
+                                // GROUNDHEIGHT + 5 and SANDSTONE below it. Ore selection starts
                                 // at depth 2.
                                 if (depth < 2) {
                                     if (inLockY > GROUNDHEIGHT + 5) {
-                                        voxType = VoxelType.dirt;
+                                        voxType = VoxelType.REGOLITH_RED_NOT_CAPPED;
                                     } else {
-                                        voxType = VoxelType.stone_ore7;
+                                        voxType = VoxelType.SANDSTONE;
                                     }
                                 } else {
 
@@ -711,198 +710,198 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
             // When the chunk is already in the change log, CreateWorldItem places only the voxel
             // and skips registering the item again.
             bool inLog = VLockChangeLog.VLockInLog(vlock);
-            // Floor of 8x8 stone_ore9 at the surface height found at 8,8.
+            // Floor of 8x8 CRASH_FOAM at the surface height found at 8,8.
             for (int x = 4; x < 12; x++) {
                 for (int z = 4; z < 12; z++) {
-                    vlock.SetVoxel(x, structHeight, z, (byte)VoxelType.stone_ore9);
+                    vlock.SetVoxel(x, structHeight, z, (byte)VoxelType.CRASH_FOAM);
                 }
             }
 
-            vlock.SetVoxel(2, structHeight, 5, (byte)VoxelType.stone_ore2);
-            vlock.SetVoxel(3, structHeight, 4, (byte)VoxelType.stone_ore2);
-            vlock.SetVoxel(5, structHeight, 4, (byte)VoxelType.stone_ore3);
-            vlock.SetVoxel(5, structHeight, 5, (byte)VoxelType.stone_ore2);
-            vlock.SetVoxel(6, structHeight, 4, (byte)VoxelType.stone_ore3);
+            vlock.SetVoxel(2, structHeight, 5, (byte)VoxelType.ICE);
+            vlock.SetVoxel(3, structHeight, 4, (byte)VoxelType.ICE);
+            vlock.SetVoxel(5, structHeight, 4, (byte)VoxelType.COPPER_ORE);
+            vlock.SetVoxel(5, structHeight, 5, (byte)VoxelType.ICE);
+            vlock.SetVoxel(6, structHeight, 4, (byte)VoxelType.COPPER_ORE);
 
 
-            // x_lamp voxels are paired with a light source at the same in-chunk position.
-            vlock.SetVoxel(6, structHeight, 5, (byte)VoxelType.x_lamp);
+            // INTERIOR_WALL_LIGHTED voxels are paired with a light source at the same in-chunk position.
+            vlock.SetVoxel(6, structHeight, 5, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             VoxLight xlamp = default(VoxLight);
-            VoxLight.GetVoxLight(VoxelType.x_lamp, ref xlamp, new Vector3i(6, structHeight, 5) );
-            vlock.SetVoxel(6, structHeight, 5, (byte)VoxelType.x_lamp);
+            VoxLight.GetVoxLight(VoxelType.INTERIOR_WALL_LIGHTED, ref xlamp, new Vector3i(6, structHeight, 5) );
+            vlock.SetVoxel(6, structHeight, 5, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             vlock.SetLightSource_PreWorldCoord(xlamp);
-            vlock.SetVoxel(7, structHeight, 4, (byte)VoxelType.stone_ore2);
-            vlock.SetVoxel(7, structHeight, 5, (byte)VoxelType.stone_ore2);
+            vlock.SetVoxel(7, structHeight, 4, (byte)VoxelType.ICE);
+            vlock.SetVoxel(7, structHeight, 5, (byte)VoxelType.ICE);
 
 
-            vlock.SetVoxel(2, structHeight + 1, 2, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(3, structHeight + 1, 2, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(5, structHeight + 1, 2, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(2, structHeight + 1, 8, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(3, structHeight + 1, 8, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(4, structHeight + 1, 8, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(2, structHeight + 1, 2, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(3, structHeight + 1, 2, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(5, structHeight + 1, 2, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(2, structHeight + 1, 8, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(3, structHeight + 1, 8, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(4, structHeight + 1, 8, (byte)VoxelType.CRASH_FOAM);
 
             for (int x = 8; x < 13; x++) {
                 for (int z = 4; z < 6; z++) {
-                    vlock.SetVoxel(x, structHeight, z, (byte)VoxelType.VEGET_ISLE2);
+                    vlock.SetVoxel(x, structHeight, z, (byte)VoxelType.CORAL_TRUNK);
                 }
             }
 
-            vlock.SetVoxel(8, structHeight, 6, (byte)VoxelType.VEGET_ISLE2);
+            vlock.SetVoxel(8, structHeight, 6, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(8, structHeight, 3, (byte)VoxelType.stone_ore7);
-            vlock.SetVoxel(10, structHeight, 3, (byte)VoxelType.stone_ore7);
+            vlock.SetVoxel(8, structHeight, 3, (byte)VoxelType.SANDSTONE);
+            vlock.SetVoxel(10, structHeight, 3, (byte)VoxelType.SANDSTONE);
 
-            vlock.SetVoxel(11, structHeight, 5, (byte)VoxelType.stone_ore7);
-            vlock.SetVoxel(13, structHeight, 4, (byte)VoxelType.stone_ore7);
+            vlock.SetVoxel(11, structHeight, 5, (byte)VoxelType.SANDSTONE);
+            vlock.SetVoxel(13, structHeight, 4, (byte)VoxelType.SANDSTONE);
 
-            vlock.SetVoxel(12, structHeight, 6, (byte)VoxelType.stone_ore7);
-            vlock.SetVoxel(13, structHeight, 6, (byte)VoxelType.stone_ore7);
+            vlock.SetVoxel(12, structHeight, 6, (byte)VoxelType.SANDSTONE);
+            vlock.SetVoxel(13, structHeight, 6, (byte)VoxelType.SANDSTONE);
 
 
-            vlock.SetVoxel(9, structHeight, 3, (byte)VoxelType.x_lamp);
+            vlock.SetVoxel(9, structHeight, 3, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             // The same light value is reused and only its Position is moved for each lamp. The
             // type and colour from GetVoxLight stay the same.
             VoxLight red_ruby = default(VoxLight);
-            VoxLight.GetVoxLight(VoxelType.x_lamp, ref red_ruby, new Vector3i(9,structHeight,3));
+            VoxLight.GetVoxLight(VoxelType.INTERIOR_WALL_LIGHTED, ref red_ruby, new Vector3i(9,structHeight,3));
             vlock.SetLightSource_PreWorldCoord(red_ruby);
 
-            vlock.SetVoxel(11, structHeight, 3, (byte)VoxelType.x_lamp);
+            vlock.SetVoxel(11, structHeight, 3, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             red_ruby.Position = new Vector3i(11,structHeight,3);
 
             vlock.SetLightSource_PreWorldCoord(red_ruby);
 
-            vlock.SetVoxel(12, structHeight, 3, (byte)VoxelType.x_lamp);
+            vlock.SetVoxel(12, structHeight, 3, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             red_ruby.Position = new Vector3i(12, structHeight, 3);
 
             vlock.SetLightSource_PreWorldCoord(red_ruby);
 
 
-            vlock.SetVoxel(9, structHeight, 6, (byte)VoxelType.x_lamp);
+            vlock.SetVoxel(9, structHeight, 6, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             red_ruby.Position = new Vector3i(9,structHeight,6);
 
             vlock.SetLightSource_PreWorldCoord(red_ruby);
 
-            vlock.SetVoxel(10, structHeight, 6, (byte)VoxelType.x_lamp);
+            vlock.SetVoxel(10, structHeight, 6, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             red_ruby.Position =  new Vector3i(10,structHeight,6);
 
             vlock.SetLightSource_PreWorldCoord(red_ruby);
 
-            vlock.SetVoxel(11, structHeight, 6, (byte)VoxelType.x_lamp);
+            vlock.SetVoxel(11, structHeight, 6, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
             red_ruby.Position =  new Vector3i(11,structHeight,6);
 
             vlock.SetLightSource_PreWorldCoord(red_ruby);
 
-            vlock.SetVoxel(8, structHeight + 1, 2, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(9, structHeight + 1, 2, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(10, structHeight + 1, 2, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(11, structHeight + 1, 2, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(12, structHeight + 1, 2, (byte)VoxelType.VEGET_HALFLING_KNIFE);
+            vlock.SetVoxel(8, structHeight + 1, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(9, structHeight + 1, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(10, structHeight + 1, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(11, structHeight + 1, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(12, structHeight + 1, 2, (byte)VoxelType.CORAL_TRUNK);
 
 
-            vlock.SetVoxel(12, structHeight + 2, 2, (byte)VoxelType.VEGET_LARGE_SHROOM);
-            vlock.SetVoxel(13, structHeight + 2, 3, (byte)VoxelType.VEGET_LARGE_SHROOM);
+            vlock.SetVoxel(12, structHeight + 2, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(13, structHeight + 2, 3, (byte)VoxelType.CORAL_TRUNK);
 
 
-            vlock.SetVoxel(12, structHeight + 3, 3, (byte)VoxelType.VEGET_LARGE_SHROOM);
-            vlock.SetVoxel(13, structHeight + 3, 4, (byte)VoxelType.VEGET_LARGE_SHROOM);
+            vlock.SetVoxel(12, structHeight + 3, 3, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(13, structHeight + 3, 4, (byte)VoxelType.CORAL_TRUNK);
 
 
-            vlock.SetVoxel(8, structHeight + 2, 2, (byte)VoxelType.VEGET_ISLE1_GRASS);
-            vlock.SetVoxel(9, structHeight + 2, 2, (byte)VoxelType.VEGET_ISLE1_GRASS);
-            vlock.SetVoxel(10, structHeight + 2, 2, (byte)VoxelType.VEGET_ISLE1_GRASS);
-            vlock.SetVoxel(11, structHeight + 2, 2, (byte)VoxelType.VEGET_ISLE1_GRASS);
+            vlock.SetVoxel(8, structHeight + 2, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(9, structHeight + 2, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(10, structHeight + 2, 2, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(11, structHeight + 2, 2, (byte)VoxelType.CORAL_TRUNK);
 
 
-            vlock.SetVoxel(8, structHeight + 3, 3, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(9, structHeight + 3, 3, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(10, structHeight + 3, 3, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(11, structHeight + 3, 3, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(12, structHeight + 3, 4, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(12, structHeight + 3, 5, (byte)VoxelType.VEGET_HALFLING_KNIFE);
+            vlock.SetVoxel(8, structHeight + 3, 3, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(9, structHeight + 3, 3, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(10, structHeight + 3, 3, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(11, structHeight + 3, 3, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(12, structHeight + 3, 4, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(12, structHeight + 3, 5, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(8, structHeight + 3, 6, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(9, structHeight + 3, 6, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(10, structHeight + 3, 6, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(11, structHeight + 3, 6, (byte)VoxelType.VEGET_HALFLING_KNIFE);
+            vlock.SetVoxel(8, structHeight + 3, 6, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(9, structHeight + 3, 6, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(10, structHeight + 3, 6, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(11, structHeight + 3, 6, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(13, structHeight + 2, 5, (byte)VoxelType.VEGET_HALFLING_KNIFE);
+            vlock.SetVoxel(13, structHeight + 2, 5, (byte)VoxelType.CORAL_TRUNK);
 
 
-            vlock.SetVoxel(12, structHeight + 2, 6, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(11, structHeight + 2, 7, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(8, structHeight + 2, 7, (byte)VoxelType.VEGET_ISLE1_GRASS);
-            vlock.SetVoxel(9, structHeight + 2, 7, (byte)VoxelType.VEGET_ISLE1_GRASS);
-            vlock.SetVoxel(10, structHeight + 2, 7, (byte)VoxelType.VEGET_ISLE1_GRASS);
+            vlock.SetVoxel(12, structHeight + 2, 6, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(11, structHeight + 2, 7, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(8, structHeight + 2, 7, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(9, structHeight + 2, 7, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(10, structHeight + 2, 7, (byte)VoxelType.CORAL_TRUNK);
 
             for (int x = 8; x < 13; x++) {
                 for (int z = 4; z < 6; z++) {
-                    vlock.SetVoxel(x, structHeight + 4, z, (byte)VoxelType.VEGET_ISLE1_GRASS);
+                    vlock.SetVoxel(x, structHeight + 4, z, (byte)VoxelType.CORAL_TRUNK);
                 }
             }
 
-            vlock.SetVoxel(7, structHeight + 3, 5, (byte)VoxelType.VEGET_ISLE1_GRASS);
+            vlock.SetVoxel(7, structHeight + 3, 5, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(7, structHeight + 2, 6, (byte)VoxelType.VEGET_ISLE1_GRASS);
+            vlock.SetVoxel(7, structHeight + 2, 6, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(7, structHeight + 1, 6, (byte)VoxelType.VEGET_ISLE1_GRASS);
+            vlock.SetVoxel(7, structHeight + 1, 6, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(8, structHeight + 1, 7, (byte)VoxelType.VEGET_ISLE1_GRASS);
-            vlock.SetVoxel(9, structHeight + 1, 7, (byte)VoxelType.VEGET_ISLE1_GRASS);
+            vlock.SetVoxel(8, structHeight + 1, 7, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(9, structHeight + 1, 7, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(10, structHeight + 1, 7, (byte)VoxelType.VEGET_HALFLING_KNIFE);
+            vlock.SetVoxel(10, structHeight + 1, 7, (byte)VoxelType.CORAL_TRUNK);
 
-            vlock.SetVoxel(12, structHeight + 1, 8, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-            vlock.SetVoxel(14, structHeight + 1, 10, (byte)VoxelType.VEGET_HALFLING_KNIFE);
-
-
-            vlock.SetVoxel(15, structHeight + 2, 5, (byte)VoxelType.VEGET_ISLE1_GRASS);
-
-            vlock.SetVoxel(15, structHeight + 1, 5, (byte)VoxelType.stone_ore7);
-            vlock.SetVoxel(15, structHeight + 1, 6, (byte)VoxelType.stone_ore7);
-            vlock.SetVoxel(15, structHeight + 1, 7, (byte)VoxelType.stone_ore7);
-            vlock.SetVoxel(14, structHeight + 1, 7, (byte)VoxelType.stone_ore7);
-            vlock.SetVoxel(14, structHeight + 1, 6, (byte)VoxelType.stone_ore7);
-
-            vlock.SetVoxel(14, structHeight + 2, 7, (byte)VoxelType.stone_ore7);
-
-            vlock.SetVoxel(13, structHeight + 1, 7, (byte)VoxelType.stone_ore7);
-
-            vlock.SetVoxel(15, structHeight + 1, 4, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(14, structHeight + 1, 4, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(14, structHeight + 1, 5, (byte)VoxelType.stone_ore9);
-            vlock.SetVoxel(14, structHeight + 2, 4, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(12, structHeight + 1, 8, (byte)VoxelType.CORAL_TRUNK);
+            vlock.SetVoxel(14, structHeight + 1, 10, (byte)VoxelType.CORAL_TRUNK);
 
 
-            vlock.SetVoxel(14, structHeight + 2, 6, (byte)VoxelType.x_lamp);
-            VoxLight.GetVoxLight(VoxelType.x_lamp, ref xlamp, new Vector3i(14, structHeight + 2, 6));
+            vlock.SetVoxel(15, structHeight + 2, 5, (byte)VoxelType.CORAL_TRUNK);
+
+            vlock.SetVoxel(15, structHeight + 1, 5, (byte)VoxelType.SANDSTONE);
+            vlock.SetVoxel(15, structHeight + 1, 6, (byte)VoxelType.SANDSTONE);
+            vlock.SetVoxel(15, structHeight + 1, 7, (byte)VoxelType.SANDSTONE);
+            vlock.SetVoxel(14, structHeight + 1, 7, (byte)VoxelType.SANDSTONE);
+            vlock.SetVoxel(14, structHeight + 1, 6, (byte)VoxelType.SANDSTONE);
+
+            vlock.SetVoxel(14, structHeight + 2, 7, (byte)VoxelType.SANDSTONE);
+
+            vlock.SetVoxel(13, structHeight + 1, 7, (byte)VoxelType.SANDSTONE);
+
+            vlock.SetVoxel(15, structHeight + 1, 4, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(14, structHeight + 1, 4, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(14, structHeight + 1, 5, (byte)VoxelType.CRASH_FOAM);
+            vlock.SetVoxel(14, structHeight + 2, 4, (byte)VoxelType.CRASH_FOAM);
+
+
+            vlock.SetVoxel(14, structHeight + 2, 6, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
+            VoxLight.GetVoxLight(VoxelType.INTERIOR_WALL_LIGHTED, ref xlamp, new Vector3i(14, structHeight + 2, 6));
 
             vlock.SetLightSource_PreWorldCoord(xlamp);
 
 
-            vlock.SetVoxel(14, structHeight + 2, 5, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(14, structHeight + 2, 5, (byte)VoxelType.CRASH_FOAM);
 
 
 
-            vlock.SetVoxel(13, structHeight + 1, 3, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(13, structHeight + 1, 3, (byte)VoxelType.CRASH_FOAM);
 
 
-            vlock.SetVoxel(13, structHeight + 3, 5, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(13, structHeight + 3, 5, (byte)VoxelType.CRASH_FOAM);
 
 
 
-            vlock.SetVoxel(13, structHeight + 2, 6, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(13, structHeight + 2, 6, (byte)VoxelType.CRASH_FOAM);
 
 
-            vlock.SetVoxel(13, structHeight + 2, 7, (byte)VoxelType.x_lamp);
-            VoxLight.GetVoxLight(VoxelType.x_lamp, ref xlamp, new Vector3i(13, structHeight + 2, 7));
+            vlock.SetVoxel(13, structHeight + 2, 7, (byte)VoxelType.INTERIOR_WALL_LIGHTED);
+            VoxLight.GetVoxLight(VoxelType.INTERIOR_WALL_LIGHTED, ref xlamp, new Vector3i(13, structHeight + 2, 7));
             vlock.SetLightSource_PreWorldCoord(xlamp);
 
 
-            vlock.SetVoxel(12, structHeight + 1, 7, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(12, structHeight + 1, 7, (byte)VoxelType.CRASH_FOAM);
 
 
-            vlock.SetVoxel(11, structHeight + 1, 7, (byte)VoxelType.stone_ore9);
+            vlock.SetVoxel(11, structHeight + 1, 7, (byte)VoxelType.CRASH_FOAM);
 
 
             //SOLAR ARRAYS
@@ -967,12 +966,12 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
         }
 
         void BuildCross(VLockData vlock, int x, int y, int z) {
-            vlock.SetVoxel(x, y, z, (byte)VoxelType.metal);
-            vlock.SetVoxel(x, y + 1, z, (byte)VoxelType.metal);
-            vlock.SetVoxel(x + 1, y, z, (byte)VoxelType.metal);
-            vlock.SetVoxel(x - 1, y, z, (byte)VoxelType.metal);
-            vlock.SetVoxel(x, y, z + 1, (byte)VoxelType.metal);
-            vlock.SetVoxel(x, y, z - 1, (byte)VoxelType.metal);
+            vlock.SetVoxel(x, y, z, (byte)VoxelType.BEVELED_STEEL);
+            vlock.SetVoxel(x, y + 1, z, (byte)VoxelType.BEVELED_STEEL);
+            vlock.SetVoxel(x + 1, y, z, (byte)VoxelType.BEVELED_STEEL);
+            vlock.SetVoxel(x - 1, y, z, (byte)VoxelType.BEVELED_STEEL);
+            vlock.SetVoxel(x, y, z + 1, (byte)VoxelType.BEVELED_STEEL);
+            vlock.SetVoxel(x, y, z - 1, (byte)VoxelType.BEVELED_STEEL);
         }
 
         /// <summary>
@@ -985,7 +984,7 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
                     int dx = 7 - x;
                     int dz = 7 - z;
                     if (dx * dx + dz * dz < radius * radius) {
-                        vlock.SetVoxel(x, y, z, (byte)VoxelType.metal);
+                        vlock.SetVoxel(x, y, z, (byte)VoxelType.BEVELED_STEEL);
                     }
                 }
             }
@@ -1002,16 +1001,16 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
                     int dx = 7 - x;
                     int dz = 7 - z;
                     if ((int)Math.Sqrt(dx * dx + dz * dz) == radius) {
-                        // For stone_ore_lithium only a light source is registered. This method
+                        // For CRYSTAL_BLUE only a light source is registered. This method
                         // does not write a voxel for it.
-                        if (type == (byte)VoxelType.stone_ore_lithium) {
-                            VoxLight.GetVoxLight(VoxelType.stone_ore_lithium, ref wallLight, new Vector3i(x, y, z));
+                        if (type == (byte)VoxelType.CRYSTAL_BLUE) {
+                            VoxLight.GetVoxLight(VoxelType.CRYSTAL_BLUE, ref wallLight, new Vector3i(x, y, z));
                             vlock.SetLightSource_PreWorldCoord(wallLight);
                         } else {
                             vlock.SetVoxel(x, y, z, type);
                         }
                     } else {
-                        vlock.SetVoxel(x, y, z, (byte)VoxelType.air);
+                        vlock.SetVoxel(x, y, z, (byte)VoxelType.NONE);
                     }
                 }
             }
@@ -1022,12 +1021,12 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
         /// </summary>
         void BuildEscapeChute(VLockData vlock, int y) {
             for (int h = y; h < y + 16; h++) {
-                vlock.SetVoxel(7, h, 8, (byte)VoxelType.air);
-                vlock.SetVoxel(7, h, 7, (byte)VoxelType.air);
-                vlock.SetVoxel(6, h, 7, (byte)VoxelType.air);
-                vlock.SetVoxel(8, h, 7, (byte)VoxelType.air);
-                vlock.SetVoxel(8, h, 8, (byte)VoxelType.air);
-                vlock.SetVoxel(6, h, 8, (byte)VoxelType.air);
+                vlock.SetVoxel(7, h, 8, (byte)VoxelType.NONE);
+                vlock.SetVoxel(7, h, 7, (byte)VoxelType.NONE);
+                vlock.SetVoxel(6, h, 7, (byte)VoxelType.NONE);
+                vlock.SetVoxel(8, h, 7, (byte)VoxelType.NONE);
+                vlock.SetVoxel(8, h, 8, (byte)VoxelType.NONE);
+                vlock.SetVoxel(6, h, 8, (byte)VoxelType.NONE);
             }
         }
 
@@ -1059,9 +1058,9 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
             CreateWorldItem("Xenotech Gravity Platform", platformPosition, Vector3.UnitY, vlock, inLog);
 
             VoxLight towerLight = default(VoxLight);
-            VoxLight.GetVoxLight(VoxelType.stone_ore_lithium, ref towerLight, new Vector3i(8, startHeight + 1, 7));
+            VoxLight.GetVoxLight(VoxelType.CRYSTAL_BLUE, ref towerLight, new Vector3i(8, startHeight + 1, 7));
             vlock.SetLightSource_PreWorldCoord(towerLight);
-            VoxLight.GetVoxLight(VoxelType.stone_ore_lithium, ref towerLight, new Vector3i(6, startHeight + 1, 7));
+            VoxLight.GetVoxLight(VoxelType.CRYSTAL_BLUE, ref towerLight, new Vector3i(6, startHeight + 1, 7));
             vlock.SetLightSource_PreWorldCoord(towerLight);
 
             // Four legs step one voxel inward every 2 levels (offset h / 2). They are mirrored
@@ -1083,11 +1082,11 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
                 BuildPlatform(vlock, startHeight + h, h - 9);
             }
 
-            BuildWall(vlock, startHeight + 15, 5, (byte)VoxelType.metal);
-            BuildWall(vlock, startHeight + 16, 6, (byte)VoxelType.metal);
-            BuildWall(vlock, startHeight + 17, 7, (byte)VoxelType.stone_ore_lithium);
-            BuildWall(vlock, startHeight + 18, 6, (byte)VoxelType.metal);
-            BuildWall(vlock, startHeight + 19, 5, (byte)VoxelType.metal);
+            BuildWall(vlock, startHeight + 15, 5, (byte)VoxelType.BEVELED_STEEL);
+            BuildWall(vlock, startHeight + 16, 6, (byte)VoxelType.BEVELED_STEEL);
+            BuildWall(vlock, startHeight + 17, 7, (byte)VoxelType.CRYSTAL_BLUE);
+            BuildWall(vlock, startHeight + 18, 6, (byte)VoxelType.BEVELED_STEEL);
+            BuildWall(vlock, startHeight + 19, 5, (byte)VoxelType.BEVELED_STEEL);
             BuildPlatform(vlock, startHeight + 20, 5);
 
             AddLightDisk(vlock, 5, startHeight + 19, 5, LightPosition.BottomFace, inLog);
@@ -1134,7 +1133,7 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
                 // Looks for a grass or sand voxel with air directly above it, meaning an exposed
                 // surface.
                 if (data[index + 16*16] == 0 && data[index] != 0) {
-                    if (data[index] == (byte)(VoxelType.grass) || data[index] == (byte)(VoxelType.sand)) {
+                    if (data[index] == (byte)(VoxelType.REGOLITH_RED_CAPPED) || data[index] == (byte)(VoxelType.SAND)) {
                         CreateSimpleNest(vlock, index, mobSpawnPoints);
                         return;
                     }
@@ -1247,7 +1246,7 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
                         if (dx*dx + dz*dz >= r*r && dx*dx + dz*dz < (r+2)*(r+2)) {
                             if (!(PerlinSimplexNoise.noise(worldX + x + dx, y + dy, worldZ + z + dz) > -0.05)) {
                                 int index = ((y + dy) << 8) + ((z + dz) << 4) + (x + dx);
-                                data[index] = (byte)(VoxelType.stone);
+                                data[index] = (byte)(VoxelType.LIGHT_BASALT);
                             }
                         }
                     }
@@ -1267,7 +1266,7 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
                         if (dx*dx + dz * dz >= r*r && dx*dx + dz * dz < (r+2)*(r+2)) {
                             if (!(PerlinSimplexNoise.noise(worldX + x + dx, y + dy, worldZ + z + dz) > 0)) {
                                 int index = ((y + dy) << 8) + ((z + dz) << 4) + (x + dx);
-                                data[index] = (byte)(VoxelType.stone);
+                                data[index] = (byte)(VoxelType.LIGHT_BASALT);
                             }
                         }
                     }
@@ -1287,27 +1286,27 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
                 switch (h % 4) {
                     case 0:
                         index = ((y + h) << 8) + ((z) << 4) + (x);
-                        data[index] = (byte)(VoxelType.dirt);
-                        data[index - 16] = (byte)(VoxelType.dirt);
-                        data[index - 16 - 1] = (byte)(VoxelType.dirt);
+                        data[index] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index - 16] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index - 16 - 1] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
                         break;
                     case 1:
                         index = ((y + h) << 8) + ((z) << 4) + (x);
-                        data[index] = (byte)(VoxelType.dirt);
-                        data[index - 1] = (byte)(VoxelType.dirt);
-                        data[index - 1 + 16] = (byte)(VoxelType.dirt);
+                        data[index] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index - 1] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index - 1 + 16] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
                         break;
                     case 2:
                         index = ((y + h) << 8) + ((z) << 4) + (x);
-                        data[index] = (byte)(VoxelType.dirt);
-                        data[index + 16] = (byte)(VoxelType.dirt);
-                        data[index + 16 + 1] = (byte)(VoxelType.dirt);
+                        data[index] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index + 16] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index + 16 + 1] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
                         break;
                     case 3:
                         index = ((y + h) << 8) + ((z) << 4) + (x);
-                        data[index] = (byte)(VoxelType.dirt);
-                        data[index + 1] = (byte)(VoxelType.dirt);
-                        data[index - 16 + 1] = (byte)(VoxelType.dirt);
+                        data[index] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index + 1] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
+                        data[index - 16 + 1] = (byte)(VoxelType.REGOLITH_RED_NOT_CAPPED);
                         break;
                 }
             }
@@ -1325,15 +1324,15 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
             if (density1 <= tolerance && -density1 <= tolerance && density2 <= tolerance && -density2 <= tolerance && density3 <= tolerance && -density3 <= tolerance && density4 <= tolerance && -density4 <= tolerance) {
 
                 if (density3 > -0.008 && density3 < 0) {
-                    return VoxelType.stone;
+                    return VoxelType.LIGHT_BASALT;
                 } else if (density2 > -0.008 && density2 < 0) {
-                    return VoxelType.stone;
+                    return VoxelType.LIGHT_BASALT;
                 } else if (lowDensity > 0.55 || (lowDensity < 0.22 && lowDensity > 0.2) || lowDensity < -0.55 || (lowDensity > -0.22 && lowDensity < -0.2)) {
-                    return VoxelType.stone_bedrock_ore;
+                    return VoxelType.BASALT2;
                 } else if ((lowDensity > 0.3 || lowDensity < -0.6) && (y < 60 || y > 90)) {
-                    return VoxelType.stone_ore1;
+                    return VoxelType.GRANITE;
                 }
-                return VoxelType.stone_bedrock;
+                return VoxelType.DARK_BASALT;
             }
 
 
@@ -1343,57 +1342,57 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
             if (y < 25) {
                 DensityThreshhold = span20_oreChanceTable[128 + y] * density1;
                 if (DensityThreshhold > 0.65)
-                    return VoxelType.stone_ore_iridium;
+                    return VoxelType.DIAMOND;
                 if (DensityThreshhold > 0.6)
-                    return VoxelType.stone_ore10;
+                    return VoxelType.ENDURIUM_ORE_HIGH;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 10] * -density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_tin;
+                    return VoxelType.TITANIUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 10] * -density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_lithium;
+                    return VoxelType.CRYSTAL_BLUE;
 
                 DensityThreshhold = span30_oreChanceTable[128 + y - 10] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_gold;
+                    return VoxelType.GOLD_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 10] * -density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 10] * density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 10] * -density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
             }
 
             if (y < 45) {
                 DensityThreshhold = span20_oreChanceTable[128 + y - 20] * density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_lead;
+                    return VoxelType.ENDURIUM_ORE_LOW;
                 DensityThreshhold = span20_oreChanceTable[128 + y - 22] * -density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_lead;
+                    return VoxelType.ENDURIUM_ORE_LOW;
                 DensityThreshhold = span20_oreChanceTable[128 + y - 24] * -density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_lead;
+                    return VoxelType.ENDURIUM_ORE_LOW;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 20] * density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 25] * -density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 25] * density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore5;
+                    return VoxelType.SILICON;
             }
 
             if (y > 10 && y < 70) {
@@ -1401,165 +1400,165 @@ public void BuildCrashSite(VLockData vlock, int structHeight) {
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 35] * density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore5;
+                    return VoxelType.SILICON;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 35] * density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore5;
+                    return VoxelType.SILICON;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 40] * -density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore3;
+                    return VoxelType.COPPER_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 40] * -density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore3;
+                    return VoxelType.COPPER_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 40] * density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore3;
+                    return VoxelType.COPPER_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 35] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore3;
+                    return VoxelType.COPPER_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 38] * -density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore3;
+                    return VoxelType.COPPER_ORE;
             }
 
             if (y > 25 && y < 80) {
                 DensityThreshhold = span20_oreChanceTable[128 + y - 50] * density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_tin;
+                    return VoxelType.TITANIUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 45] * -density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore2;
+                    return VoxelType.ICE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 45] * -density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore2;
+                    return VoxelType.ICE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 50] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore2;
+                    return VoxelType.ICE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 50] * density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 50] * density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 55] * -density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore2;
+                    return VoxelType.ICE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 55] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_tin;
+                    return VoxelType.TITANIUM_ORE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 55] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 55] * -density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 55] * -density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
             }
 
             if (y > 30 && y < 90) {
                 DensityThreshhold = span25_oreChanceTable[128 + y - 60] * -density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore2;
+                    return VoxelType.ICE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 60] * -density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore2;
+                    return VoxelType.ICE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 60] * -density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore2;
+                    return VoxelType.ICE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 65] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 65] * density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span25_oreChanceTable[128 + y - 65] * density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
             }
 
             if (y > 40 && y < 110) {
                 DensityThreshhold = span20_oreChanceTable[128 + y - 70] * density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 70] * -density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 80] * -density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore3;
+                    return VoxelType.COPPER_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 80] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore3;
+                    return VoxelType.COPPER_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 80] * -density3;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 80] * density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
             }
 
             if (y > 70) {
                 DensityThreshhold = span20_oreChanceTable[128 + y - 90] * density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_silver;
+                    return VoxelType.ALUMINUM_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 105] * density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore5;
+                    return VoxelType.SILICON;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 105] * -density2;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore5;
+                    return VoxelType.SILICON;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 95] * density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 95] * -density1;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore4;
+                    return VoxelType.IRON_ORE;
 
                 DensityThreshhold = span20_oreChanceTable[128 + y - 100] * density4;
                 if (DensityThreshhold > tolerance)
-                    return VoxelType.stone_ore_gold;
+                    return VoxelType.GOLD_ORE;
             }
 
 
             if (lowDensity > 0.3 || lowDensity < -0.6) {
                 if (y < 60 || y > 90) {
-                    return VoxelType.stone_ore1;
+                    return VoxelType.GRANITE;
                 }
             }
 
-            return VoxelType.stone_bedrock;
+            return VoxelType.DARK_BASALT;
         }
 
         #region OreChance

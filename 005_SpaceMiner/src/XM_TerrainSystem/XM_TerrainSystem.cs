@@ -10,10 +10,11 @@ using CaldeLix.WorldModel;
 using CaldeLix.EntityObjects;
 using Prilerel.Primitive;
 using SpaceMiner.XM_TerrainSystem.Biome_01;
-using SpaceMiner.GameObjects.Player;
-using SpaceMiner.GameWorld;
+using static SpaceMiner.GameObjects.Player;
+using static SpaceMiner.GameWorld;
 using Prilerel.World;
 using Prilerel.TerrainSystem.GenerationStrat;
+using GlobalHelpers = Prilerel.GlobalHelpers;
 using CaldeLix;
 
 namespace SpaceMiner.XM_TerrainSystem
@@ -57,7 +58,7 @@ namespace SpaceMiner.XM_TerrainSystem
 
             BlockFaceMapper mapper = BlockFaceMapper.AllocateBlockFaceMapper(sheetDef);
 
-            EffectVoxMap.SetVoxEffect(xnaGame, sheetDef);
+            EffectVoxMap.EffectsHelper.SetVoxEffect(xnaGame, sheetDef);
             VET_TerrainSystem.LoadContent(codex, mapper, graphics);
 
             _TerrainVersion = TerrainVersion.BIOME_1;
@@ -104,7 +105,7 @@ namespace SpaceMiner.XM_TerrainSystem
             }
             if (itemVects.Count > 0)
             {
-                SpaceMiner.GameWorld.GameWorld.GAMEWORLD.WorldItems.SyncLights(vlock, itemVects);
+                SpaceMiner.GameWorld.GAMEWORLD.WorldItems.SyncLights(vlock, itemVects);
             }
         }
     }

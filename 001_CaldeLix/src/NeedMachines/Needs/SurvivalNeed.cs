@@ -1,5 +1,5 @@
 using CaldeLix.NeedMachines.Souls;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 
 
 

@@ -29,7 +29,7 @@ namespace CaldeLix.Networking.Mobs
             buffer.Write(newOwnerId);
 
             NetworkMessage msg = new NetworkMessage();
-            msg.Code = NetCode.MOB_ASSIGN;
+            msg.Code = NetCode.MobAssign;
             msg.Buffer = buffer;
             return msg;
         }

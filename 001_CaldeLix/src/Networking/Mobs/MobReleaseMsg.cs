@@ -22,7 +22,7 @@ namespace CaldeLix.Networking.Mobs
             buffer.Write(entity._entityID);
             
             NetworkMessage msg = new NetworkMessage();
-            msg.Code = NetCode.MOB_RELEASE;
+            msg.Code = NetCode.MobRelease;
             msg.Buffer = buffer;
             return msg;
         }

@@ -29,7 +29,7 @@ namespace CaldeLix.Networking.Mobs
             buffer.Write(entity.Position);
 
             NetworkMessage msg = new NetworkMessage();
-            msg.Code = NetCode.MOB_SPAWN;
+            msg.Code = NetCode.MobSpawn;
             msg.Buffer = buffer;
             return msg;
         }

@@ -40,7 +40,7 @@ namespace SpaceMiner.GameObjects.Actions
 			player.UpdateWarnings();
 		}
 
-		protected override Items.BaseItem Clone()
+		protected override BaseItem Clone()
 		{
 			//Because of the way this works, there's no need to return a new one
 			return this;

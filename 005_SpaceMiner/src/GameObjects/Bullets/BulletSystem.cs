@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using CaldeLix.EntityObjects;
-using CaldeLix.WorldModel.LifeManager;
+using static CaldeLix.WorldModel.LifeManager;
 using Microsoft.Xna.Framework;
 using Prilerel;
 using Prilerel.GameObjects;
 using Prilerel.Network;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using Prilerel.ParticleSystems;
 
 namespace SpaceMiner.GameObjects.Bullets

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Prilerel.Audio;
 using Prilerel.GameObjects.Blocks;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Primitive;
 using Prilerel.Screens;
 using Prilerel.Util;
@@ -9,7 +9,6 @@ using SpaceMiner.GameObjects.GridItems.Signals;
 using Prilerel.ParticleSystems;
 using SpaceMiner.GameObjects.Items;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceMiner.GameObjects.GridItems.Extensions;
 
 namespace SpaceMiner.GameObjects.GridItems
 {

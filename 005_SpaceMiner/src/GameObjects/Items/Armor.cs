@@ -79,7 +79,7 @@ namespace SpaceMiner.GameObjects.Items
 
         #region Constructor
         public Boots(string name, float radResistance, float damageResistance):
-            base(name, GearType.Boots, radResistance, damageResistance)
+            base(name, GearType.Feet, radResistance, damageResistance)
         {
             
         }

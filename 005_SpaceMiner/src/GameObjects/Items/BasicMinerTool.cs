@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Linq;
 
-using CaldeLix.WorldModel.LifeManager;
+using static CaldeLix.WorldModel.LifeManager;
 
 using Microsoft.Xna.Framework;
 
@@ -473,7 +473,7 @@ namespace SpaceMiner.GameObjects.Items
 		{
 			_lastPlacedVoxel = null;
 
-			if ( CurrentTargetVoxel == null || pressState == PressState.OnRelease || IsOwnedByOther() )
+			if ( CurrentTargetVoxel == null || pressState == PressState.JustBeenReleased || IsOwnedByOther() )
 			{
 				ResetPrimary();
 				_deresTargetVoxel = null;
@@ -490,7 +490,7 @@ namespace SpaceMiner.GameObjects.Items
 			{
 				// Boundary voxels cannot be cut: time still runs so NoBlast can play its sound
 				// once and shake the tool.
-				if ( voxType == VoxelType.BOUNDARY )
+				if ( voxType == VoxelType.BEDROCK )
 				{
 					_primaryActivatedTime += dt;
 					NoBlast(dt);
@@ -569,7 +569,7 @@ namespace SpaceMiner.GameObjects.Items
 			// Against an empty or boundary active neighbour, only stack items may be placed.
 			if ( isActiveVoxelNeighbor )
 			{
-				if ( CurrentVoxType == VoxelType.EMPTY || CurrentVoxType == VoxelType.BOUNDARY )
+				if ( CurrentVoxType == VoxelType.NONE || CurrentVoxType == VoxelType.BEDROCK )
 				{
 					if ( !( item is VoxelStackItem ) )
 					{

@@ -25,7 +25,7 @@ namespace SpaceMiner.GameObjects.Items
                 
                 if (value > 0)
                 {
-                    AddInteraction(Buttons.LeftStick, GameActions.PlayerJetpack, Thrust, true);
+                    AddInteraction(Buttons.LeftStick, GameActions.AscendJetPack, Thrust, true);
                 }
             }
         }
@@ -35,7 +35,7 @@ namespace SpaceMiner.GameObjects.Items
 
         #region Constructors
         public BodyArmor(string name, float radResistance, float damageResistance, float jetpack)
-            : base(name, GearType.BODY, radResistance, damageResistance)
+            : base(name, GearType.Body, radResistance, damageResistance)
         {
             Jetpack = jetpack;
         }

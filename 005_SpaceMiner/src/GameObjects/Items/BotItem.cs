@@ -62,7 +62,7 @@ namespace SpaceMiner.GameObjects.Items
         {
             remove = false;
             // Responds only to a new press of the secondary action.
-            if (isPrimary || pressState != PressState.Pressed) return false;
+            if (isPrimary || pressState != PressState.JustBeenPressed) return false;
 
             if (Deployed)
             {

@@ -13,7 +13,7 @@ namespace SpaceMiner.GameObjects.Items
         }
 
         public Centriforge()
-            : base("Centriforge 4D Fabricator", VoxelType.MachineCentrifuge, 2000)
+            : base("Centriforge 4D Fabricator", VoxelType.CENTRIFORGE, 2000)
         {
             // Half-size scale is applied in the constructor, so clones made through Clone get it
             // too.

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using SpaceMiner.Screens.Inventory;
-using SpaceMiner.Utilities;
 
 using Prilerel;
 using Prilerel.Physics;
@@ -44,7 +43,7 @@ namespace SpaceMiner.GameObjects.Items
             int level,
             int power,
             int radius)
-            : base(name, VoxelType.ContainmentBox, power, radius)
+            : base(name, VoxelType.CONTAINMENT, power, radius)
         {
             Container = new Storage("Container", slots);
             // Drawn at half scale.

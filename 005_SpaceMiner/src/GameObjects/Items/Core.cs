@@ -21,7 +21,7 @@ namespace SpaceMiner.GameObjects.Items
 		/// <param name="processingPower">The processing power provided</param>
 		/// <param name="level">The level of the core</param>
 		public Core(string name, int processingPower, int level)
-			: base(name, ZalbeTo.VoxelType.Machinery_Core, 1000)
+			: base(name, ZalbeTo.VoxelType.CORE, 1000)
 		{
 			ProcessingPower = processingPower;
 			Level = level;

@@ -9,7 +9,7 @@ using Prilerel.GameModeUtility;
 using Prilerel.Helpers;
 using Prilerel.IO;
 using Prilerel.Network;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using Prilerel.Primitive;
 using Prilerel.TerrainSystem;
 using Prilerel.World;
@@ -17,7 +17,6 @@ using Prilerel.World.HitDetection;
 using Prilerel.World.Physics;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Bullets;
-using SpaceMiner.GameObjects.Mining;
 using SpaceMiner.Networking.NetMessages.WorldChange;
 
 namespace SpaceMiner.GameObjects.Items
@@ -61,7 +60,7 @@ namespace SpaceMiner.GameObjects.Items
     public enum DoorState { Open, Opening, Closed, Closing }
 
     public DoorFrame(string name, int level)
-      : base(name, ZalbeTo.VoxelType.DoorFrame)
+      : base(name, ZalbeTo.VoxelType.DOOR_FRAME)
     {
       Level = level;
       MaxAbility = GetMax(level);
@@ -125,8 +124,8 @@ namespace SpaceMiner.GameObjects.Items
         Vector3i pos = Position + new Vector3i(Direction * (i + 1));
 
         byte voxel = World.WORLD.VoxelAt(pos.asVector3());
-        if (voxel == (byte)ZalbeTo.VoxelType.DoorActive || voxel == (byte)ZalbeTo.VoxelType.DoorOpen)
-          World.WORLD.SetVoxel(SetVoxelCommand.AllocateCommand(pos, (byte)ZalbeTo.VoxelType.Air, null, false));
+        if (voxel == (byte)ZalbeTo.VoxelType.DOOR_OPENING || voxel == (byte)ZalbeTo.VoxelType.DOOR_OPEN)
+          World.WORLD.SetVoxel(SetVoxelCommand.AllocateCommand(pos, (byte)ZalbeTo.VoxelType.NONE, null, false));
       }
 
       if (returnInventoryToThisPlayer)
@@ -202,7 +201,7 @@ namespace SpaceMiner.GameObjects.Items
 
             // The scan stops at air, at blocks this level cannot take in (below level 4), at
             // another door frame (level 4 and above), or at a model voxel.
-            if (curVoxel == 0 || (Level < 4 && !Prilerel.TerrainSystem.VET_TerrainSystem._voxelCodex.CanDoorFrameSuck[(int)curVoxel]) || (Level >= 4 && curVoxel == (byte)ZalbeTo.VoxelType.DoorFrame) || Prilerel.TerrainSystem.VET_TerrainSystem._voxelCodex.IsModel[(int)curVoxel])
+            if (curVoxel == 0 || (Level < 4 && !Prilerel.TerrainSystem.VET_TerrainSystem._voxelCodex.CanDoorFrameSuck[(int)curVoxel]) || (Level >= 4 && curVoxel == (byte)ZalbeTo.VoxelType.DOOR_FRAME) || Prilerel.TerrainSystem.VET_TerrainSystem._voxelCodex.IsModel[(int)curVoxel])
               break;
 
             _doorPieces.Add((ZalbeTo.VoxelType)curVoxel);
@@ -270,9 +269,9 @@ namespace SpaceMiner.GameObjects.Items
             ZalbeTo.VoxelType t = (ZalbeTo.VoxelType)World.WORLD.VoxelAt(Player.PlayerOne.PlayerController.PositionCheck[a] + tempDirection);
             switch (t)
             {
-              case ZalbeTo.VoxelType.Air: continue;
-              case ZalbeTo.VoxelType.DoorActive: continue;
-              case ZalbeTo.VoxelType.DoorOpen: continue;
+              case ZalbeTo.VoxelType.NONE: continue;
+              case ZalbeTo.VoxelType.DOOR_OPENING: continue;
+              case ZalbeTo.VoxelType.DOOR_OPEN: continue;
               default: wasAir = false; _isBlocked = true; break;
             }
           }
@@ -385,7 +384,7 @@ namespace SpaceMiner.GameObjects.Items
       }
 
       GameWorld.GAMEWORLD.WorldItems.SetVoxelForced_FromDoor(Position + new Vector3i(Direction * (_doorPieces.Count - _currentIndex)),
-        ZalbeTo.VoxelType.DoorActive, null, true);
+        ZalbeTo.VoxelType.DOOR_OPENING, null, true);
 
       if (_openingDoor.Count == 0)
       {

@@ -6,7 +6,7 @@ namespace SpaceMiner.GameObjects.Items
 {
     public class GravPad : PowerSink
     {
-        public GravPad() : base("Xenotech Gravity Platform", VoxelType.Xenotech_Platform, 100)
+        public GravPad() : base("Xenotech Gravity Platform", VoxelType.GRAVPAD, 100)
         {
             // The model is drawn at 65 percent of its normalised size.
             Scale = 0.65f;

@@ -20,10 +20,10 @@ namespace SpaceMiner.GameObjects.Items
 		{
 			// Each direction pad button maps to a gravity direction. When the boots are
 			// unequipped, ResetInteraction returns gravity to normal.
-			AddInteraction(Buttons.DPadUp, GameActions.IsDown, GravityUp);
-			AddInteraction(Buttons.DPadDown, GameActions.Crouch, GravityDown);
-			AddInteraction(Buttons.DPadLeft, GameActions.StrafeLeft, GravityLeft);
-			AddInteraction(Buttons.DPadRight, GameActions.StrafeRight, GravityRight);
+			AddInteraction(Buttons.DPadUp, GameActions.GravityUp, GravityUp);
+			AddInteraction(Buttons.DPadDown, GameActions.GravityDown, GravityDown);
+			AddInteraction(Buttons.DPadLeft, GameActions.GravityLeft, GravityLeft);
+			AddInteraction(Buttons.DPadRight, GameActions.GravityRight, GravityRight);
 		}
 
 		protected override BaseItem Clone()

@@ -56,7 +56,7 @@ namespace SpaceMiner.GameObjects.Items
         public int Watts { get; private set; }
 
         public Helmet(string name, float radResistance, float damageResistance, int watts, HelmColor color, int radius, int zoomMax)
-            : base(name, GearType.head, radResistance, damageResistance)
+            : base(name, GearType.Head, radResistance, damageResistance)
         {
             _radius = radius;
             // Assigning through the property also fills _color; writing _helmColor directly would

@@ -53,7 +53,7 @@ namespace SpaceMiner.GameObjects.Items
         }
 
         public LightDisk(string name, Vector3b color)
-            : base(name, ZalbeTo.VoxelType.LightDisk, 100)
+            : base(name, ZalbeTo.VoxelType.LIGHT, 100)
         {
             this.Color = color;
         }

@@ -8,7 +8,7 @@ using Prilerel.ParticleSystems;
 using Prilerel.Helpers;
 using SpaceMiner.GameObjects.Bullets;
 using Prilerel.Network;
-using Prilerel.Network.PrilerelNetworkHandler;
+using static Prilerel.Network.PrilerelNetworkHandler;
 using SpaceMiner.Networking;
 using Prilerel.Audio;
 using SpaceMiner;
@@ -186,7 +186,7 @@ namespace SpaceMiner.GameObjects.Items
                     rayDif -= Owner.Camera.LookVector;
                     Vector3 lookVector = Vector3.Normalize(Owner.PlayerController.Camera.LookVector + rayDif);
 
-                    RayTarget.FindVoxelTarget(ref targetVoxel, ref intersectionPoint, Owner.PlayerController.Camera.position, lookVector, bulletDistance);
+                    RayTarget.FindVoxelTarget(out targetVoxel, out intersectionPoint, Owner.PlayerController.Camera.position, lookVector, bulletDistance);
                     CurrentTargetVoxel = targetVoxel;
                     FireBullet(ToolTip, intersectionPoint, CurrentTargetVoxel != null, true);
                 }
@@ -219,7 +219,7 @@ namespace SpaceMiner.GameObjects.Items
                 rayDif -= lookVector;
                 Vector3 dif = Vector3.Normalize(lookVector + rayDif);
 
-                RayTarget.FindVoxelTarget(ref targetVoxel, ref intersectionPoint, Owner.Position, dif, bulletDistance);
+                RayTarget.FindVoxelTarget(out targetVoxel, out intersectionPoint, Owner.Position, dif, bulletDistance);
                 FireBullet(toolTip, intersectionPoint, targetVoxel != null, false);
             }
         }

@@ -107,7 +107,7 @@ namespace SpaceMiner.GameObjects.Items
             Screens.Hud.HudMessageBox.AddMessage("Created " + CraftItem.Name + " x " + count*Amount);
             if (CraftItem is Centriforge)
                 GameWorld.ShowTutorial(TutorialTypes.Centriforge);
-            else if(CraftItem is DoorFrame || CraftItem is Switch || CraftItem.VoxType == ZalbeTo.VoxelType.DoorSetter)
+            else if(CraftItem is DoorFrame || CraftItem is Switch || CraftItem.VoxType == ZalbeTo.VoxelType.DOOR_CLOSED1)
                 GameWorld.ShowTutorial(TutorialTypes.Doors);
 
 

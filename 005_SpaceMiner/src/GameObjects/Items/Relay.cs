@@ -27,7 +27,7 @@ namespace SpaceMiner.GameObjects.Items {
         private readonly List<GridItem> _loads = new List<GridItem>();
 
         public Relay(string name, int radius, int level)
-            : base(name, VoxelType.Relay, GridType.Relay, radius) {
+            : base(name, VoxelType.RELAY, GridType.Relay, radius) {
             // Level is not passed to the base constructor; it is kept here so Clone can copy it.
             Level = level;
         }

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using SpaceMiner.CommonXna;
 using SpaceMiner.GameObjects.Bullets;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.Networking.NetMessages;
@@ -26,7 +25,7 @@ namespace SpaceMiner.GameObjects.Items
         /// <summary>
         /// Non-null while the scope overlay is shown. The field doubles as the zoom state flag.
         /// </summary>
-        private GameScreen _sniperScreen;
+        private Prilerel.Screens.GameScreen _sniperScreen;
 
         #endregion Fields
 

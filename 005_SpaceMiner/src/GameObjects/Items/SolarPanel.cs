@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceMiner.GameObjects.Systems;
 using Prilerel.Primitive;
 using System.Xml.Linq;
 
@@ -20,7 +19,7 @@ namespace SpaceMiner.GameObjects.Items
         private float _degradation;
 
         public SolarPanel(string name, int watts, float efficiency, float degradation, int radius, int level)
-            : base(name, ZalbeTo.VoxelType.SolarPanel, GridType.Supply, radius)
+            : base(name, ZalbeTo.VoxelType.SOLAR_PANEL, GridType.Supply, radius)
         {
             this._watts = watts;
             this._efficiency = efficiency;

@@ -28,7 +28,7 @@ namespace SpaceMiner.GameObjects.Items {
         /// </summary>
         protected float _lastSignalMS;
 
-        public Switch(string name) : base(name, VoxelType.DebugSwitch) {
+        public Switch(string name) : base(name, VoxelType.SWITCH) {
         }
 
         public Switch() {
@@ -57,7 +57,7 @@ namespace SpaceMiner.GameObjects.Items {
         public static void CentralDoSwitchWork(Vector3i position, ISwitchable caller) {
             byte b = World.WORLD.VoxelAt(position);
             VoxelType item = (VoxelType)b;
-            if (item == VoxelType.GroundDoorPanel || item == VoxelType.NormalDoorPanel) {
+            if (item == VoxelType.DOOR_FRAME || item == VoxelType.DOOR_CLOSED1) {
                 // The shared visited list stops the flood from revisiting a panel, which keeps it
                 // from looping forever between neighbours.
                 if (GameWorld.GAMEWORLD.WorldItems.switchVoxelList.Contains(position)) {
@@ -65,7 +65,7 @@ namespace SpaceMiner.GameObjects.Items {
                 }
 
                 switch (item) {
-                    case VoxelType.GroundDoorPanel: {
+                    case VoxelType.DOOR_FRAME: {
                         // Only ground door panels open a door here; normal door panels just pass
                         // the signal on to their neighbours.
                         DoorFrame doorAtPosition = GameWorld.GAMEWORLD.WorldItems.ItemsInWorld.FindItem(position) as DoorFrame;

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Linq;
 using Prilerel.IO;
-using SpaceMiner.GameObjects.Cinematics;
 using Prilerel.GameObjects.Cameras;
 using Prilerel.GameObjects.Hud;
 using Microsoft.Xna.Framework;
@@ -37,7 +36,7 @@ namespace SpaceMiner.GameObjects.Items
         /// The fill amount is capped at the capacity.
         /// </summary>
         public Tank(string name, GasType gasType, float time, float fillAmount)
-            : base(name, GearType.Oxygen)
+            : base(name, GearType.Tank)
         {
             Capacity = time;
             Contents = gasType;

@@ -5,17 +5,14 @@ using CaldeLix.WorldModel;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using SpaceMiner.GameObjects.Player;
-using SpaceMiner.GameWorld;
+using static SpaceMiner.GameObjects.Player;
+using static SpaceMiner.GameWorld;
 using Prilerel.Primitive.Animated;
 using Prilerel.Primitive.Animated.Primitive;
-using SpaceMiner.GameWorld.NorriraEngine;
-using SpaceMiner.GameWorld.NorriraEngine.Extensions;
-using MathExt = Prilerel.Math.MathExt;
 using Prilerel.Audio;
 using SpaceMiner.XM_TerrainSystem;
 using Prilerel.Primitive;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 
 namespace SpaceMiner.GameObjects.Mobs
 {
@@ -34,7 +31,7 @@ namespace SpaceMiner.GameObjects.Mobs
 			// it.
 			if (pos != Vector3.Zero)
 			{
-				NorriraBiome_TerrainSystem terrain = GameWorld.GameWorld.GAMEWORLD._terrainSystem as NorriraBiome_TerrainSystem; 
+				NorriraBiome_TerrainSystem terrain = GameWorld.GAMEWORLD._terrainSystem as NorriraBiome_TerrainSystem; 
 				if (terrain != null)
 				{
 					// Shifting right by 4 turns world units into 16-unit cells, so X=100 gives
@@ -51,8 +48,8 @@ namespace SpaceMiner.GameObjects.Mobs
 				}
 			}
 
-            _entityType = (byte)MobTypes.Hunter;
-            _model.setAnimationModel(_model, _model.Clips[0]);
+            _entityType = (byte)SMEntityType.HUNTER;
+            (_model as AnimatedModel).setAnimationModel((_model as AnimatedModel), (_model as AnimatedModel).Clips[0]);
             queuedSound = SoundType.Venator;
             InitBaseStats();
         }
@@ -101,8 +98,8 @@ namespace SpaceMiner.GameObjects.Mobs
             // The value returned is squared. From DAWNSTART to DUSKSTART inclusive, 625 * 0.35
             // truncates to 218, about 14.8 units.
             int range = HostileRangeSq;
-            int hour = (int)GameWorld.GameWorld.GAMEWORLD.gameplayTime.TimeOfDay.TotalHours;
-            if (hour >= GameWorld.GameWorld.DAWNSTART && hour <= GameWorld.GameWorld.DUSKSTART)
+            int hour = (int)GameWorld.GAMEWORLD.gameplayTime.TimeOfDay.TotalHours;
+            if (hour >= GameWorld.DAWNSTART && hour <= GameWorld.DUSKSTART)
                 range = (int)(HostileRangeSq * 0.35f); // If Day, reduce the range of detection
 
             return range;

@@ -6,7 +6,7 @@ using SpaceMiner.GameObjects.Items;
 using SpaceMiner.Statistics;
 using Prilerel.Audio;
 using Prilerel.GameObjects;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Network;
 using Prilerel.Primitive;
 using Prilerel.Util;
@@ -24,7 +24,7 @@ namespace SpaceMiner.GameObjects.Mobs
         {
             Position = pos; _entityID = id;
             _model = BaseModel.GetModel("NESTSWARMER");
-            _entityType = (byte)MobType.NestSwarmer;
+            _entityType = (byte)SMEntityType.NESTSWARMER;
 
             queuedSound = SoundType.Alien_RoarBreath;
             InitBaseStats();
@@ -97,8 +97,8 @@ namespace SpaceMiner.GameObjects.Mobs
 
         public override void Die()
         {
-            CurrentAnimation = AnimationType.Dying;
-            TriggerSound(AnimationType.Dying);
+            CurrentAnimation = AnimationType.Death;
+            TriggerSound(AnimationType.Death);
             LoopAnimation = false;
             // Always credits the local player's logger, whoever dealt the killing blow.
             Player.PlayerOne.Logger.AddKill();
@@ -112,21 +112,21 @@ namespace SpaceMiner.GameObjects.Mobs
         public override void TriggerSound(AnimationType aniType)
         {
             // Each call queues at most one sound, overwriting any sound already queued.
-            if (aniType == AnimationType.Walking)
+            if (aniType == AnimationType.Prowl)
             {
                 int r = GlobalRandom.Next(100);
                 // Walking: 25% chit, 25% response, 50% silent.
                 if (r < 25) TriggerSound(SoundType.Alien_BackgroundChit0);
                 else if (r < 50) TriggerSound(SoundType.Alien_ResponseNoise1);
             }
-            else if (aniType == AnimationType.Attacking)
+            else if (aniType == AnimationType.Attack)
             {
                 int r = GlobalRandom.Next(100);
                 // Attacking: 15% chit, 10% response, 75% silent.
                 if (r < 15) TriggerSound(SoundType.Alien_BackgroundChit0);
                 else if (r < 25) TriggerSound(SoundType.Alien_ResponseNoise1);
             }
-            else if (aniType == AnimationType.Dying)
+            else if (aniType == AnimationType.Death)
             {
                 int r = GlobalRandom.Next(100);
                 // Dying always queues a sound, since the last branch has no roll condition.

@@ -22,7 +22,7 @@ namespace SpaceMiner.GameObjects.Mobs
     /// </summary>
     public class SMEntityBase : EntityBase
     {
-        protected AnimationType LastAnimation = AnimationType.DESTRUCTION;
+        protected AnimationType LastAnimation = AnimationType.Death;
         protected Cue soundCue;
 
         private AudioListener listener = new AudioListener();

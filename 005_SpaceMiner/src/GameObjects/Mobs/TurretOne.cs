@@ -30,7 +30,7 @@ namespace SpaceMiner.GameObjects.Mobs
 
             // The shared model is copied so each turret keeps its own animation state.
             _model = new AnimatedModel((AnimatedModel)BaseModel.GetModel("VENATOR"));
-            _entityType = (byte)PlayerSubTypes.TURRETONE;
+            _entityType = (byte)SMEntityType.TURRET_ONE;
             (_model as AnimatedModel).setAnimationModel((_model as AnimatedModel), (_model as AnimatedModel).Clips[0]);
             queuedSound = SoundType.VENATOR_SPAWN;
 
@@ -116,9 +116,9 @@ namespace SpaceMiner.GameObjects.Mobs
         /// </summary>
         public override void Die()
         {
-            CurrentAnimation = AnimationType.DESTRUCTION;
+            CurrentAnimation = AnimationType.Death;
             // A destruction sound always gets queued, with a random choice among three.
-            TriggerSound(AnimationType.DESTRUCTION);
+            TriggerSound(AnimationType.Death);
             LoopAnimation = false;
             Player.PlayerOne.Logger.AddKill();
         }
@@ -130,7 +130,7 @@ namespace SpaceMiner.GameObjects.Mobs
 
         public override void TriggerSound(AnimationType aniType)
         {
-            if (aniType == AnimationType.ACTIVE)
+            if (aniType == AnimationType.Attack)
             {
                 // Out of 100: 25 percent scanning, 25 percent active, and silence for the rest.
                 int chanceToPlay = GlobalHelpers.GlobalRandom.Next(100);
@@ -139,7 +139,7 @@ namespace SpaceMiner.GameObjects.Mobs
                 else if (chanceToPlay < 50)
                     TriggerSound(SoundType.VENATOR_ACTIVE);
             }
-            else if (aniType == AnimationType.OPEN)
+            else if (aniType == AnimationType.Run)
             {
                 // Out of 100: 15 percent scanning, 10 percent active, and silence for the rest.
                 int chanceToPlay = GlobalHelpers.GlobalRandom.Next(100);
@@ -148,7 +148,7 @@ namespace SpaceMiner.GameObjects.Mobs
                 else if (chanceToPlay < 25)
                     TriggerSound(SoundType.VENATOR_ACTIVE);
             }
-            else if (aniType == AnimationType.DESTRUCTION)
+            else if (aniType == AnimationType.Death)
             {
                 int chanceToPlay = GlobalHelpers.GlobalRandom.Next(100);
                 if (chanceToPlay < 25)
@@ -166,7 +166,7 @@ namespace SpaceMiner.GameObjects.Mobs
 
             // A closed turret gets a smaller box: 1.4 units wide, from 0.2 below the snapped voxel
             // corner.
-            if (CurrentAnimation == AnimationType.CLOSE)
+            if (CurrentAnimation == AnimationType.Idle)
             {
                 box.Min = new Vector3i(Position).asVector3() - (Vector3.One * 0.2f);
                 box.Max = box.Min + (Vector3.One * 1.4f);

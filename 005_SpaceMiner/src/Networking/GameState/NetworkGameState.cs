@@ -54,11 +54,11 @@ namespace SpaceMiner.Networking.GameState
                         break;
 
                     case NetCode.PlayerFullUpdate:
-                    case NetCode.WorldContent:
+                    case NetCode.BiomeTypeLog:
                     case NetCode.SyncUniqueID:
                     case NetCode.WorldInfo:
-                    case NetCode.ItemsInfo:
-                    case NetCode.VLock_ChangeLog:
+                    case NetCode.SyncWorldItems:
+                    case NetCode.VLockChangeLog:
                         if (_loadingScreen != null) _loadingScreen.SyncUpdate(msg);
                         break;
 
@@ -84,7 +84,7 @@ namespace SpaceMiner.Networking.GameState
 
                     #region Drop Item
 
-                    case NetCode.DropItem_DROP:
+                    case NetCode.DropItem_Drop:
                         if (GameWorld.GAMEWORLD == null) _RequeList.Add(msg);
                         else
                         {
@@ -93,7 +93,7 @@ namespace SpaceMiner.Networking.GameState
                         }
                         break;
 
-                    case NetCode.DropItem_PICKUP:
+                    case NetCode.DropItem_PickUp:
                         if (GameWorld.GAMEWORLD == null) _RequeList.Add(msg);
                         else
                         {
@@ -177,7 +177,7 @@ namespace SpaceMiner.Networking.GameState
 
                         break;
 
-                    case NetCode.RemoveVoxel_Rewind:
+                    case NetCode.RemoveVoxel_REWIND:
                         if (GameWorld.GAMEWORLD == null) _RequeList.Add(msg);
                         else
                         {
@@ -208,7 +208,7 @@ namespace SpaceMiner.Networking.GameState
 
                         break;
 
-                    case NetCode.SetVoxel_Rewind:
+                    case NetCode.SetVoxel_REWIND:
                         if (GameWorld.GAMEWORLD == null) _RequeList.Add(msg);
                         else
                         {
@@ -242,7 +242,7 @@ namespace SpaceMiner.Networking.GameState
                         }
                         break;
 
-                    case NetCode.DoorInteracted:
+                    case NetCode.DoorInteraction:
                         if (GameWorld.GAMEWORLD == null) _RequeList.Add(msg);
                         else
                         {

@@ -23,7 +23,7 @@ namespace SpaceMiner.Networking.NetMessages
             buffer.Write(position.Z);
             return new NetworkMessage
             {
-                Code = NetCode.DoorOperate,
+                Code = NetCode.DoorOperation,
                 Gamer_To = PrilerelNetworkHandler.NetworkHandler.Host,
                 Buffer = buffer,
             };

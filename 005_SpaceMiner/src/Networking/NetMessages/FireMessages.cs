@@ -25,7 +25,7 @@ namespace SpaceMiner.Networking.NetMessages
             return new NetworkMessage()
                        {
                            Buffer = msgReturn,
-                           Code = NetCode.FireBegin,
+                           Code = NetCode.WeaponFire_Begin,
                            Gamer_To = null,
                        };
         }
@@ -62,7 +62,7 @@ namespace SpaceMiner.Networking.NetMessages
             return new NetworkMessage()
             {
                 Buffer = msgReturn,
-                Code = NetCode.FireOnce,
+                Code = NetCode.WeaponFire_Once,
                 Gamer_To = null,
             };
         }
@@ -94,7 +94,7 @@ namespace SpaceMiner.Networking.NetMessages
             return new NetworkMessage()
             {
                 Buffer = msgReturn,
-                Code = NetCode.FireStop,
+                Code = NetCode.WeaponFire_Stop,
                 Gamer_To = null,
             };
         }

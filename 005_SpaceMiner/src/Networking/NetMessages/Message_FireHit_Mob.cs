@@ -31,7 +31,7 @@ namespace SpaceMiner.Networking.NetMessages
       return new NetworkMessage
       {
         Buffer = buffer,
-        Code = NetCode.FireHit_Mob,
+        Code = NetCode.WeaponFire_Hit_Mob,
         Gamer_To = null
       };
     }

@@ -43,7 +43,7 @@ namespace SpaceMiner.Networking.NetMessages
             // Broadcast to every player and marked as from the host.
             return new NetworkMessage
                        {
-                           Code = NetCode.SetTime, 
+                           Code = NetCode.SetTimeOfDay, 
                            Buffer = buffer, 
                            Broadcast = true, 
                            Gamer_From = PrilerelNetworkHandler.NetworkHandler.Host

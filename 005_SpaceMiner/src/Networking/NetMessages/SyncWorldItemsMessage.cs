@@ -42,7 +42,7 @@ namespace SpaceMiner.Networking.NetMessages
             // Always addressed to the host, whichever peer sends it.
             return new NetworkMessage
             {
-                Code = NetCode.EditItemsList,
+                Code = NetCode.SyncWorldItems,
                 Buffer = buffer,
                 Gamer_To = PrilerelNetworkHandler.NetworkHandler.Host
             };

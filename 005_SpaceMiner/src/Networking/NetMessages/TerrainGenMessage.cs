@@ -28,7 +28,7 @@ namespace SpaceMiner.Networking.NetMessages
             return new NetworkMessage
             {
                 Buffer = buffer,
-                Code = NetCode.NotifyClient,
+                Code = NetCode.TerrainGen_NotifyClient,
                 Gamer_To = null,
             };
         }
@@ -63,7 +63,7 @@ namespace SpaceMiner.Networking.NetMessages
             return new NetworkMessage
             {
                 Buffer = buffer,
-                Code = NetCode.NotifyHost,
+                Code = NetCode.TerrainGen_NotifyHost,
                 Gamer_To = null,
             };
         }

@@ -38,7 +38,7 @@ namespace SpaceMiner.Networking.NetMessages
 
             return new NetworkMessage
                        {
-                           Code = NetCode.GameSettingsFromHost,
+                           Code = NetCode.UpdateGameSettings,
                            Buffer = buffer,
 						   Broadcast = true
                        };

@@ -13,7 +13,7 @@ namespace SpaceMiner.Networking.NetMessages
         {
             return new NetworkMessage
             {
-                Code = NetCode.VLockChangeLogMsg,
+                Code = NetCode.VLockChangeLog,
                 Buffer = VLockChangeLog.SerializeLog()
             };
         }

@@ -41,7 +41,7 @@ namespace SpaceMiner.Networking.NetMessages
             msg.Write(terrainSystemType);
 
             // Goes to a single recipient, not a broadcast.
-            return new NetworkMessage { Code = NetCode.ServerNetInitData, Buffer = msg, Broadcast = false };
+            return new NetworkMessage { Code = NetCode.WorldInfo, Buffer = msg, Broadcast = false };
         }
 
         public static WorldInfo UnPack(NetworkMessage msg)

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using SpaceMiner.GameObjects.Player.PlayerOne;
+using static SpaceMiner.GameObjects.Player;
 using Prilerel;
 
 namespace SpaceMiner.Screens.Hud

@@ -1,5 +1,5 @@
 using SpaceMiner.GameObjects.Items;
-using SpaceMiner.GameObjects.Player;
+using static SpaceMiner.GameObjects.Player;
 
 namespace SpaceMiner.Screens.Hud
 {

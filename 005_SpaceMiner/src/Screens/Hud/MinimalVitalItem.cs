@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 
-using SpaceMiner.GameObjects.Player;
+using static SpaceMiner.GameObjects.Player;
 
 
 namespace SpaceMiner.Screens.Hud

@@ -151,7 +151,7 @@ namespace SpaceMiner.Screens.Hud
             {
                 name = bi.Name;
             }
-            else if (voxelType != VoxelType.None)
+            else if (voxelType != VoxelType.NONE)
             {
                 name = ItemFactory.GetName(voxelType);
             }

@@ -26,10 +26,10 @@ namespace SpaceMiner.Screens.Inventory
         private readonly GearInfoProperty[] _gearInfo =
         {
             new GearInfoProperty{Bounds = new Rectangle(22, 0, 58, 40), Type = GearType.Head, Up = -1, Down = 2, Left = -1, Right = -1},
-            new GearInfoProperty{Bounds = new Rectangle(10, 110, 58, 40), Type = GearType.Chest, Up = 0, Down = 4, Left = -1, Right = 3},
-            new GearInfoProperty{Bounds = new Rectangle(70, 55, 58, 40), Type = GearType.Backpack, Up = 0, Down = 3, Left = 1, Right = -1},
-            new GearInfoProperty{Bounds = new Rectangle(90, 125, 58, 40), Type = GearType.Waist, Up = 2, Down = 4, Left = 1, Right = -1},
-            new GearInfoProperty{Bounds = new Rectangle(80, 240, 58, 40), Type = GearType.Boot, Up = 3, Down = -1, Left = -1, Right = -1},
+            new GearInfoProperty{Bounds = new Rectangle(10, 110, 58, 40), Type = GearType.Body, Up = 0, Down = 4, Left = -1, Right = 3},
+            new GearInfoProperty{Bounds = new Rectangle(70, 55, 58, 40), Type = GearType.Storage, Up = 0, Down = 3, Left = 1, Right = -1},
+            new GearInfoProperty{Bounds = new Rectangle(90, 125, 58, 40), Type = GearType.Belt, Up = 2, Down = 4, Left = 1, Right = -1},
+            new GearInfoProperty{Bounds = new Rectangle(80, 240, 58, 40), Type = GearType.Feet, Up = 3, Down = -1, Left = -1, Right = -1},
         };
 
         private readonly InventoryScreen _updateScreen;
@@ -250,7 +250,7 @@ namespace SpaceMiner.Screens.Inventory
                 Gear gear = item as Gear;
                 if (gear == null || gear.Type != SelectedType) { return; }
                 Player.Equip(gear, false);
-                if (gear.Type == GearType.Backpack)
+                if (gear.Type == GearType.Storage)
                 {
                     // A backpack change is passed on so the inventory screen can update for the
                     // new backpack.

@@ -4,7 +4,7 @@ using SpaceMiner.XM_TerrainSystem;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.Screens.Hud;
-using SpaceMiner.GameObjects.Bot;
+using static SpaceMiner.GameObjects.Bot;
 
 namespace SpaceMiner.Statistics.SpaceMinerAwards
 {

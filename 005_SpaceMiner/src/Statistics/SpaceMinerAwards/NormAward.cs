@@ -1,4 +1,4 @@
-using SpaceMiner.GameObjects.Player;
+using static SpaceMiner.GameObjects.Player;
 
 namespace SpaceMiner.Statistics.SpaceMinerAwards
 {

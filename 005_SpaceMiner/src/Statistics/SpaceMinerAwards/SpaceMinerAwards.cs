@@ -1,7 +1,5 @@
 using CaldeLix;
-using ProtoBuf;
-using SpaceMiner.GameObjects.Player;
-using SpaceMiner.HUD.Screens.PlayerScreen;
+using static SpaceMiner.GameObjects.Player;
 using Prilerel.GameObjects;
 
 namespace SpaceMiner.Statistics.SpaceMinerAwards

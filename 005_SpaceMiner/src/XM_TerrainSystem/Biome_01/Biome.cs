@@ -17,7 +17,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
     {
         public string BiomeName { get; private set; }
         public string BiomeVersion { get; private set; }
-        public virtual VoxelType SurfaceType { get { return VoxelType.Flat_Base; } }
+        public virtual VoxelType SurfaceType { get { return VoxelType.REGOLITH_RED_CAPPED; } }
 
         protected OreMap _oreMap;
         protected RockMap _rockMap;
@@ -36,8 +36,8 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
         protected float Cave_Freq = 0.01f;
         protected int Cave_radius = 12;
         protected float Cave_height = 6.0f;
-        protected VoxelType Cave_light1 = VoxelType.Cave_Light_Glow_Mushroom;
-        protected VoxelType Cave_light2 = VoxelType.Cave_Light_Glow_Plant;
+        protected VoxelType Cave_light1 = VoxelType.CRYSTAL_GREEN;
+        protected VoxelType Cave_light2 = VoxelType.CRYSTAL_CYAN;
         protected bool Cave_pinch = true;
 
         /// <summary>
@@ -53,8 +53,8 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
         protected float CaveDeep_Freq = 0.005f;
         protected int CaveDeep_radius = 20;
         protected float CaveDeep_height = 10.0f;
-        protected VoxelType CaveDeep_light1 = VoxelType.Cave_Light_Glow_Mushroom;
-        protected VoxelType CaveDeep_light2 = VoxelType.Cave_Light_Glow_Plant;
+        protected VoxelType CaveDeep_light1 = VoxelType.CRYSTAL_GREEN;
+        protected VoxelType CaveDeep_light2 = VoxelType.CRYSTAL_CYAN;
         protected bool CaveDeep_pinch = true;
 
         public Biome(string biomeName, string biomeVersion, OreMap oreMap, RockMap rockMap, float baseHeight, float maxHeight)
@@ -106,7 +106,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
 
             // The height map records the solid top, and layer 0 is always stone.
             vlock.HeightMap[vectorPosition] = (byte)h;
-            v_data[vectorPosition] = (byte)VoxelType.Stone_Base;
+            v_data[vectorPosition] = (byte)VoxelType.BEDROCK;
             vectorPosition += 256;
             for (int v = 1; v <= h; v++)
             {
@@ -118,7 +118,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             }
             for (int v = h + 1; v < 128; v++)
             {
-                v_data[vectorPosition] = (byte)VoxelType.Empty;
+                v_data[vectorPosition] = (byte)VoxelType.NONE;
                 vectorPosition += 256;
             }
         }
@@ -148,7 +148,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             byte[] rockLayers = _rockMap.RockLayers;
 
             vlock.HeightMap[vectorPosition] = (byte)h2;
-            v_data[vectorPosition] = (byte)VoxelType.Stone_Base;
+            v_data[vectorPosition] = (byte)VoxelType.BEDROCK;
             vectorPosition += 256;
             for (int v = 1; v <= h1; v++)
             {
@@ -162,7 +162,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             }
             for (int v = h2 + 1; v < 128; v++)
             {
-                v_data[vectorPosition] = (byte)VoxelType.Empty;
+                v_data[vectorPosition] = (byte)VoxelType.NONE;
                 vectorPosition += 256;
             }
         }
@@ -215,11 +215,11 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                         {
                             // Glowing ore must also be registered as a light source. This uses the
                             // world position x, Y, z and not the local index.
-                            if (TerrainSystem.VET_TerrainSystem._voxelCodex.IsLight[oreType])
+                            if (VET_TerrainSystem._voxelCodex.IsLight[oreType])
                             {
                                 Prilerel.Primitive.VoxLight vl = new Prilerel.Primitive.VoxLight()
                                 {
-                                    Color = new Vector3b(TerrainSystem.VET_TerrainSystem._voxelCodex.LightColor[oreType]),
+                                    Color = new Vector3b(VET_TerrainSystem._voxelCodex.LightColor[oreType]),
                                     Position = new Vector3i(x, Y, z),
                                     VoxType = oreType
                                 };
@@ -416,17 +416,17 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                         {
                             // Any light already in the voxel being emptied is unregistered first,
                             // so no light source is left floating in air.
-                            if (TerrainSystem.VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
+                            if (VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
                             {
                                 vlock.RemoveLightSource(new Vector3i((int)(vlock.VLockX * 16 + xPos), VertLifePosition, (int)(vlock.VLockZ * 16 + yPos)));
                             }
-                            v_data[vPosition] = (byte)VoxelType.Empty;
+                            v_data[vPosition] = (byte)VoxelType.NONE;
                             vPosition += 256;
                         }
 
                         // Lights are only placed where the warp is small, near the spine of a
                         // tunnel, and only when light1 is not Empty.
-                        if (caveOffsetX < 5 && caveOffsetX > -5 && (byte)light1 != (byte)VoxelType.Empty)
+                        if (caveOffsetX < 5 && caveOffsetX > -5 && (byte)light1 != (byte)VoxelType.NONE)
                         {
                             VoxelType lightType = light1;
                             // When the loop exits, vPosition is one voxel above the cave top, so
@@ -450,7 +450,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                                 {
                                     // Existing light blocks are not overwritten. A solid non-light
                                     // voxel becomes a light.
-                                    if (!TerrainSystem.VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
+                                    if (!VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
                                     {
                                         v_data[vPosition] = (byte)lightType;
                                         VoxLight cv = new VoxLight();
@@ -620,15 +620,15 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                         int vPosition = i + cavernYLower * 256;
                         for (int VertLifePosition = cavernYLower; VertLifePosition <= cavernYUpper; VertLifePosition++)
                         {
-                            if (TerrainSystem.VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
+                            if (VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
                             {
                                 vlock.RemoveLightSource(new Vector3i((int)(vlock.VLockX * 16 + xPos), VertLifePosition, (int)(vlock.VLockZ * 16 + yPos)));
                             }
-                            v_data[vPosition] = (byte)VoxelType.Empty;
+                            v_data[vPosition] = (byte)VoxelType.NONE;
                             vPosition += 256;
                         }
 
-                        if (caveOffsetX < 5 && caveOffsetX > -5 && (byte)light1 != (byte)VoxelType.Empty)
+                        if (caveOffsetX < 5 && caveOffsetX > -5 && (byte)light1 != (byte)VoxelType.NONE)
                         {
                             VoxelType lightType = light1;
                             int northSouthOffset = 256;
@@ -643,7 +643,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                                 byte facing = v_data[vPosition];
                                 if (facing != 0)
                                 {
-                                    if (!TerrainSystem.VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
+                                    if (!VET_TerrainSystem._voxelCodex.IsLight[vlock.VoxelData[vPosition]])
                                     {
                                         v_data[vPosition] = (byte)lightType;
                                         VoxLight cv = new VoxLight();
@@ -909,7 +909,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                     int air32 = 0;
                     for (int zk = cavefloor * 256; zk < adjust32; zk++)
                     {
-                        if (vlock.VoxelData[zk] == (byte)VoxelType.Empty)
+                        if (vlock.VoxelData[zk] == (byte)VoxelType.NONE)
                         {
                             air32++;
                         }
@@ -949,7 +949,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                     }
                     // This marks the pocket floor, and the spawn point is stored in world
                     // coordinates at the same height.
-                    XenoStructure.SetVoxel(vlock, 8, cavefloor, 8, (byte)VoxelType.Xeno_Center_Glow_Plant); 
+                    XenoStructure.SetVoxel(vlock, 8, cavefloor, 8, (byte)VoxelType.VENATOR_EGGS); 
                     compareToWorldCoord.Y = cavefloor;
                     mobSpawnPoints.Add(compareToWorldCoord);
                 }
@@ -1169,7 +1169,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                         }
                         else if (min <= 9)
                         {
-                            XenoStructure.SetVoxel(vlock, wc.X, wc.Y, wc.Z, (byte)VoxelType.Xeno_Growth_Side);
+                            XenoStructure.SetVoxel(vlock, wc.X, wc.Y, wc.Z, (byte)VoxelType.VENATOR_NEST);
                         }
                     }
                 }

@@ -18,7 +18,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
 
         public override ZalbeTo.VoxelType SurfaceType {
             get {
-                return VoxelType.Mud_Baked;
+                return VoxelType.SAND_BROWN;
             }
         }
 
@@ -34,10 +34,10 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
         public Biome_BadLands(OreMap oreMap, RockMap rockMap)
             : base("BadLands", "1.0", oreMap, rockMap, 48, 116) {
                 
-            Cave_light1 = VoxelType.StoneTile_Bridge_Rust;
-            Cave_light2 = VoxelType.Tum_Rusty;
-            CaveDeep_light1 = VoxelType.StoneTile_Bridge_Rust;
-            CaveDeep_light2 = VoxelType.Rock_02_tum_harsh;
+            Cave_light1 = VoxelType.CRYSTAL_ORANGE;
+            Cave_light2 = VoxelType.CRYSTAL_RED;
+            CaveDeep_light1 = VoxelType.CRYSTAL_ORANGE;
+            CaveDeep_light2 = VoxelType.CRYSTAL_YELLOW;
 
             // level table
             byte[] lvlTable = new byte[]{ 44, 44,46,44,44,44,44,46,44,44,46,44 };
@@ -94,10 +94,10 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
                     byte columnSurfaceType = 0;
                     byte columnSurfaceType2 = 0;
                     if (Height_h1 < 0.45f) {
-                        columnSurfaceType = (byte)VoxelType.Contaminate;
+                        columnSurfaceType = (byte)VoxelType.ASH;
                     }
                     else if(Height_h1 < 0.65f) {
-                        columnSurfaceType = (byte)VoxelType.StoneTile_Bridge_Roomy_Highlight_RP;
+                        columnSurfaceType = (byte)VoxelType.REGOLITH_YELLOW_CAPPED;
                         columnSurfaceType2 = 1;
                     }
 
@@ -223,7 +223,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
                             for (int di = 0; di <= maxH; di++) {
                                 float nz = World.PerlinSimplexNoise.noise((blockX + dx) * 0.05f, (blockZ + dz) * 0.05f, (h_zx - di) * 0.1f);
                                 if (nz > 0.25f) {
-                                    voxelData[(indx_xy)] = (byte)VoxelType.None;
+                                    voxelData[(indx_xy)] = (byte)VoxelType.NONE;
                                 }
                                 indx_xy -= 256;
                             }
@@ -241,7 +241,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01 {
             CarveCave(vlock, Cave_baseHeight, Cave_maxHeight, Cave_Seed, Cave_Freq, Cave_radius, Cave_height, Cave_light1, Cave_light2, Cave_pinch);
             CarveCave(vlock, CaveDeep_baseHeight, CaveDeep_maxHeight, CaveDeep_Seed, CaveDeep_Freq, CaveDeep_radius, CaveDeep_height, CaveDeep_light1, CaveDeep_light2, CaveDeep_pinch);
             // Third cave pass, weighted by the corner blend values, with fixed parameters.
-            CarveCave_Blended(vlock, 10, 60, 432, 0.01f, 10, 6f, VoxelType.StoneTile_Bridge_Rust, VoxelType.Rock_02_target, ul, ur, ll, lr);
+            CarveCave_Blended(vlock, 10, 60, 432, 0.01f, 10, 6f, VoxelType.CRYSTAL_ORANGE, VoxelType.CRYSTAL_MAGENTA, ul, ur, ll, lr);
         }
         private void FillColumnBadLands(VLockData vlock, int x, int z, int h, float n_1, float n_02, float n_015, int pertStrata, byte[] kernel_badlands_vox, byte sandType) {
             // The base fill runs first. The strata below then overwrite everything from 48 up to

@@ -16,17 +16,17 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
         public Biome_Crater(OreMap oreMap, RockMap rockMap)
             : base("Crater", "1.0", oreMap, rockMap, CraterFloor, CraterLip)
         {
-            Cave_light1 = VoxelType.RedCrystals;
-            Cave_light2 = VoxelType.MagnetCrystals;
-            CaveDeep_light1 = VoxelType.RedCrystals;
-            CaveDeep_light2 = VoxelType.LiquidNitrogen;
+            Cave_light1 = VoxelType.CRYSTAL_RED;
+            Cave_light2 = VoxelType.CRYSTAL_MAGENTA;
+            CaveDeep_light1 = VoxelType.CRYSTAL_RED;
+            CaveDeep_light2 = VoxelType.CRYSTAL_WHITE;
         }
 
         public override VoxelType SurfaceType
         {
             get
             {
-                return VoxelType.BlackSlab;
+                return VoxelType.DARK_BASALT;
             }
         }
 
@@ -161,10 +161,10 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                         float f = CellNoise.CellNoise2DFuncCraterFast2((y + x1) * 0.025f, (x + y1) * 0.025f, 12);
                         if (f < 0.08f)
                         {
-                            VoxelType crystal = VoxelType.Crystal;
+                            VoxelType crystal = VoxelType.CRYSTAL_PURPLE;
 
                             if (n_02 > 0.5f)
-                                crystal = VoxelType.ToxicCrystals;
+                                crystal = VoxelType.CRYSTAL_GREEN;
 
                             // Crystals grow downward from the surface: 1 or 2 voxels, each one a
                             // light source.
@@ -187,7 +187,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             CarveCave(vlock, CaveDeep_baseHeight, CaveDeep_maxHeight, CaveDeep_Seed, CaveDeep_Freq, CaveDeep_radius, CaveDeep_height, CaveDeep_light1, CaveDeep_light2, CaveDeep_pinch);
             // A shallow cave layer at heights 12–32 uses the corner weights so it blends across
             // biome borders.
-            CarveCave_Blended(vlock, 12, 32, 7289, 0.008f, 18, 8f, VoxelType.LightBlueCaveCrystals, VoxelType.YellowCaveCrystals, ul, ur, ll, lr);
+            CarveCave_Blended(vlock, 12, 32, 7289, 0.008f, 18, 8f, VoxelType.CRYSTAL_BLUE, VoxelType.CRYSTAL_YELLOW, ul, ur, ll, lr);
         }
     }
 }

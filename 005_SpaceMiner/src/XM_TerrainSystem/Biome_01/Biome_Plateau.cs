@@ -14,7 +14,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
     {
         public override ZalbeTo.VoxelType SurfaceType
         {
-            get { return ZalbeTo.VoxelType.Forrest; }
+            get { return ZalbeTo.VoxelType.REGOLITH_YELLOW_CAPPED; }
         }
         /// <summary>
         /// Remaps a target height (0..127) so heights of 100 and up land on a stepped profile
@@ -24,11 +24,11 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
         public Biome_Plateau(OreMap oreMap, RockMap rockMap)
             : base("Plateau", "1.0", oreMap, rockMap, 64f, 100f)
         {
-            Cave_light1 = ZalbeTo.VoxelType.Gold;
-            Cave_light2 = ZalbeTo.VoxelType.Plutonium;
+            Cave_light1 = ZalbeTo.VoxelType.CRYSTAL_YELLOW;
+            Cave_light2 = ZalbeTo.VoxelType.CRYSTAL_GREEN;
 
-            CaveDeep_light1 = ZalbeTo.VoxelType.RedRock;
-            CaveDeep_light2 = ZalbeTo.VoxelType.Iron;
+            CaveDeep_light1 = ZalbeTo.VoxelType.CRYSTAL_RED;
+            CaveDeep_light2 = ZalbeTo.VoxelType.CRYSTAL_ORANGE;
 
             // Offsets inside each 8-voxel band above 100; the repeated zeros make the lowest three
             // heights of every band end at the same level.
@@ -86,10 +86,10 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
 
                     float baseHeightReduction = 9999;
                     float treeChance = 9999;
+                    float currentHeight;
 
                     {
                         baseType = (byte)SurfaceType;
-                        float currentHeight;
                         {
                             float h6s = (noise6Hi * 50);
                             float h7s = (noise7Hir1 * 50);
@@ -216,15 +216,15 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
 
                             if (pr > 0.5f)
                             {
-                                voxels[curentHole] = (byte)ZalbeTo.VoxelType._NOILL;
+                                voxels[curentHole] = (byte)ZalbeTo.VoxelType.SAND;
                             }
                             else if (pr < 0.2f)
                             {
-                                voxels[curentHole] = (byte)ZalbeTo.VoxelType.Clay;
+                                voxels[curentHole] = (byte)ZalbeTo.VoxelType.REGOLITH_YELLOW_NOT_CAPPED;
                             }
                             else
                             {
-                                voxels[curentHole] = (byte)ZalbeTo.VoxelType.Dirt;
+                                voxels[curentHole] = (byte)ZalbeTo.VoxelType.REGOLITH_RED_NOT_CAPPED;
                             }
                             curentHole += 256;
                         }
@@ -249,7 +249,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             // The third pass is weighted by the chunk corner blend values, so its caves fade out
             // toward neighbouring biomes.
             CarveCave_Blended(vlock, 20, 55, 432, 0.003f,
-                24, 10, ZalbeTo.VoxelType.Coal, ZalbeTo.VoxelType.Emerald, ul, ur, ll, lr);
+                24, 10, ZalbeTo.VoxelType.CRYSTAL_PURPLE, ZalbeTo.VoxelType.CRYSTAL_GREEN, ul, ur, ll, lr);
         }
 
 
@@ -267,20 +267,20 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             int y = 0;
             for (y = hBottom; y <= sandHeight; ++y)
             {
-                voxels[xzIdx] = (byte)ZalbeTo.VoxelType.Dirt;
+                voxels[xzIdx] = (byte)ZalbeTo.VoxelType.REGOLITH_RED_NOT_CAPPED;
                 xzIdx += 256;
             }
 
 
             for (; y <= hFlat; ++y)
             {
-                voxels[xzIdx] = (byte)ZalbeTo.VoxelType.Clay;
+                voxels[xzIdx] = (byte)ZalbeTo.VoxelType.REGOLITH_YELLOW_NOT_CAPPED;
                 xzIdx += 256;
             }
 
             for (; y <= hTop; ++y)
             {
-                voxels[xzIdx] = (byte)ZalbeTo.VoxelType.Dirt;
+                voxels[xzIdx] = (byte)ZalbeTo.VoxelType.REGOLITH_RED_NOT_CAPPED;
                 xzIdx += 256;
             }
 
@@ -288,7 +288,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             // topmost voxel.
             if (hTop == _maxHeight)
             {
-                voxels[xzIdx - 256] = (byte)ZalbeTo.VoxelType.Nitro;
+                voxels[xzIdx - 256] = (byte)ZalbeTo.VoxelType.ICE;
             }
         }
     }

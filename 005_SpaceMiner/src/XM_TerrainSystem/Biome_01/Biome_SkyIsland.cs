@@ -16,7 +16,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
         {
             get
             {
-                return VoxelType.GrassSlab;
+                return VoxelType.REGOLITH_YELLOW_CAPPED;
             }
         }
 
@@ -26,21 +26,21 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
         public Biome_SkyIsland(OreMap oreMap, RockMap rockMap)
             : base("SkyIsland", "1.0", oreMap, rockMap, 40, 100)
         {
-            Cave_light1 = VoxelType.YellowCaveCrystals;
-            Cave_light2 = VoxelType.LiquidNitrogen;
-            CaveDeep_light1 = VoxelType.MagnetCrystals;
-            CaveDeep_light2 = VoxelType.LiquidNitrogen;
+            Cave_light1 = VoxelType.CRYSTAL_YELLOW;
+            Cave_light2 = VoxelType.CRYSTAL_WHITE;
+            CaveDeep_light1 = VoxelType.CRYSTAL_MAGENTA;
+            CaveDeep_light2 = VoxelType.CRYSTAL_WHITE;
 
             // Kernels map a height to a voxel type: solid dirt below 30, then the 12-entry pattern
             // repeated by height, so each band repeats every 12 voxels.
-            byte[] n1 = { (byte)VoxelType.DryGrassSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.YellowCaveCrystalsSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.YellowCaveCrystalsSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.DryGrassSlab, (byte)VoxelType.DryGrassSlab };
-            byte[] n2 = { (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.Sand, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.Sand, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.SoftDirtSlab, (byte)VoxelType.SoftDirtSlab };
+            byte[] n1 = { (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YRY, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YRY, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YELLOW, (byte)VoxelType.SANDSTONE_YELLOW };
+            byte[] n2 = { (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SAND, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SAND, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SANDSTONE_BROWN, (byte)VoxelType.SANDSTONE_BROWN };
 
             int z = 0;
             for (; z < 30; z++)
             {
-                kernel_skyisland_voxSand[z] = (byte)VoxelType.DirtSlab;
-                kernel_skyisland_voxBrown[z] = (byte)VoxelType.DirtSlab;
+                kernel_skyisland_voxSand[z] = (byte)VoxelType.BASALT2;
+                kernel_skyisland_voxBrown[z] = (byte)VoxelType.BASALT2;
             }
             // Stops at 126, so index 127 stays zero; callers clamp lookups to 2..126 and never
             // read it.
@@ -182,7 +182,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                             float f = CellNoise.CellNoise2DFuncCraterFast2((y + x1) * 0.2f, (x + y1) * 0.2f, 12);
                             if (f < 0.08f)
                             {
-                                VoxelType lava = VoxelType.MoltenLava;
+                                VoxelType lava = VoxelType.CRYSTAL_ORANGE;
 
                                 // Lava vent: f starts below 0.08, and each step adds 0.04 until it
                                 // reaches 0.1, so the vent stacks 1 or 2 lava voxels upward from
@@ -207,7 +207,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                         groundStrata = 3;
                         strataTo2 = (byte)SurfaceType;
                         if (ice == 1)
-                            strataTo2 = (byte)(VoxelType.Ice);
+                            strataTo2 = (byte)(VoxelType.ICE);
                         if (aM > 0)
                         {
                             if (aM > .95f)
@@ -252,7 +252,7 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             CarveCave(vlock, Cave_baseHeight, Cave_maxHeight, Cave_Seed, Cave_Freq, Cave_radius, Cave_height, Cave_light1, Cave_light2, Cave_pinch);
             CarveCave(vlock, CaveDeep_baseHeight, CaveDeep_maxHeight, CaveDeep_Seed, CaveDeep_Freq, CaveDeep_radius, CaveDeep_height, CaveDeep_light1, CaveDeep_light2, CaveDeep_pinch);
             // A third, fixed cave layer at heights 60–90 carries yellow crystal lights.
-            CarveCave(vlock, 60, 90, 432, 0.02f, 10, 4.0f, VoxelType.YellowCaveCrystals, VoxelType.YellowCaveCrystals, false);
+            CarveCave(vlock, 60, 90, 432, 0.02f, 10, 4.0f, VoxelType.CRYSTAL_YELLOW, VoxelType.CRYSTAL_YELLOW, false);
         }
 
 
@@ -305,9 +305,9 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             }
             // The voxel just above hTop is capped with ice or grass, chosen by stoneType.
             if (stoneType == 1)
-                voxelData[w] = (byte)(VoxelType.Ice);
+                voxelData[w] = (byte)(VoxelType.ICE);
             else
-                voxelData[w] = (byte)(VoxelType.GrassSlab);
+                voxelData[w] = (byte)(VoxelType.REGOLITH_YELLOW_CAPPED);
         }
 
         protected virtual void FillSkyGround(VLockData vlock, int x, int z, int h1, float n_1, float n_02, float n_015, int h2, byte setTo2, int pertStrata, int stoneType)
@@ -370,15 +370,15 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
                 int deepi = Math.Min(9, (int)deep);
 
                 byte ore = _oreMap.OreLayers[deepi][(z1 * 64) + x1];
-                if (ore != (byte)VoxelType.Air)
+                if (ore != (byte)VoxelType.NONE)
                 {
                     // These ore ids are remapped to other ore types for sky islands.
                     if (ore == 17)
-                        ore = (byte)VoxelType.CopperOre;
+                        ore = (byte)VoxelType.COPPER_ORE;
                     else if (ore == 15)
-                        ore = (byte)VoxelType.ChalkOre;
+                        ore = (byte)VoxelType.SILICON;
                     else if (ore == 18)
-                        ore = (byte)VoxelType.AmberJewel;
+                        ore = (byte)VoxelType.CRYSTAL_YELLOW;
 
                     float distPush = PerlinSimplexNoise.noise(x * z * 0.05f, z * deepDiv * 0.5f);
                     float pert = distPush * 5;

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using CaldeLix.EntityObjects;
 using CaldeLix.WorldModel;
 using CaldeLix.Pathfinding;
-using Prilerel.GlobalHelpers;
+using static Prilerel.GlobalHelpers;
 using Prilerel.Primitive;
 using Prilerel.World;
 using VoxelType = ZalbeTo.VoxelType;
@@ -27,7 +27,7 @@ namespace CaldeLix.StateMachines.States.ActionStates
             if (caller.thePath != null)
             {
                 caller.currentSpeed = caller.RunSpeed;
-                caller.CurrentAnimation = EntityBase.AnimationType.RUN;
+                caller.CurrentAnimation = EntityBase.AnimationType.Run;
             }
 
             if (caller.errorDelay > 0) // wait for a while if we didn't get a decent path to our target
@@ -106,7 +106,7 @@ namespace CaldeLix.StateMachines.States.ActionStates
         {
             // The voxel under the target is the starting point of the upward scan.
             VoxelType posVoxel = (VoxelType)World.WORLD.VoxelAt(target.X, target.Y - 1, target.Z);
-            if (posVoxel == VoxelType.NULL) // out of range
+            if (posVoxel == VoxelType.ERROR) // out of range
                 return false;
 
             // 9999 means no walkable level was found upward.
@@ -118,7 +118,7 @@ namespace CaldeLix.StateMachines.States.ActionStates
                     break;
 
                 VoxelType vox = (VoxelType)World.WORLD.VoxelAt(target.X, target.Y + i, target.Z);
-                if (vox == VoxelType.NULL) // out of range
+                if (vox == VoxelType.ERROR) // out of range
                     return false;
 
                 // did we find a walkable area, and did the old spot NOT count as walkable...
@@ -135,7 +135,7 @@ namespace CaldeLix.StateMachines.States.ActionStates
 
             // DOWN:
             posVoxel = (VoxelType)World.WORLD.VoxelAt(target.X, target.Y, target.Z);
-            if (posVoxel == VoxelType.NULL) // out of range
+            if (posVoxel == VoxelType.ERROR) // out of range
                 return false;
 
             int downyeet = 9999;

@@ -48,7 +48,7 @@ namespace CaldeLix.StateMachines.States.ActionStates
 
             // handles timing for attacks
             caller.LastAttackDelta += (LifeManager.LastDTsec * 1000);
-            if (caller.CurrentAnimation == EntityBase.AnimationType.ATTACK)
+            if (caller.CurrentAnimation == EntityBase.AnimationType.Attack)
             {
                 // Damage lands once per attack animation, only after 1000 ms into it;
                 // AttackDidDamage blocks repeats.
@@ -96,7 +96,7 @@ namespace CaldeLix.StateMachines.States.ActionStates
             if (caller.LastAttackDelta > caller.AttackSpeedMS) // do our check for an attack
             {
                 caller.LastAttackDelta = 0;
-                if (caller.CurrentAnimation == EntityBase.AnimationType.RUN)
+                if (caller.CurrentAnimation == EntityBase.AnimationType.Run)
                 {
                     caller._stateMachine.KillTarget.worldAvatar.DoDamage(caller.GetAttackDamage());
                     caller.AttackDidDamage = true;
@@ -123,10 +123,10 @@ namespace CaldeLix.StateMachines.States.ActionStates
                 }
                 else
                 {
-                    caller.CurrentAnimation = EntityBase.AnimationType.ATTACK;
+                    caller.CurrentAnimation = EntityBase.AnimationType.Attack;
                     caller.AttackDidDamage = false;
                 }
-                caller.TriggerSound(EntityBase.AnimationType.ATTACK);
+                caller.TriggerSound(EntityBase.AnimationType.Attack);
             }
         }
     }

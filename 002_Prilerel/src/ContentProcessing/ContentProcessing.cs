@@ -1,0 +1,3 @@
+// Prilerel.ContentProcessing: imported only by CaldeLix's LifeManager, which takes nothing from it, so it holds nothing.
+namespace Prilerel.ContentProcessing {
+}

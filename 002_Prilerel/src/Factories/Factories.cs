@@ -1,0 +1,3 @@
+// Prilerel.Factories: imported by the game (Player) but nothing of it is used, so it holds nothing.
+namespace Prilerel.Factories {
+}

@@ -1,0 +1,3 @@
+// Prilerel.Graphics: imported by the game (BotScript) but nothing of it is used, so it holds nothing.
+namespace Prilerel.Graphics {
+}

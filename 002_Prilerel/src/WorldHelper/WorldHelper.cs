@@ -1,0 +1,3 @@
+// Prilerel.WorldHelper: imported by the game (BasicMinerTool) but nothing of it is used, so it holds nothing.
+namespace Prilerel.WorldHelper {
+}

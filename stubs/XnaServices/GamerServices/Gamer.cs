@@ -1,0 +1,20 @@
+// Stand-in for XNA 4.0's Gamer (Microsoft.Xna.Framework.GamerServices), which MonoGame does not have: a
+// player's identity. There is no sign-in service; the one local gamer is listed in SignedInGamers.
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public abstract class Gamer
+    {
+        public string Gamertag { get; protected set; }
+
+        public string DisplayName { get; protected set; }
+
+        public object Tag { get; set; }
+
+        public static SignedInGamerCollection SignedInGamers { get; } = new SignedInGamerCollection( new SignedInGamer( PlayerIndex.One ) );
+
+        public override string ToString()
+        {
+            return Gamertag;
+        }
+    }
+}

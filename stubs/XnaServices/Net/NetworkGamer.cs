@@ -1,0 +1,23 @@
+// Stand-in for XNA 4.0's NetworkGamer (Microsoft.Xna.Framework.Net), which MonoGame does not have: only the
+// members the game calls. Real sessions run through the engine's own network handler.
+using Microsoft.Xna.Framework.GamerServices;
+
+namespace Microsoft.Xna.Framework.Net
+{
+    public class NetworkGamer : Gamer
+    {
+        public NetworkGamer( string gamertag )
+        {
+            Gamertag = DisplayName = gamertag;
+        }
+
+        /// <summary>True once the gamer is out of the session.</summary>
+        public bool HasLeftSession { get; private set; }
+
+        /// <summary>Removes the gamer from the session.</summary>
+        public void Kick()
+        {
+            HasLeftSession = true;
+        }
+    }
+}

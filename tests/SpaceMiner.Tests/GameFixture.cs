@@ -1,0 +1,23 @@
+using Xunit;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// The game as its start builds it (NorriraGame, one frame: LoadResources and the main menu), for the
+    /// tests that need its content, its graphics device or its globals. Left running: MonoGame can't make
+    /// another window once one is torn down.
+    /// </summary>
+    public class GameFixture
+    {
+        public NorriraGame Game { get; } = new NorriraGame();
+
+        public GameFixture()
+        {
+            Game.RunOneFrame();
+        }
+    }
+
+    /// <summary>Tests that change HOME or share the game's globals run one at a time.</summary>
+    [CollectionDefinition("Home", DisableParallelization = true)]
+    public class HomeCollection : ICollectionFixture<GameFixture> { }
+}
