@@ -8,7 +8,7 @@ namespace ContentPipeline
 {
     /// <summary>
     /// Reads a placeholder model description, one line each:
-    ///   box  NAME cx cy cz sx sy sz     a box mesh, drawn from both sides
+    ///   box  NAME cx cy cz sx sy sz     a box mesh, seen from outside and inside
     ///   quad NAME x0 x1 y z0 z1         a plane at height y seen from the origin, the texture spread over it
     ///   clip NAME FRAMES                an animation clip of that many frames at 30 fps (Model.Tag)
     /// Each mesh has the default BasicEffect material.
@@ -37,20 +37,21 @@ namespace ContentPipeline
         static MeshContent Box(string name, Vector3 c, Vector3 h)
         {
             var b = Start(name);
-            var corners = new List<int>();
-            for (var i = 0; i < 8; i++)
-                corners.Add(b.CreatePosition(c + new Vector3((i & 1) == 0 ? -h.X : h.X, (i & 2) == 0 ? -h.Y : h.Y, (i & 4) == 0 ? -h.Z : h.Z)));
+            Vector3 Corner(int i) => c + new Vector3((i & 1) == 0 ? -h.X : h.X, (i & 2) == 0 ? -h.Y : h.Y, (i & 4) == 0 ? -h.Z : h.Z);
             int[][] faces = { new[] { 0, 2, 3, 1 }, new[] { 4, 5, 7, 6 }, new[] { 0, 1, 5, 4 }, new[] { 2, 6, 7, 3 }, new[] { 0, 4, 6, 2 }, new[] { 1, 3, 7, 5 } };
-            foreach (var face in faces)
-                Face(b, face.Select(i => corners[i]).ToArray(), true);
+            // Each side has its own corners, so that its normal is its own; the inner sides make the box
+            // visible from inside too (the sky).
+            var sides = faces.Concat(faces.Select(f => f.Reverse().ToArray()))
+                .Select(f => f.Select(i => b.CreatePosition(Corner(i))).ToArray()).ToList();
+            sides.ForEach(side => Face(b, side));
             return b.FinishMesh();
         }
 
         static MeshContent Quad(string name, float x0, float x1, float y, float z0, float z1)
         {
             var b = Start(name);
-            var p = new[] { b.CreatePosition(x0, y, z1), b.CreatePosition(x1, y, z1), b.CreatePosition(x1, y, z0), b.CreatePosition(x0, y, z0) };
-            Face(b, p, false);
+            var corners = new[] { b.CreatePosition(x0, y, z1), b.CreatePosition(x1, y, z1), b.CreatePosition(x1, y, z0), b.CreatePosition(x0, y, z0) };
+            Face(b, corners);
             return b.FinishMesh();
         }
 
@@ -64,16 +65,15 @@ namespace ContentPipeline
             return b;
         }
 
-        // Two triangles over the four corners, in texture order from the top left; both windings when two-sided.
-        static void Face(MeshBuilder b, int[] p, bool twoSided)
+        // Two triangles over the four corners, in texture order from the top left.
+        static void Face(MeshBuilder b, int[] p)
         {
             var uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) };
-            foreach (var tri in twoSided ? new[] { new[] { 0, 1, 2 }, new[] { 0, 2, 3 }, new[] { 0, 2, 1 }, new[] { 0, 3, 2 } } : new[] { new[] { 0, 1, 2 }, new[] { 0, 2, 3 } })
-                foreach (var i in tri)
-                {
-                    b.SetVertexChannelData(uvChannel, uv[i]);
-                    b.AddTriangleVertex(p[i]);
-                }
+            foreach (var i in new[] { 0, 1, 2, 0, 2, 3 })
+            {
+                b.SetVertexChannelData(uvChannel, uv[i]);
+                b.AddTriangleVertex(p[i]);
+            }
         }
     }
 
