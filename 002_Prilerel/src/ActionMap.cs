@@ -30,7 +30,7 @@ namespace Prilerel {
 		};
 
 		private static string Location {
-			get { return $@"{Environment.GetFolderPath(Environment.SpecialFolder.Personal)}\SavedGames\Norrira\Norrira\AllPlayers\Controls.xm".Replace('\\', Path.DirectorySeparatorChar); }
+			get { return $@"{Environment.GetFolderPath(Environment.SpecialFolder.UserProfile)}\SavedGames\Norrira\Norrira\AllPlayers\Controls.xm".Replace('\\', Path.DirectorySeparatorChar); }
 		}
 
 		static ActionMap() {

@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Prilerel;
+using Prilerel.IO;
+using Prilerel.Screens;
+using Prilerel.Screens.Menu;
+using SpaceMiner.IO;
+using SpaceMiner.Screens;
+using Xunit;
+using MessageBox = Prilerel.Screens.Menu.MessageBox;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>The main menu's jobs, driven by keys through the game's own menus on a screen stack of the started game.</summary>
+    [Collection("Home")]
+    public class MenuJobTests
+    {
+        static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(50));
+        readonly GameFixture _fixture;
+        readonly InputState _input = new InputState();
+        readonly ScreenManager _manager;
+
+        public MenuJobTests(GameFixture fixture)
+        {
+            _fixture = fixture;
+            _manager = new ScreenManager(fixture.Game, _input);
+            _manager.Initialize();
+        }
+
+        void Press(params Keys[] keys)
+        {
+            foreach (var key in keys)
+            {
+                _input.Update(Frame, new KeyboardState(key), new MouseState());
+                _manager.Update(Frame, false);
+                _input.Update(Frame, new KeyboardState(), new MouseState());
+                _manager.Update(Frame, false);
+            }
+        }
+
+        GameScreen Top { get { return _manager.GetScreens().Last(); } }
+
+        string Shown
+        {
+            get { return (string)typeof(MessageBox).GetField("_message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Assert.IsAssignableFrom<MessageBox>(Top)); }
+        }
+
+        /// <summary>Runs the job on a fresh HOME's storage and puts HOME back after.</summary>
+        static void InNewHome(Action<string> job)
+        {
+            var old = Environment.GetEnvironmentVariable("HOME");
+            var home = Directory.CreateTempSubdirectory("home").FullName;
+            Environment.SetEnvironmentVariable("HOME", home);
+            StorageContainerIO.Initialize("Norrira");
+            try { job(Path.Combine(home, "SavedGames", "Norrira", "Norrira", "AllPlayers")); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", old);
+                StorageContainerIO.Initialize("Norrira");
+            }
+        }
+
+        [Fact]
+        public void TheGameStartsOnTheMainMenuAndQuitAsksBeforeItEnds()
+        {
+            var game = _fixture.Game;
+            game.RunOneFrame();
+            game.RunOneFrame();
+            var gameScreens = game.Components.OfType<ScreenManager>().Single().GetScreens();
+            Assert.IsType<MainMenu>(gameScreens.Last());
+
+            // The fixture's game is not run by GameManager, so its Exit is pointed at it here and watched in MonoGame's flag.
+            var running = typeof(GameManager).GetField("_game", BindingFlags.NonPublic | BindingFlags.Static);
+            var shouldExit = typeof(Game).GetField("_shouldExit", BindingFlags.NonPublic | BindingFlags.Instance);
+            running.SetValue(null, game);
+            try
+            {
+                _manager.AddScreen(new MainMenu(), PlayerIndex.One);
+                Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                Assert.Equal("Are you sure you want to quit?", Shown);
+                Press(Keys.Enter);
+                Assert.False((bool)shouldExit.GetValue(game));
+
+                Press(Keys.Escape, Keys.Left, Keys.Enter);
+                Assert.True((bool)shouldExit.GetValue(game));
+            }
+            finally
+            {
+                shouldExit.SetValue(game, false);
+                running.SetValue(null, null);
+            }
+        }
+
+        [Fact]
+        public void NewGameKeepsTwelveLettersAndDigitsRefusesSymbolsAndHashesATextSeed()
+        {
+            InNewHome(folder =>
+            {
+                var menu = new NewGameMenu();
+                _manager.AddScreen(menu, PlayerIndex.One);
+                Press(Keys.Up, Keys.Up, Keys.Up, Keys.Enter);
+                Press(Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back);
+                Press(Keys.OemMinus, Keys.OemPeriod, Keys.Enter);
+                Assert.Equal("Invalid world name", Shown);
+                Press(Keys.Enter, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back);
+                Press(Keys.M, Keys.Y, Keys.Space, Keys.W, Keys.O, Keys.R, Keys.L, Keys.D, Keys.D1, Keys.D2, Keys.D3, Keys.D4, Keys.D5, Keys.D6, Keys.Enter);
+                Press(Keys.Down, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.A, Keys.B, Keys.Enter);
+
+                Func<string, object> field = name => typeof(NewGameMenu).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+                Assert.Equal("myworld12345", field("_worldName"));
+                Assert.Equal(881u, field("_seedNum"));
+            });
+        }
+
+        [Fact]
+        public void SavedGamesAreRefusedInTrialAndListedWhenPaid()
+        {
+            InNewHome(folder =>
+            {
+                _manager.AddScreen(new MainMenu(), PlayerIndex.One);
+                Press(Keys.Down, Keys.Enter);
+                Assert.Equal("Saved games are not available in Trial Mode.", Shown);
+                Guide.SimulateTrialMode = false;
+                try
+                {
+                    Press(Keys.Enter, Keys.Enter);
+                    Assert.Equal("No saved worlds exist.", Shown);
+
+                    Assert.True(new WorldIO(true).Save("World01"));
+                    Press(Keys.Enter, Keys.Enter);
+                    Assert.IsType<SavedGamesMenu>(Top);
+                }
+                finally
+                {
+                    Guide.SimulateTrialMode = true;
+                }
+            });
+        }
+
+        [Fact]
+        public void UserOptionsSaveAChangedSettingThatIsReadBackAtTheNextStart()
+        {
+            InNewHome(folder =>
+            {
+                var before = OptionsIO.Options.Sensitivity;
+                try
+                {
+                    _manager.AddScreen(new UserOptions(), PlayerIndex.One);
+                    Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Right, Keys.Down, Keys.Down, Keys.Enter);
+                    Assert.Equal("Game settings saved", Shown);
+                    OptionsIO.InitializeOptions();
+                    Assert.Equal(before + 5, OptionsIO.Options.Sensitivity);
+                }
+                finally
+                {
+                    OptionsIO.Options.Sensitivity = before;
+                }
+            });
+        }
+
+        [Fact]
+        public void ARemappedKeyOpensTheInventory()
+        {
+            InNewHome(folder =>
+            {
+                try
+                {
+                    _manager.AddScreen(new ControlChangeDialog(), PlayerIndex.One);
+                    Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter, Keys.K, Keys.Enter);
+                    Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+                    Assert.Contains("Inventory K", File.ReadAllLines(Path.Combine(folder, "Controls.xm")));
+
+                    _input.Update(Frame, new KeyboardState(Keys.K), new MouseState());
+                    Assert.True(_input.IsInventory(PlayerIndex.One));
+                }
+                finally
+                {
+                    ActionMap.Map[GameActions.Inventory] = Keys.I;
+                }
+            });
+        }
+    }
+}
