@@ -143,22 +143,26 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void UserOptionsSaveAChangedSettingThatIsReadBackAtTheNextStart()
+        public void UserOptionsSaveChangedSettingsThatAreReadBackAtTheNextStart()
         {
             InNewHome(folder =>
             {
-                var before = OptionsIO.Options.Sensitivity;
+                var options = OptionsIO.Options;
+                var before = options.Sensitivity;
                 try
                 {
                     _manager.AddScreen(new UserOptions(), PlayerIndex.One);
-                    Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Right, Keys.Down, Keys.Down, Keys.Enter);
+                    Press(Keys.Down, Keys.Down, Keys.Enter, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Right, Keys.Down, Keys.Down, Keys.Enter);
                     Assert.Equal("Game settings saved", Shown);
-                    OptionsIO.InitializeOptions();
-                    Assert.Equal(before + 5, OptionsIO.Options.Sensitivity);
+                    var read = new OptionsIO();
+                    Assert.True(read.Load());
+                    Assert.Equal(before + 5, read.Sensitivity);
+                    Assert.True(read.PeacefulMode);
                 }
                 finally
                 {
-                    OptionsIO.Options.Sensitivity = before;
+                    options.Sensitivity = before;
+                    options.PeacefulMode = false;
                 }
             });
         }

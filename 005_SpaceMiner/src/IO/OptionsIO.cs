@@ -75,7 +75,7 @@ namespace SpaceMiner.IO
     /// </summary>
     bool _peacefulMode = true;
     [XmlElement]
-    [DefaultValue(true)]
+    [DefaultValue(false)]
     public bool PeacefulMode
     {
       get { return _peacefulMode; }
