@@ -9,6 +9,7 @@ using Prilerel;
 using Prilerel.IO;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using SpaceMiner.GameObjects;
 using SpaceMiner.IO;
 using SpaceMiner.Screens;
 using Xunit;
@@ -131,13 +132,26 @@ namespace SpaceMiner.Tests
                     Press(Keys.Enter, Keys.Enter);
                     Assert.Equal("No saved worlds exist.", Shown);
 
+                    GlobalHelpers.WorldSeed = 4242;
                     Assert.True(new WorldIO(true).Save("World01"));
+                    var player = new Player(null, false);
+                    Equipinator2000.DefaultEquip(player);
+                    player.Logger.TimesJumped = 7;
+                    Assert.True(new PlayerIO(player).Save("World01"));
+                    GlobalHelpers.WorldSeed = 1;
                     Press(Keys.Enter, Keys.Enter);
                     Assert.IsType<SavedGamesMenu>(Top);
+
+                    Press(Keys.Enter);
+                    Assert.Equal(4242u, GlobalHelpers.WorldSeed);
+                    Assert.Equal(7, Player.PlayerOne.Logger.TimesJumped);
                 }
                 finally
                 {
                     Guide.SimulateTrialMode = true;
+                    // The game's own return to the title ends the loaded world.
+                    _fixture.Game.ResetGame();
+                    _fixture.Game.RunOneFrame();
                 }
             });
         }
