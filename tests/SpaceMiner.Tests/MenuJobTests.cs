@@ -98,7 +98,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void NewGameKeepsTwelveLettersAndDigitsRefusesSymbolsAndHashesATextSeed()
+        public void NewGameKeepsTwelveLettersAndDigitsRefusesSymbolsAndTakenNamesAndHashesATextSeed()
         {
             InNewHome(folder =>
             {
@@ -108,6 +108,9 @@ namespace SpaceMiner.Tests
                 Press(Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back);
                 Press(Keys.OemMinus, Keys.OemPeriod, Keys.Enter);
                 Assert.Equal("Invalid world name", Shown);
+                Directory.CreateDirectory(Path.Combine(folder, "ab"));
+                Press(Keys.Enter, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.A, Keys.B, Keys.Enter);
+                Assert.Equal("ab already exists", Shown);
                 Press(Keys.Enter, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back);
                 Press(Keys.M, Keys.Y, Keys.Space, Keys.W, Keys.O, Keys.R, Keys.L, Keys.D, Keys.D1, Keys.D2, Keys.D3, Keys.D4, Keys.D5, Keys.D6, Keys.Enter);
                 Press(Keys.Down, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.A, Keys.B, Keys.Enter);
