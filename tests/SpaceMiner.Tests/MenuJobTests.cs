@@ -73,7 +73,8 @@ namespace SpaceMiner.Tests
             game.RunOneFrame();
             game.RunOneFrame();
             var gameScreens = game.Components.OfType<ScreenManager>().Single().GetScreens();
-            Assert.IsType<MainMenu>(gameScreens.Last());
+            var entries = (System.Collections.Generic.List<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Assert.IsType<MainMenu>(gameScreens.Last()));
+            Assert.Equal(new[] { "New Game", "Saved Games", "Join Game", "User Options", "NEWS", "Quit" }, entries.Select(e => e.Text));
 
             // The fixture's game is not run by GameManager, so its Exit is pointed at it here and watched in MonoGame's flag.
             var running = typeof(GameManager).GetField("_game", BindingFlags.NonPublic | BindingFlags.Static);
