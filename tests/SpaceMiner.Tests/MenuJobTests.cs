@@ -9,6 +9,7 @@ using Prilerel;
 using Prilerel.IO;
 using Prilerel.Screens;
 using Prilerel.Screens.Menu;
+using SpaceMiner.GameObjects;
 using SpaceMiner.IO;
 using SpaceMiner.Screens;
 using Xunit;
@@ -72,7 +73,8 @@ namespace SpaceMiner.Tests
             game.RunOneFrame();
             game.RunOneFrame();
             var gameScreens = game.Components.OfType<ScreenManager>().Single().GetScreens();
-            Assert.IsType<MainMenu>(gameScreens.Last());
+            var entries = (System.Collections.Generic.List<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Assert.IsType<MainMenu>(gameScreens.Last()));
+            Assert.Equal(new[] { "New Game", "Saved Games", "Join Game", "User Options", "NEWS", "Quit" }, entries.Select(e => e.Text));
 
             // The fixture's game is not run by GameManager, so its Exit is pointed at it here and watched in MonoGame's flag.
             var running = typeof(GameManager).GetField("_game", BindingFlags.NonPublic | BindingFlags.Static);
@@ -97,7 +99,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void NewGameKeepsTwelveLettersAndDigitsRefusesSymbolsAndHashesATextSeed()
+        public void NewGameKeepsTwelveLettersAndDigitsRefusesSymbolsAndTakenNamesAndHashesATextSeed()
         {
             InNewHome(folder =>
             {
@@ -107,6 +109,9 @@ namespace SpaceMiner.Tests
                 Press(Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back);
                 Press(Keys.OemMinus, Keys.OemPeriod, Keys.Enter);
                 Assert.Equal("Invalid world name", Shown);
+                Directory.CreateDirectory(Path.Combine(folder, "ab"));
+                Press(Keys.Enter, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.A, Keys.B, Keys.Enter);
+                Assert.Equal("ab already exists", Shown);
                 Press(Keys.Enter, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back);
                 Press(Keys.M, Keys.Y, Keys.Space, Keys.W, Keys.O, Keys.R, Keys.L, Keys.D, Keys.D1, Keys.D2, Keys.D3, Keys.D4, Keys.D5, Keys.D6, Keys.Enter);
                 Press(Keys.Down, Keys.Enter, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.Back, Keys.A, Keys.B, Keys.Enter);
@@ -131,34 +136,51 @@ namespace SpaceMiner.Tests
                     Press(Keys.Enter, Keys.Enter);
                     Assert.Equal("No saved worlds exist.", Shown);
 
+                    GlobalHelpers.WorldSeed = 4242;
                     Assert.True(new WorldIO(true).Save("World01"));
+                    var player = new Player(null, false);
+                    Equipinator2000.DefaultEquip(player);
+                    player.Logger.TimesJumped = 7;
+                    Assert.True(new PlayerIO(player).Save("World01"));
+                    GlobalHelpers.WorldSeed = 1;
                     Press(Keys.Enter, Keys.Enter);
                     Assert.IsType<SavedGamesMenu>(Top);
+
+                    Press(Keys.Enter);
+                    Assert.Equal(4242u, GlobalHelpers.WorldSeed);
+                    Assert.Equal(7, Player.PlayerOne.Logger.TimesJumped);
                 }
                 finally
                 {
                     Guide.SimulateTrialMode = true;
+                    // The game's own return to the title ends the loaded world.
+                    _fixture.Game.ResetGame();
+                    _fixture.Game.RunOneFrame();
                 }
             });
         }
 
         [Fact]
-        public void UserOptionsSaveAChangedSettingThatIsReadBackAtTheNextStart()
+        public void UserOptionsSaveChangedSettingsThatAreReadBackAtTheNextStart()
         {
             InNewHome(folder =>
             {
-                var before = OptionsIO.Options.Sensitivity;
+                var options = OptionsIO.Options;
+                var before = options.Sensitivity;
                 try
                 {
                     _manager.AddScreen(new UserOptions(), PlayerIndex.One);
-                    Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Right, Keys.Down, Keys.Down, Keys.Enter);
+                    Press(Keys.Down, Keys.Down, Keys.Enter, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Right, Keys.Down, Keys.Down, Keys.Enter);
                     Assert.Equal("Game settings saved", Shown);
-                    OptionsIO.InitializeOptions();
-                    Assert.Equal(before + 5, OptionsIO.Options.Sensitivity);
+                    var read = new OptionsIO();
+                    Assert.True(read.Load());
+                    Assert.Equal(before + 5, read.Sensitivity);
+                    Assert.True(read.PeacefulMode);
                 }
                 finally
                 {
-                    OptionsIO.Options.Sensitivity = before;
+                    options.Sensitivity = before;
+                    options.PeacefulMode = false;
                 }
             });
         }
