@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Prilerel;
+using Prilerel.IO;
+using Prilerel.Primitive;
+using Prilerel.Screens.Menu;
+using Prilerel.TerrainSystem;
+using SpaceMiner.GameObjects;
+using SpaceMiner.IO;
+using SpaceMiner.Statistics;
+using Xunit;
+using VoxelType = ZalbeTo.VoxelType;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// A new world as a player starts it (New Game, Start), run frame by frame in the shared game until
+    /// the gameplay screen is up; the world is stopped after the class.
+    /// </summary>
+    public class NewWorldFixture : IDisposable
+    {
+        public readonly NorriraGame Game;
+        public readonly string Home;
+
+        public NewWorldFixture(GameFixture game)
+        {
+            Game = game.Game;
+            Home = Directory.CreateTempSubdirectory("home").FullName;
+            Environment.SetEnvironmentVariable("HOME", Home);
+            StorageContainerIO.Initialize("Norrira");
+            var menu = new NewGameMenu();
+            GlobalHelpers.screenManager.AddScreen(menu, PlayerIndex.One);
+            menu.HandleClick(new Button(null, "Start"));
+            Until(() => GlobalHelpers.screenManager.GetScreens().OfType<GameplayScreen>().Any(), 120);
+            Frames(10);
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Game.RunOneFrame();
+        }
+
+        public void Until(Func<bool> done, int seconds)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done() && DateTime.UtcNow < until)
+            {
+                Game.RunOneFrame();
+                Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
+        public void Dispose()
+        {
+            GlobalHelpers.screenManager.ClearScreens(true);
+            if (GameWorld.GAMEWORLD != null)
+                GameWorld.GAMEWORLD.StopWorld(true);
+        }
+    }
+
+    [Collection("Home")]
+    public class GameplayJobTests : IClassFixture<NewWorldFixture>
+    {
+        readonly NewWorldFixture _world;
+
+        public GameplayJobTests(NewWorldFixture world)
+        {
+            _world = world;
+        }
+
+        static Player Me { get { return Player.PlayerOne; } }
+
+        static readonly GameTime Frame = new GameTime(TimeSpan.FromMinutes(10), TimeSpan.FromMilliseconds(16));
+
+        /// <summary>The eye two voxels above a ground voxel next to the player, looking straight down at it.</summary>
+        static Vector3i AimDownAtGround(int dx, int dz)
+        {
+            Vector3 p = Me.Position;
+            int x = (int)Math.Floor(p.X) + dx, z = (int)Math.Floor(p.Z) + dz, y = 127;
+            while (GameWorld.GAMEWORLD.world.VoxelAt(x, y, z) == 0)
+                y--;
+            Camera camera = Me.PlayerController.Camera;
+            camera.UpDownRotation = -MathHelper.PiOver2;
+            camera.Update(new Vector3(x + 0.5f, y + 2.6f, z + 0.5f), Vector3.Down, Vector3.Forward);
+            return new Vector3i(x, y, z);
+        }
+
+        static int Carried(string name)
+        {
+            return Me.HotItems.Items.Concat(Me.PersonalStore.Items).Where(i => i != null && i.Name == name).Sum(i => i.Amount);
+        }
+
+        static void Select(string name)
+        {
+            for (int i = 0; i < 9 && (Me.HotItems.CurrentItem == null || Me.HotItems.CurrentItem.Name != name); i++)
+                Me.HotItems.Next();
+            Assert.Equal(name, Me.HotItems.CurrentItem.Name);
+        }
+
+        [Fact]
+        public void APlayerDroppedAboveTheGroundFallsAndLandsOnIt()
+        {
+            _world.Until(() => Me.PlayerController.RespawnHeightSet, 30);
+            Vector3 ground = Me.Position;
+            float hp = Me.HitPoints;
+            Me.PlayerController.SetPosition(ground + new Vector3(0, 3, 0));
+            _world.Frames(60);
+            Assert.Equal(ground.Y, Me.Position.Y, 1);
+            Assert.Equal(hp, Me.HitPoints);
+        }
+
+        [Fact]
+        public void ThePickMinesTheAimedVoxelIntoTheInventoryButNotBedrock()
+        {
+            var pick = (SpaceMiner.GameObjects.Items.BasicMinerTool)Me.GetEquipedItem(GearType.Tool);
+            Vector3i target = AimDownAtGround(2, 0);
+            var type = (VoxelType)GameWorld.GAMEWORLD.world.VoxelAt(target);
+            string name = ItemFactory.GetName(type);
+            int before = Carried(name);
+            float battery = Me.BatteryLevel;
+            pick.Targeted(16);
+            for (int i = 0; i < 500 && GameWorld.GAMEWORLD.world.VoxelAt(target) != 0; i++)
+                pick.Dig(16, PressState.Pressed);
+            Assert.Equal(0, GameWorld.GAMEWORLD.world.VoxelAt(target));
+            Assert.Equal(before + 1, Carried(name));
+            Assert.True(Me.BatteryLevel < battery);
+
+            Vector3i rock = AimDownAtGround(-2, 0);
+            GameWorld.GAMEWORLD.world.SetVoxel(SetVoxelCommand.AllocateCommand(rock, (byte)VoxelType.BEDROCK));
+            SetVoxelCommand.FinalizeCommands();
+            pick.Targeted(16);
+            for (int i = 0; i < 500; i++)
+                pick.Dig(16, PressState.Pressed);
+            Assert.Equal((byte)VoxelType.BEDROCK, GameWorld.GAMEWORLD.world.VoxelAt(rock));
+        }
+
+        [Fact]
+        public void ABlockFromTheHotbarIsPlacedWhereAimedAndLeavesTheHotbar()
+        {
+            var pick = (SpaceMiner.GameObjects.Items.BasicMinerTool)Me.GetEquipedItem(GearType.Tool);
+            var item = ItemFactory.GetItem(VoxelType.GLASS);
+            Assert.True(Me.HotItems.Add(item));
+            Select(item.Name);
+            int before = Carried(item.Name);
+            Vector3i ground = AimDownAtGround(0, 2);
+            pick.Targeted(16);
+            Me.ActivateItem(Frame, 16, false, PressState.JustBeenPressed);
+            Assert.Equal((byte)VoxelType.GLASS, GameWorld.GAMEWORLD.world.VoxelAt(ground.X, ground.Y + 1, ground.Z));
+            Assert.Equal(before - 1, Carried(item.Name));
+        }
+
+        [Fact]
+        public void DayFollowsTheClockAndAirRadiationAndHealthChangeUntilTheNanotechItemsRestoreThem()
+        {
+            GameWorld world = GameWorld.GAMEWORLD;
+            world.gameplayTime = world.gameplayTime.Date;
+            _world.Frames(1);
+            Assert.Equal(world.MOONINTENSITY, world.DayLightLevel());
+            world.gameplayTime = world.gameplayTime.Date.AddHours(12);
+            float air = Me.GetHoursOfAir(), rad = Me.RadLevel;
+            _world.Frames(30);
+            Assert.Equal(1, world.DayLightLevel());
+            Assert.True(Me.GetHoursOfAir() < air);
+            Assert.True(Me.RadLevel > rad);
+
+            Equipinator2000.Add(Me, ItemNames.NanoRad1, 1, true);
+            Select(ItemNames.NanoRad1);
+            Me.ActivateItem(Frame, 16, false, PressState.JustBeenPressed);
+            Assert.Equal(0, Me.RadLevel);
+
+            Me.TakeDamage(1);
+            Assert.True(Me.HitPoints < Me.MaxHitPoints);
+            Equipinator2000.Add(Me, ItemNames.NanoMed1, 1, true);
+            Select(ItemNames.NanoMed1);
+            Me.ActivateItem(Frame, 16, false, PressState.JustBeenPressed);
+            Assert.Equal(Me.MaxHitPoints, Me.HitPoints);
+        }
+
+        [Fact]
+        public void AtZeroHealthTheDeathScreenRespawnsThePlayerWithThePistol()
+        {
+            Me.Respawn();
+            _world.Until(() => GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Any() && Me.HitPoints > 0, 30);
+            Assert.Equal(Me.MaxHitPoints, Me.HitPoints);
+            Assert.Equal(0, Me.RadLevel);
+            Assert.Equal(1, Carried("SRS Service Pistol"));
+            GameWorld.ResetRespawn();
+            GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Single().ExitScreen();
+            _world.Frames(10);
+        }
+
+        [Fact]
+        public void SavingWritesNothingInTrialAndWritesTheWorldThatLoadsBackWhenPaid()
+        {
+            string world = GameWorld.GAMEWORLD.WorldName;
+            string folder = Path.Combine(_world.Home, "SavedGames", "Norrira", "Norrira", "AllPlayers", world);
+            Directory.Delete(folder, true);
+            GameWorld.GAMEWORLD.Save(false);
+            _world.Until(() => !GameWorld.GAMEWORLD.IsSaving, 30);
+            Assert.False(File.Exists(Path.Combine(folder, "WorldInfo.xm")));
+            try
+            {
+                Guide.SimulateTrialMode = false;
+                Me.Logger.TimesJumped = 3;
+                GameWorld.GAMEWORLD.Save(false);
+                _world.Until(() => !GameWorld.GAMEWORLD.IsSaving, 30);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+            var loaded = new Player(null, false);
+            Assert.True(new PlayerIO(loaded).Load(world));
+            Assert.Equal(3, loaded.Logger.TimesJumped);
+            Assert.True(new WorldIO().Load(world));
+            Assert.True(new BotIOList().Load(world));
+            Assert.True(new AwardListIO().Load(world));
+            Assert.True(new TutorialListIO().Load(world));
+        }
+    }
+}
