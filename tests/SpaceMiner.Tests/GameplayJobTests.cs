@@ -32,6 +32,8 @@ namespace SpaceMiner.Tests
             Home = Directory.CreateTempSubdirectory("home").FullName;
             Environment.SetEnvironmentVariable("HOME", Home);
             StorageContainerIO.Initialize("Norrira");
+            // The voxel properties as the game loads them (other tests put their own in place).
+            XM_TerrainSystem.Norrira_TerrainSystem.LoadContent(Game, Game.Content, Game.GraphicsDevice);
             var menu = new NewGameMenu();
             GlobalHelpers.screenManager.AddScreen(menu, PlayerIndex.One);
             menu.HandleClick(new Button(null, "Start"));
