@@ -315,14 +315,14 @@ namespace Prilerel {
 		}
 
 		/// <summary>
-		/// LB or the mouse wheel turned down: the previous hotbar item.
+		/// LB, J or the mouse wheel turned down: the previous hotbar item (K, RB or up: the next).
 		/// </summary>
 		public bool IsTabLeft(PlayerIndex playerIndex) {
-			return IsNewButtonPress(Buttons.LeftShoulder, playerIndex) || IsScrollDown(playerIndex);
+			return IsNewButtonPress(Buttons.LeftShoulder, playerIndex) || IsNewKeyPress(Keys.J, playerIndex) || IsScrollDown(playerIndex);
 		}
 
 		public bool IsTabRight(PlayerIndex playerIndex) {
-			return IsNewButtonPress(Buttons.RightShoulder, playerIndex) || IsScrollUp(playerIndex);
+			return IsNewButtonPress(Buttons.RightShoulder, playerIndex) || IsNewKeyPress(Keys.K, playerIndex) || IsScrollUp(playerIndex);
 		}
 		#endregion
 	}

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Prilerel;
 using Prilerel.IO;
 using Prilerel.Primitive;
@@ -140,6 +141,19 @@ namespace SpaceMiner.Tests
             for (int i = 0; i < 500; i++)
                 pick.Dig(16, PressState.Pressed);
             Assert.Equal((byte)VoxelType.BEDROCK, GameWorld.GAMEWORLD.world.VoxelAt(rock));
+        }
+
+        [Fact]
+        public void KAndJSelectTheNextAndPreviousHotbarSlot()
+        {
+            var input = new InputState();
+            int slot = Me.HotItems.CurrentIndex;
+            input.Update(Frame, new KeyboardState(Keys.K), new MouseState());
+            Me.HandleInput(Frame, input, PlayerIndex.One);
+            Assert.NotEqual(slot, Me.HotItems.CurrentIndex);
+            input.Update(Frame, new KeyboardState(Keys.J), new MouseState());
+            Me.HandleInput(Frame, input, PlayerIndex.One);
+            Assert.Equal(slot, Me.HotItems.CurrentIndex);
         }
 
         [Fact]
