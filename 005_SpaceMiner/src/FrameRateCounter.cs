@@ -47,6 +47,14 @@ namespace SpaceMiner
             content.Unload();
         }
 
+        // MonoGame's component finalizer unloads content too (XNA's did not): a counter dropped with
+        // its gameplay screen must not unload the shared game content under the next game.
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                base.Dispose(disposing);
+        }
+
         public override void Update(GameTime gameTime)
         {
             elapsedTime += gameTime.ElapsedGameTime;
