@@ -14,10 +14,14 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>True once the gamer is out of the session.</summary>
         public bool HasLeftSession { get; private set; }
 
+        /// <summary>Raised by Kick for the session that holds the gamer, which drops it.</summary>
+        public event System.EventHandler Kicked;
+
         /// <summary>Removes the gamer from the session.</summary>
         public void Kick()
         {
             HasLeftSession = true;
+            Kicked?.Invoke( this, System.EventArgs.Empty );
         }
     }
 }

@@ -280,6 +280,8 @@ namespace Prilerel.Network.PC {
 				while (_gamers.ContainsKey(id))
 					id++;
 				var gamer = new NetworkGamer_PC(gamertag, id);
+				// a kicked gamer's link is closed: it leaves the session like one that quit, and its game resets
+				gamer.XNAGamer.Kicked += (sender, e) => link.Close();
 				link.Send(Write(Packet.Welcome, w => {
 					w.Write(id);
 					w.Write((byte)_gamers.Count);

@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Prilerel;
+using Prilerel.GameObjects;
+using Prilerel.IO;
+using Prilerel.Network;
+using Prilerel.Network.NetMessages;
+using Prilerel.Network.PC;
+using Prilerel.Primitive;
+using Prilerel.Screens;
+using Prilerel.Screens.Menu;
+using SpaceMiner.GameObjects;
+using SpaceMiner.IO;
+using SpaceMiner.Networking.NetMessages;
+using SpaceMiner.Screens;
+using Xunit;
+using VoxelType = ZalbeTo.VoxelType;
+using VOXWorld = Prilerel.World.World;
+
+namespace SpaceMiner.Tests
+{
+    /// <summary>
+    /// Host and client over loopback in this one process. The statics hold one GameWorld, one Player.PlayerOne
+    /// and one NetworkGameState, so the game (its screens, GameWorld and NetworkGameState, with the static
+    /// NetworkHandler) plays the host, started as a player starts it: New Game, Start, then the pause menu's
+    /// MULTIPLAYER Launch. The client is a second NetworkHandler_PC that sends and reads what a client's game
+    /// sends and reads, packed and unpacked with the game's own message classes.
+    /// </summary>
+    [Collection("Home")]
+    public class MultiplayerJobTests : IDisposable
+    {
+        readonly NorriraGame _game;
+        readonly string _home = Environment.GetEnvironmentVariable("HOME");
+        readonly PrilerelNetworkHandler _offline = PrilerelNetworkHandler.NetworkHandler;
+        readonly int _port = NetworkHandler_PC.Port;
+        readonly NetworkHandler_PC _host = new NetworkHandler_PC("host");
+        // a name of its own in each test: the world avatar list is static and keeps the last test's players
+        readonly NetworkHandler_PC _client = new NetworkHandler_PC("joiner" + Environment.TickCount % 100000);
+        readonly List<NetworkMessage> _atClient = new List<NetworkMessage>();
+
+        public MultiplayerJobTests(GameFixture fixture)
+        {
+            _game = fixture.Game;
+            Guide.SimulateTrialMode = false;
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("home").FullName);
+            StorageContainerIO.Initialize("Norrira");
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            NetworkHandler_PC.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            PrilerelNetworkHandler.NetworkHandler = _host;
+        }
+
+        public void Dispose()
+        {
+            _client.StopNetwork();
+            _host.StopNetwork();
+            _game.ResetGame();
+            _game.RunOneFrame();
+            PrilerelNetworkHandler.NetworkHandler = _offline;
+            NetworkHandler_PC.Port = _port;
+            Environment.SetEnvironmentVariable("HOME", _home);
+            Guide.SimulateTrialMode = true;
+        }
+
+        void RunUntil(Func<bool> done)
+        {
+            var until = DateTime.UtcNow.AddMinutes(2);
+            while (!done() && DateTime.UtcNow < until)
+                _game.RunOneFrame();
+            Assert.True(done());
+        }
+
+        NetworkMessage ClientGets(NetCode code)
+        {
+            RunUntil(() => { _client.ReceiveMessages(_atClient); return _atClient.Any(m => m.Code == code); });
+            NetworkMessage msg = _atClient.First(m => m.Code == code);
+            _atClient.Remove(msg);
+            return msg;
+        }
+
+        void ClientSends(NetworkMessage msg)
+        {
+            msg.Gamer_To = _client.Host;
+            _client.SendMessageR(msg);
+        }
+
+        static bool InWorld(WorldAvatar avatar)
+        {
+            var avatars = new WorldAvatarListSnapShot();
+            WorldAvatarList.WorldAvatars.CopyList(avatars);
+            return Enumerable.Range(0, avatars.Length).Any(i => avatars.UnsafeAccess(i) == avatar);
+        }
+
+        static Button Click(string text)
+        {
+            return new Button(GameFonts.SmallFont, text);
+        }
+
+        /// <summary>New Game, Start, Launch; the joiner joins the listed session and asks for the sync.</summary>
+        void HostAndJoin()
+        {
+            var newGame = new NewGameMenu();
+            GlobalHelpers.screenManager.AddScreen(newGame, PlayerIndex.One);
+            newGame.HandleClick(Click("Start"));
+            RunUntil(() => GlobalHelpers.screenManager.GetScreens().OfType<GameplayScreen>().Any() && GameWorld.GAMEWORLD.IsReady());
+
+            var multiplayer = new MultiplayerMenu(GameWorld.GAMEWORLD);
+            GameWorld.AddScreen(multiplayer);
+            multiplayer.HandleClick(Click("Launch"));
+            Assert.True(_host.IsNetworkGame);
+
+            NetworkSessionInfo session = _client.GetSessionList().List.Single();
+            bool joined = false;
+            _client.JoinGame(session, ok => joined = ok);
+            RunUntil(() => joined);
+            _client.SendMessageR(SyncRequest.PackMessage(_client.ThisGamer));
+        }
+
+        [Fact]
+        public void AJoinerGetsTheHostsSeedAndChangeLogAndItsVoxelChangesAreAcknowledgedOrRewound()
+        {
+            HostAndJoin();
+            Vector3 standing = Player.PlayerOne.PlayerController.Position;
+            var at = new Vector3i((int)Math.Floor(standing.X), (int)Math.Floor(standing.Y), (int)Math.Floor(standing.Z));
+            while (VOXWorld.WORLD.VoxelAt(at) == (byte)VoxelType.NONE)
+                at.Y--;
+            uint seed = GlobalHelpers.WorldSeed;
+
+            var parts = new[] { NetCode.PlayerFullUpdate, NetCode.SyncUniqueID, NetCode.WorldInfo, NetCode.SyncWorldItems,
+                NetCode.VLockChangeLog, NetCode.UpdateGameSettings, NetCode.BiomeTypeLog }.ToDictionary(c => c, ClientGets);
+            Assert.Equal(seed, WorldInfo.UnPack(parts[NetCode.WorldInfo]).WorldSeed);
+            int uniqueId = SyncUniqueID.UnPackMessage(parts[NetCode.SyncUniqueID]);
+            _client.RegisterUniqueId(uniqueId);
+
+            // mined on the client: the host removes it and acknowledges the joiner
+            ClientSends(RemoveVoxelMessage.PackMessage(at, VOXWorld.WORLD.VoxelAt(at)));
+            var ack = RemoveVoxelMessage_ACK.UnPackMessage(ClientGets(NetCode.RemoveVoxel_ACK));
+            Assert.Equal((at, uniqueId), (ack.Position, ack.AckTargetPlayerUniqueId));
+            RunUntil(() => VOXWorld.WORLD.VoxelAt(at) == (byte)VoxelType.NONE);
+
+            // bedrock can't be mined: the host refuses and the joiner rewinds it
+            var bedrock = new Vector3i(at.X, 0, at.Z);
+            ClientSends(RemoveVoxelMessage.PackMessage(bedrock, (byte)VoxelType.BEDROCK));
+            Assert.Equal(bedrock, RemoveVoxelMessage_REWIND.UnPackMessage(ClientGets(NetCode.RemoveVoxel_REWIND)).Position);
+
+            // the change log the joiner got held the host's log of then; a later join gets the mined voxel
+            _client.SendMessageR(SyncRequest.PackMessage(_client.ThisGamer));
+            NetworkMessage laterLog = ClientGets(NetCode.VLockChangeLog);
+            VLockChangeLog.FlushLog();
+            VLockChangeLogMsg.UnPack(parts[NetCode.VLockChangeLog]);
+            Assert.Equal((byte)VoxelType.ERROR, VLockChangeLog.GatherTypeAt(at.X, at.Y, at.Z));
+            VLockChangeLog.FlushLog();
+            VLockChangeLogMsg.UnPack(laterLog);
+            Assert.Equal((byte)VoxelType.NONE, VLockChangeLog.GatherTypeAt(at.X, at.Y, at.Z));
+        }
+
+        [Fact]
+        public void AKickedJoinerIsRemovedOnBothSides()
+        {
+            HostAndJoin();
+            ClientGets(NetCode.BiomeTypeLog);
+            PrilerelNetworkGamer joiner = _host.GetAllGamers().Single(g => !g.IsHost);
+            var avatar = (WorldAvatar)joiner.Tag;
+            Assert.True(InWorld(avatar));
+
+            var hostMenu = new HostMenu(GameWorld.GAMEWORLD);
+            GameWorld.AddScreen(hostMenu);
+            typeof(HostMenu).GetMethod("KickPlayer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hostMenu, new object[] { joiner });
+
+            ClientGets(NetCode.Reset);
+            Assert.False(_client.IsNetworkGame);
+            RunUntil(() => _host.GetAllGamers().Count == 1 && !InWorld(avatar));
+        }
+
+        [Fact]
+        public void TheHostsQuitSavesTheJoinersPlayerData()
+        {
+            HostAndJoin();
+            PrilerelNetworkGamer joiner = _client.ThisGamer;
+            var player = new Player(joiner, false);
+            player.UnpackMessage(ClientGets(NetCode.PlayerFullUpdate).Buffer);
+            // the joiner turned round
+            player.PlayerController.Camera.RightLeftRotation = 1.25f;
+
+            // Save and Quit on the host, as the pause menu does it
+            GameWorld world = GameWorld.GAMEWORLD;
+            world.Quit();
+            _host.StopJoins();
+            GlobalHelpers.screenManager.AddScreen(new SpaceMiner.Screens.Networking.HostSaveScreen(), PlayerIndex.One);
+            ClientGets(NetCode.ClientQuit);
+            Assert.True(_client.HandleNetworkSave(player));
+            RunUntil(() => !world.IsHostExiting && !world.IsSaving);
+
+            // the joiner's game is back offline by now, so its own gamer is named
+            var saved = new Player(null, false);
+            Assert.True(new PlayerIO(saved, joiner).Load(world.WorldName + "\\Network"));
+            Assert.Equal(1.25f, saved.PlayerController.Camera.RightLeftRotation);
+        }
+    }
+}
