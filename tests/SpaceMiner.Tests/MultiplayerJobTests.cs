@@ -19,6 +19,7 @@ using Prilerel.Screens;
 using Prilerel.Screens.Menu;
 using SpaceMiner.GameObjects;
 using SpaceMiner.IO;
+using SpaceMiner.Networking.GameState;
 using SpaceMiner.Networking.NetMessages;
 using SpaceMiner.Screens;
 using Xunit;
@@ -105,7 +106,7 @@ namespace SpaceMiner.Tests
             return new Button(GameFonts.SmallFont, text);
         }
 
-        /// <summary>New Game, Start, Launch; the joiner joins the listed session and asks for the sync.</summary>
+        /// <summary>New Game, Start, Launch; the joiner joins the listed session.</summary>
         void HostAndJoin()
         {
             var newGame = new NewGameMenu();
@@ -122,51 +123,81 @@ namespace SpaceMiner.Tests
             bool joined = false;
             _client.JoinGame(session, ok => joined = ok);
             RunUntil(() => joined);
+        }
+
+        /// <summary>As the joiner's loading screen asks for it.</summary>
+        void RequestSync()
+        {
             _client.SendMessageR(SyncRequest.PackMessage(_client.ThisGamer));
         }
 
+        /// <summary>
+        /// The joiner's side runs on the game's screens too: its loading screen (Join) asks for the sync, the host's
+        /// NetworkGameState answers while the static handler is the host's, then the host's world is stopped, as if it
+        /// ran on another machine, and the joiner's loading screen builds its world from what arrived.
+        /// </summary>
         [Fact]
-        public void AJoinerGetsTheHostsSeedAndChangeLogAndItsVoxelChangesAreAcknowledgedOrRewound()
+        public void TheJoinSyncCompletesAndTheJoinersWorldHasTheHostsSeedAndChangeLog()
         {
             HostAndJoin();
+            GameWorld hostWorld = GameWorld.GAMEWORLD;
+            uint seed = GlobalHelpers.WorldSeed;
+            VLockChangeLog.LogChange(3, 90, -4, (byte)VoxelType.GLASS);
+
+            PrilerelNetworkHandler.NetworkHandler = _client;
+            var joinerScreen = new GameplayScreen(GlobalHelpers.screenManager, PlayerIndex.One, false);
+            LoadingScreen.LoadJoin(joinerScreen);
+            for (int i = 0; i < 5; i++)
+                _game.RunOneFrame();
+
+            PrilerelNetworkHandler.NetworkHandler = _host;
+            PrilerelNetworkGamer joiner = _host.GetAllGamers().Single(g => !g.IsHost);
+            RunUntil(() => { NetworkGameState.NETWORKGameState.Update(new GameTime()); return joiner.Tag != null; });
+            hostWorld.StopWorld(true);
+            GameWorld.GAMEWORLD = null;
+            GlobalHelpers.WorldSeed = 0;
+            StorageContainerIO.Initialize("Norrira");
+
+            PrilerelNetworkHandler.NetworkHandler = _client;
+            RunUntil(() => GlobalHelpers.screenManager.GetScreens().Contains(joinerScreen));
+            Assert.NotSame(hostWorld, GameWorld.GAMEWORLD);
+            Assert.False(GameWorld.GAMEWORLD.IsLocal);
+            Assert.Equal(seed, GlobalHelpers.WorldSeed);
+            Assert.Equal((byte)VoxelType.GLASS, VLockChangeLog.GatherTypeAt(3, 90, -4));
+            Assert.Same(_client.ThisGamer, Player.PlayerOne.Gamer);
+        }
+
+        [Fact]
+        public void AJoinersMinedVoxelIsAcknowledgedByTheHostAndARefusedOneRewound()
+        {
+            HostAndJoin();
+            RequestSync();
+            int uniqueId = SyncUniqueID.UnPackMessage(ClientGets(NetCode.SyncUniqueID));
+            _client.RegisterUniqueId(uniqueId);
             Vector3 standing = Player.PlayerOne.PlayerController.Position;
             var at = new Vector3i((int)Math.Floor(standing.X), (int)Math.Floor(standing.Y), (int)Math.Floor(standing.Z));
             while (VOXWorld.WORLD.VoxelAt(at) == (byte)VoxelType.NONE)
                 at.Y--;
-            uint seed = GlobalHelpers.WorldSeed;
 
-            var parts = new[] { NetCode.PlayerFullUpdate, NetCode.SyncUniqueID, NetCode.WorldInfo, NetCode.SyncWorldItems,
-                NetCode.VLockChangeLog, NetCode.UpdateGameSettings, NetCode.BiomeTypeLog }.ToDictionary(c => c, ClientGets);
-            Assert.Equal(seed, WorldInfo.UnPack(parts[NetCode.WorldInfo]).WorldSeed);
-            int uniqueId = SyncUniqueID.UnPackMessage(parts[NetCode.SyncUniqueID]);
-            _client.RegisterUniqueId(uniqueId);
-
-            // mined on the client: the host removes it and acknowledges the joiner
+            // mined on the client: the host removes it, logs it and acknowledges the joiner
             ClientSends(RemoveVoxelMessage.PackMessage(at, VOXWorld.WORLD.VoxelAt(at)));
             var ack = RemoveVoxelMessage_ACK.UnPackMessage(ClientGets(NetCode.RemoveVoxel_ACK));
             Assert.Equal((at, uniqueId), (ack.Position, ack.AckTargetPlayerUniqueId));
             RunUntil(() => VOXWorld.WORLD.VoxelAt(at) == (byte)VoxelType.NONE);
+            Assert.Equal((byte)VoxelType.NONE, VLockChangeLog.GatherTypeAt(at.X, at.Y, at.Z));
 
             // bedrock can't be mined: the host refuses and the joiner rewinds it
             var bedrock = new Vector3i(at.X, 0, at.Z);
             ClientSends(RemoveVoxelMessage.PackMessage(bedrock, (byte)VoxelType.BEDROCK));
             Assert.Equal(bedrock, RemoveVoxelMessage_REWIND.UnPackMessage(ClientGets(NetCode.RemoveVoxel_REWIND)).Position);
-
-            // the change log the joiner got held the host's log of then; a later join gets the mined voxel
-            _client.SendMessageR(SyncRequest.PackMessage(_client.ThisGamer));
-            NetworkMessage laterLog = ClientGets(NetCode.VLockChangeLog);
-            VLockChangeLog.FlushLog();
-            VLockChangeLogMsg.UnPack(parts[NetCode.VLockChangeLog]);
-            Assert.Equal((byte)VoxelType.ERROR, VLockChangeLog.GatherTypeAt(at.X, at.Y, at.Z));
-            VLockChangeLog.FlushLog();
-            VLockChangeLogMsg.UnPack(laterLog);
-            Assert.Equal((byte)VoxelType.NONE, VLockChangeLog.GatherTypeAt(at.X, at.Y, at.Z));
+            Assert.Equal((byte)VoxelType.BEDROCK, VOXWorld.WORLD.VoxelAt(bedrock));
         }
 
         [Fact]
         public void AKickedJoinerIsRemovedOnBothSides()
         {
             HostAndJoin();
+            RequestSync();
             ClientGets(NetCode.BiomeTypeLog);
             PrilerelNetworkGamer joiner = _host.GetAllGamers().Single(g => !g.IsHost);
             var avatar = (WorldAvatar)joiner.Tag;
@@ -185,6 +216,7 @@ namespace SpaceMiner.Tests
         public void TheHostsQuitSavesTheJoinersPlayerData()
         {
             HostAndJoin();
+            RequestSync();
             PrilerelNetworkGamer joiner = _client.ThisGamer;
             var player = new Player(joiner, false);
             player.UnpackMessage(ClientGets(NetCode.PlayerFullUpdate).Buffer);

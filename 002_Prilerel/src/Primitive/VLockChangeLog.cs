@@ -175,11 +175,11 @@ namespace Prilerel.Primitive
         }
 
         /// <summary>
-        /// Loads the log of a world; a world without a log file starts with an empty log.
+        /// Loads the log of a world. A world without a log file keeps the log there is: empty, as the last world's stop
+        /// left it, or for a joiner the host's log, which the join sync hands over before the joiner's world loads.
         /// </summary>
         public static void Load(string worldName)
         {
-            FlushLog();
             _worldName = worldName;
             StorageContainerIO.UseStorageContainer(Load_callBack, worldName);
         }
