@@ -29,11 +29,12 @@ using VOXWorld = Prilerel.World.World;
 namespace SpaceMiner.Tests
 {
     /// <summary>
-    /// Host and client over loopback in this one process. The statics hold one GameWorld, one Player.PlayerOne
-    /// and one NetworkGameState, so the game (its screens, GameWorld and NetworkGameState, with the static
-    /// NetworkHandler) plays the host, started as a player starts it: New Game, Start, then the pause menu's
-    /// MULTIPLAYER Launch. The client is a second NetworkHandler_PC that sends and reads what a client's game
-    /// sends and reads, packed and unpacked with the game's own message classes.
+    /// Host and client over loopback in this one process. The statics hold one GameWorld, one Player.PlayerOne,
+    /// one NetworkGameState and one static NetworkHandler, so the game (its screens, GameWorld and NetworkGameState)
+    /// plays the host, started as a player starts it: New Game, Start, then the pause menu's MULTIPLAYER Launch, with
+    /// the static handler the host's. The client is a second NetworkHandler_PC; it joins the session the host lists
+    /// and sends and reads what a client's game does, with the game's own message classes. In the join test the
+    /// joiner's side is the game's own loading screen, with the static handler switched between the two.
     /// </summary>
     [Collection("Home")]
     public class MultiplayerJobTests : IDisposable
