@@ -3,7 +3,8 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Prilerel.Screens {
 	/// <summary>
-	/// Breaks text into lines that fit a width, at spaces; existing line breaks are kept.
+	/// Breaks text into lines that fit a width, at spaces; existing line breaks are kept. The result
+	/// ends with a line break ("\r\n"), which the HUD message box cuts off before splitting lines.
 	/// </summary>
 	public static class WordWrapper {
 		public static string WrapText(SpriteFont font, string text, float maxLineWidth) {
@@ -14,7 +15,7 @@ namespace Prilerel.Screens {
 		/// The width is in screen pixels of text drawn at scale.
 		/// </summary>
 		public static string WrapText(SpriteFont font, string text, float maxLineWidth, float scale) {
-			if (string.IsNullOrEmpty(text))
+			if (text == null)
 				return text;
 			var result = new StringBuilder();
 			var spaceWidth = font.MeasureString(" ").X * scale;
@@ -35,7 +36,7 @@ namespace Prilerel.Screens {
 					lineWidth += wordWidth;
 				}
 			}
-			return result.ToString();
+			return result.Append("\r\n").ToString();
 		}
 	}
 }
