@@ -3,10 +3,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using Prilerel;
 using Prilerel.IO;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
+using SpaceMiner.IO;
+using SpaceMiner.Screens;
 using Xunit;
 
 namespace SpaceMiner.Tests
@@ -39,6 +42,7 @@ namespace SpaceMiner.Tests
         {
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("home").FullName);
             StorageContainerIO.Initialize("Norrira");
+            new OptionsIO { ShowTutorials = false }.Save();
             GlobalHelpers.worldName = "World01";
             GlobalHelpers.WorldSeed = 91179;
             GlobalHelpers.GlobalRandom = new Random(91179);
@@ -53,14 +57,43 @@ namespace SpaceMiner.Tests
             return GameWorld.GAMEWORLD;
         }
 
+        static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(50));
+
+        /// <summary>One frame with the keys down, then frames with none (each drawn), through the game's screens.</summary>
+        static void Press(params Keys[] keys)
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                InputState.Instance.Update(Frame, new KeyboardState(i == 0 ? keys : new Keys[0]), new MouseState());
+                GlobalHelpers.screenManager.Update(Frame, false);
+                GlobalHelpers.screenManager.Draw(Frame);
+            }
+        }
+
+        static T Top<T>() where T : class { return GlobalHelpers.screenManager.GetScreens().Last() as T; }
+
         [Fact]
         public void TheMiniForgeCraftsARecipeFromItsIngredientsAndNotWithoutThem()
         {
             NewWorld();
             var player = Player.PlayerOne;
-            var recipe = RecipeCodex.Codex.Properties["Ice Oxygen Refill"];
-            Assert.True(player.AddToInventory(ItemFactory.GetItem("Ice", 8)));
-            Assert.Equal(8, player.AvailableTypes("Ice").Amount);
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Light Basalt", 20)));
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Copper Ore", 4)));
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Silicon", 4)));
+
+            Press(Keys.I);
+            Assert.NotNull(Top<SpaceMiner.Screens.Inventory.InventoryScreen>());
+            Press(Keys.E);
+            Assert.NotNull(Top<CraftingScreen>());
+            Press(Keys.Left); // REFILL -> MACHINES: the Centriforge
+            Press(Keys.Enter);
+            Press(Keys.Enter);
+            Assert.Equal(1, player.AvailableTypes("Centriforge 4D Fabricator").Amount);
+            Assert.Equal(0, player.AvailableTypes("Basalt").Amount + player.AvailableTypes("Copper Ore").Amount + player.AvailableTypes("Silicon").Amount);
+
+            Press(Keys.Enter);
+            Press(Keys.Enter);
+            Assert.Equal(1, player.AvailableTypes("Centriforge 4D Fabricator").Amount);
         }
     }
 }
