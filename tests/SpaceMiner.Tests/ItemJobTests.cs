@@ -6,6 +6,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Prilerel;
 using Prilerel.IO;
+using Prilerel.Primitive;
+using VOXWorld = Prilerel.World.World;
+using VoxelType = ZalbeTo.VoxelType;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.IO;
@@ -70,6 +73,34 @@ namespace SpaceMiner.Tests
             }
         }
 
+        /// <summary>Frames of the game's screens without input or drawing.</summary>
+        static void Frames(int count)
+        {
+            InputState.Instance.Update(Frame, new KeyboardState(), new MouseState());
+            for (int i = 0; i < count; i++)
+                GlobalHelpers.screenManager.Update(Frame, false);
+        }
+
+        /// <summary>The air cell on the ground of column (x, z).</summary>
+        static Vector3i Ground(int x, int z)
+        {
+            int y = 126;
+            while (VOXWorld.WORLD.VoxelAt(x, y - 1, z) == 0)
+                y--;
+            return new Vector3i(x, y, z);
+        }
+
+        /// <summary>An item placed on the ground dx east of the player, as the P.I.C.K. places it.</summary>
+        static T Place<T>(string name, int dx) where T : VoxelTypeItem
+        {
+            var item = (T)ItemFactory.GetItem(name);
+            item.Position = Ground((int)Player.PlayerOne.Position.X + dx, (int)Player.PlayerOne.Position.Z);
+            Assert.True(GameWorld.GAMEWORLD.WorldItems.SetVoxel(item, Player.PlayerOne.Gamer));
+            Frames(3);
+            Assert.Equal((byte)item.VoxType, VOXWorld.WORLD.VoxelAt(item.Position));
+            return item;
+        }
+
         static T Top<T>() where T : class { return GlobalHelpers.screenManager.GetScreens().Last() as T; }
 
         [Fact]
@@ -94,6 +125,45 @@ namespace SpaceMiner.Tests
             Press(Keys.Enter);
             Press(Keys.Enter);
             Assert.Equal(1, player.AvailableTypes("Centriforge 4D Fabricator").Amount);
+        }
+
+        [Fact]
+        public void AContainerTakesItemsAndGivesThemBackWhenPickedUp()
+        {
+            var world = NewWorld();
+            var player = Player.PlayerOne;
+            var unit = Place<Containment>("StoreRite", 2);
+            Assert.Contains(unit, player.GetExternalStorage(true));
+            Assert.True(player.StorageList.Last().Add(ItemFactory.GetItem("Iron Ore", 5)));
+            Assert.Equal(5, player.AvailableTypes("Iron Ore").Amount);
+
+            Assert.True(world.WorldItems.RemoveVoxel(unit.Position, player.Gamer));
+            Frames(3);
+            Assert.Equal(1, player.AvailableTypes("StoreRite").Amount);
+            world.WorldItems.MaybePickupItem(player, world.gameplayTime.AddMinutes(10));
+            Assert.Equal(5, player.AvailableTypes("Iron Ore").Amount);
+        }
+
+        [Fact]
+        public void ASolarPanelChargesTheBatteriesOfAPlayerOnItsGridMoreByDayThanByNight()
+        {
+            var world = NewWorld();
+            var player = Player.PlayerOne;
+            var panel = Place<SolarPanel>("Class A Solar Array", 2);
+            Func<int, float> charge = hour =>
+            {
+                world.gameplayTime = new DateTime(1, 1, 1, hour, 0, 0);
+                player.GetBatteries().ForEach(b => b.Discharge(b.PowerAmount));
+                world.WorldItems.PowerGrid.Update(world, new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(900)));
+                return player.GetBatteries().Sum(b => b.PowerAmount);
+            };
+            float noon = charge(12), midnight = charge(0);
+            Assert.True(noon > 0);
+            Assert.Equal(noon / 2, midnight, 3);
+
+            world.WorldItems.RemoveVoxel(panel.Position, player.Gamer);
+            Frames(3);
+            Assert.Equal(0, charge(12));
         }
     }
 }
