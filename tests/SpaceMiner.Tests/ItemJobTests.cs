@@ -2,6 +2,10 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
+using CaldeLix.EntityObjects;
+using CaldeLix.WorldModel;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Prilerel;
@@ -26,6 +30,7 @@ namespace SpaceMiner.Tests
     {
         readonly GameFixture _fixture;
         readonly string _home = Environment.GetEnvironmentVariable("HOME");
+        readonly bool _tutorials = OptionsIO.Options.ShowTutorials;
 
         public ItemJobTests(GameFixture fixture)
         {
@@ -38,6 +43,7 @@ namespace SpaceMiner.Tests
             GameManager.ResetGame();
             _fixture.Game.RunOneFrame();
             Environment.SetEnvironmentVariable("HOME", _home);
+            OptionsIO.Options.ShowTutorials = _tutorials;
         }
 
         /// <summary>New Game's Start: a new world named World01 with a fixed seed, run until the player is in it.</summary>
@@ -45,7 +51,8 @@ namespace SpaceMiner.Tests
         {
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("home").FullName);
             StorageContainerIO.Initialize("Norrira");
-            new OptionsIO { ShowTutorials = false }.Save();
+            // The player has turned tutorials off in User Options.
+            OptionsIO.Options.ShowTutorials = false;
             GlobalHelpers.worldName = "World01";
             GlobalHelpers.WorldSeed = 91179;
             GlobalHelpers.GlobalRandom = new Random(91179);
@@ -62,23 +69,36 @@ namespace SpaceMiner.Tests
 
         static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(50));
 
-        /// <summary>One frame with the keys down, then frames with none (each drawn), through the game's screens.</summary>
+        static int _wheel;
+
+        /// <summary>
+        /// One frame of the game's screens with these keys down and the mouse as given: moved by (dx, dy) from
+        /// the window's centre where the game keeps it, its wheel turned by wheel notches.
+        /// </summary>
+        static void Input(Keys[] keys, bool left = false, int dx = 0, int dy = 0, int wheel = 0)
+        {
+            var center = (Point)typeof(InputState).GetField("MouseCenter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(InputState.Instance);
+            _wheel += 120 * wheel;
+            InputState.Instance.Update(Frame, new KeyboardState(keys), new MouseState(center.X + dx, center.Y + dy, _wheel,
+                left ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
+            GlobalHelpers.screenManager.Update(Frame, false);
+        }
+
+        /// <summary>Frames without input or drawing.</summary>
+        static void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Input(new Keys[0]);
+        }
+
+        /// <summary>One frame with the keys down, then frames with none, each drawn.</summary>
         static void Press(params Keys[] keys)
         {
             for (int i = 0; i < 10; i++)
             {
-                InputState.Instance.Update(Frame, new KeyboardState(i == 0 ? keys : new Keys[0]), new MouseState());
-                GlobalHelpers.screenManager.Update(Frame, false);
+                Input(i == 0 ? keys : new Keys[0]);
                 GlobalHelpers.screenManager.Draw(Frame);
             }
-        }
-
-        /// <summary>Frames of the game's screens without input or drawing.</summary>
-        static void Frames(int count)
-        {
-            InputState.Instance.Update(Frame, new KeyboardState(), new MouseState());
-            for (int i = 0; i < count; i++)
-                GlobalHelpers.screenManager.Update(Frame, false);
         }
 
         /// <summary>The air cell on the ground of column (x, z).</summary>
@@ -164,6 +184,54 @@ namespace SpaceMiner.Tests
             world.WorldItems.RemoveVoxel(panel.Position, player.Gamer);
             Frames(3);
             Assert.Equal(0, charge(12));
+        }
+
+        [Fact]
+        public void PistolShotsHurtAHunterInTheirLineAndEnoughOfThemKillIt()
+        {
+            var world = NewWorld();
+            var player = Player.PlayerOne;
+            for (int i = 0; i < 9 && !(player.HotItems.CurrentItem is Pistol); i++)
+            {
+                Input(new Keys[0], wheel: 1);
+                Frames(1);
+            }
+            Assert.IsType<Pistol>(player.HotItems.CurrentItem);
+
+            var camera = player.PlayerController.Camera;
+            LifeManager.LifeSystem.HostHandleSpawnRequest(0, camera.position + camera.LookVector * 5 - new Vector3(.5f, 1, .5f), player.UniqueId);
+            var clock = Stopwatch.StartNew();
+            EntityBase hunter = null;
+            while (hunter == null && clock.Elapsed < TimeSpan.FromSeconds(20))
+            {
+                Thread.Sleep(20);
+                Frames(1);
+                GlobalHelpers.screenManager.Draw(Frame);
+                hunter = world.AIRenderList.FirstOrDefault();
+            }
+            Assert.IsType<SpaceMiner.GameObjects.Mobs.HunterMob>(hunter);
+            float health = hunter.Health;
+
+            for (int shot = 0; shot < 40 && hunter.Health > 0; shot++)
+            {
+                // The player turns the mouse to look at the hunter's middle, then clicks.
+                var box = hunter.Bounds();
+                var to = (box.Min + box.Max) / 2 - camera.position;
+                float scale = 0.0025f * player.PlayerController.Sensitivity;
+                float yaw = (float)Math.Atan2(-to.X, -to.Z) - camera.RightLeftRotation;
+                float pitch = (float)Math.Atan2(to.Y, new Vector2(to.X, to.Z).Length()) - camera.UpDownRotation;
+                Input(new Keys[0], dx: (int)Math.Round(-yaw / scale), dy: (int)Math.Round(-pitch / scale));
+                Frames(1);
+                Input(new Keys[0], left: true);
+                Frames(6);
+                Thread.Sleep(20);
+                if (shot == 0)
+                {
+                    Thread.Sleep(200);
+                    Assert.True(hunter.Health < health);
+                }
+            }
+            Assert.True(hunter.Health <= 0);
         }
     }
 }
