@@ -1,5 +1,5 @@
 using System;
-using System.Diagnostics;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -67,7 +67,10 @@ namespace SpaceMiner.Tests
             return GameWorld.GAMEWORLD;
         }
 
-        static readonly GameTime Frame = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(50));
+        static TimeSpan _clock = TimeSpan.FromSeconds(10);
+
+        /// <summary>The frame being run: 50 ms after the last.</summary>
+        static GameTime Frame => new GameTime(_clock, TimeSpan.FromMilliseconds(50));
 
         static int _wheel;
 
@@ -79,6 +82,7 @@ namespace SpaceMiner.Tests
         {
             var center = (Point)typeof(InputState).GetField("MouseCenter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(InputState.Instance);
             _wheel += 120 * wheel;
+            _clock += TimeSpan.FromMilliseconds(50);
             InputState.Instance.Update(Frame, new KeyboardState(keys), new MouseState(center.X + dx, center.Y + dy, _wheel,
                 left ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
             GlobalHelpers.screenManager.Update(Frame, false);
@@ -113,8 +117,12 @@ namespace SpaceMiner.Tests
         /// <summary>An item placed on the ground dx east of the player, as the P.I.C.K. places it.</summary>
         static T Place<T>(string name, int dx) where T : VoxelTypeItem
         {
-            var item = (T)ItemFactory.GetItem(name);
-            item.Position = Ground((int)Player.PlayerOne.Position.X + dx, (int)Player.PlayerOne.Position.Z);
+            return Place((T)ItemFactory.GetItem(name), Ground((int)Player.PlayerOne.Position.X + dx, (int)Player.PlayerOne.Position.Z));
+        }
+
+        static T Place<T>(T item, Vector3i position) where T : VoxelTypeItem
+        {
+            item.Position = position;
             Assert.True(GameWorld.GAMEWORLD.WorldItems.SetVoxel(item, Player.PlayerOne.Gamer));
             Frames(3);
             Assert.Equal((byte)item.VoxType, VOXWorld.WORLD.VoxelAt(item.Position));
@@ -232,6 +240,51 @@ namespace SpaceMiner.Tests
                 }
             }
             Assert.True(hunter.Health <= 0);
+        }
+
+        [Fact]
+        public void ASwitchOpensAndClosesADoorThroughARelayPanel()
+        {
+            NewWorld();
+            var player = Player.PlayerOne;
+            int x = (int)player.Position.X + 3, z = (int)player.Position.Z + 3;
+            int y = Enumerable.Range(x, 3).Max(i => Ground(i, z).Y) + 1;
+            // switch, a door panel passing its signal on, the frame, and the frame's door of two panels above it
+            var frame = (DoorFrame)ItemFactory.GetItem("Dual Panel Door Frame");
+            frame.Direction = Vector3.Up;
+            var doorSwitch = Place((Switch)ItemFactory.GetItem("Signal Switch"), new Vector3i(x, y, z));
+            Place((VoxelTypeItem)ItemFactory.GetItem("Door Panel"), new Vector3i(x + 1, y, z));
+            Place(frame, new Vector3i(x + 2, y, z));
+            Place((VoxelTypeItem)ItemFactory.GetItem("Door Panel"), new Vector3i(x + 2, y + 1, z));
+            Place((VoxelTypeItem)ItemFactory.GetItem("Door Panel"), new Vector3i(x + 2, y + 2, z));
+            // X on the frame shows it, then each X lengthens it: two panels
+            for (int i = 0; i < 3; i++)
+                frame.PlayerInteract(player, true);
+            Assert.Equal(2, frame.Size);
+            Func<int> closed = () => Enumerable.Range(1, 2).Count(i => VOXWorld.WORLD.VoxelAt(x + 2, y + i, z) == (byte)VoxelType.DOOR_CLOSED1);
+
+            Frames(100);
+            doorSwitch.PlayerInteract(player, true);
+            Frames(60);
+            Assert.Equal(0, closed());
+            Frames(40);
+            doorSwitch.PlayerInteract(player, true);
+            Frames(60);
+            Assert.Equal(2, closed());
+        }
+
+        [Fact]
+        public void ABotMinesTheVoxelItsScriptNamesIntoThePlayersStorage()
+        {
+            var world = NewWorld();
+            var player = Player.PlayerOne;
+            var spot = Ground((int)player.Position.X + 3, (int)player.Position.Z + 3);
+            var block = Place((VoxelTypeItem)ItemFactory.GetItem("Ferrocrete"), spot + new Vector3i(0, 1, -1));
+            // Dig forward, move up, dig forward: the bot faces -z
+            world._bots.AddBot(new Bot(spot.asVector3(), Vector3.Forward, "0mu" + "af", new VoxelTypeItem[8], player.Gamer));
+            Frames(80);
+            Assert.Equal(0, VOXWorld.WORLD.VoxelAt(block.Position));
+            Assert.Equal(1, player.AvailableTypes("Ferrocrete").Amount);
         }
     }
 }
