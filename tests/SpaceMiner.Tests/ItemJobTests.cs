@@ -11,12 +11,14 @@ using Microsoft.Xna.Framework.Input;
 using Prilerel;
 using Prilerel.IO;
 using Prilerel.Primitive;
+using Prilerel.Screens;
 using VOXWorld = Prilerel.World.World;
 using VoxelType = ZalbeTo.VoxelType;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.IO;
 using SpaceMiner.Screens;
+using SpaceMiner.XM_TerrainSystem;
 using Xunit;
 
 namespace SpaceMiner.Tests
@@ -39,8 +41,8 @@ namespace SpaceMiner.Tests
 
         public void Dispose()
         {
-            GameWorld.GAMEWORLD?.StopWorld(false);
-            GameManager.ResetGame();
+            // Save and Quit's end: the game resets to the main menu.
+            _fixture.Game.ResetGame();
             _fixture.Game.RunOneFrame();
             Environment.SetEnvironmentVariable("HOME", _home);
             OptionsIO.Options.ShowTutorials = _tutorials;
@@ -51,6 +53,8 @@ namespace SpaceMiner.Tests
         {
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("home").FullName);
             StorageContainerIO.Initialize("Norrira");
+            // The voxel types as the game's start loads them (other tests set their own).
+            Norrira_TerrainSystem.LoadContent(_fixture.Game, _fixture.Game.Content, _fixture.Game.GraphicsDevice);
             // The player has turned tutorials off in User Options.
             OptionsIO.Options.ShowTutorials = false;
             GlobalHelpers.worldName = "World01";
@@ -74,16 +78,19 @@ namespace SpaceMiner.Tests
 
         static int _wheel;
 
+        /// <summary>The game's input, which its screen manager reads.</summary>
+        static InputState Input => (InputState)typeof(ScreenManager).GetField("_input", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GlobalHelpers.screenManager);
+
         /// <summary>
         /// One frame of the game's screens with these keys down and the mouse as given: moved by (dx, dy) from
         /// the window's centre where the game keeps it, its wheel turned by wheel notches.
         /// </summary>
-        static void Input(Keys[] keys, bool left = false, int dx = 0, int dy = 0, int wheel = 0)
+        static void Send(Keys[] keys, bool left = false, int dx = 0, int dy = 0, int wheel = 0)
         {
-            var center = (Point)typeof(InputState).GetField("MouseCenter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(InputState.Instance);
+            var center = (Point)typeof(InputState).GetField("MouseCenter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Input);
             _wheel += 120 * wheel;
             _clock += TimeSpan.FromMilliseconds(50);
-            InputState.Instance.Update(Frame, new KeyboardState(keys), new MouseState(center.X + dx, center.Y + dy, _wheel,
+            Input.Update(Frame, new KeyboardState(keys), new MouseState(center.X + dx, center.Y + dy, _wheel,
                 left ? ButtonState.Pressed : ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released));
             GlobalHelpers.screenManager.Update(Frame, false);
         }
@@ -92,7 +99,7 @@ namespace SpaceMiner.Tests
         static void Frames(int count)
         {
             for (int i = 0; i < count; i++)
-                Input(new Keys[0]);
+                Send(new Keys[0]);
         }
 
         /// <summary>One frame with the keys down, then frames with none, each drawn.</summary>
@@ -100,7 +107,7 @@ namespace SpaceMiner.Tests
         {
             for (int i = 0; i < 10; i++)
             {
-                Input(i == 0 ? keys : new Keys[0]);
+                Send(i == 0 ? keys : new Keys[0]);
                 GlobalHelpers.screenManager.Draw(Frame);
             }
         }
@@ -201,7 +208,7 @@ namespace SpaceMiner.Tests
             var player = Player.PlayerOne;
             for (int i = 0; i < 9 && !(player.HotItems.CurrentItem is Pistol); i++)
             {
-                Input(new Keys[0], wheel: 1);
+                Send(new Keys[0], wheel: 1);
                 Frames(1);
             }
             Assert.IsType<Pistol>(player.HotItems.CurrentItem);
@@ -228,9 +235,9 @@ namespace SpaceMiner.Tests
                 float scale = 0.0025f * player.PlayerController.Sensitivity;
                 float yaw = (float)Math.Atan2(-to.X, -to.Z) - camera.RightLeftRotation;
                 float pitch = (float)Math.Atan2(to.Y, new Vector2(to.X, to.Z).Length()) - camera.UpDownRotation;
-                Input(new Keys[0], dx: (int)Math.Round(-yaw / scale), dy: (int)Math.Round(-pitch / scale));
+                Send(new Keys[0], dx: (int)Math.Round(-yaw / scale), dy: (int)Math.Round(-pitch / scale));
                 Frames(1);
-                Input(new Keys[0], left: true);
+                Send(new Keys[0], left: true);
                 Frames(6);
                 Thread.Sleep(20);
                 if (shot == 0)
