@@ -293,5 +293,30 @@ namespace SpaceMiner.Tests
             Assert.Equal(0, VOXWorld.WORLD.VoxelAt(block.Position));
             Assert.Equal(1, player.AvailableTypes("Ferrocrete").Amount);
         }
+
+        [Fact]
+        public void TheInventoryShowsAnItemsInformationAndMovesItFromTheBackpackToTheHotbar()
+        {
+            NewWorld();
+            var player = Player.PlayerOne;
+            Assert.True(player.PersonalStore.Add(ItemFactory.GetItem("Iron Ore", 3)));
+            Press(Keys.I);
+            var inventory = Top<SpaceMiner.Screens.Inventory.InventoryScreen>();
+            var information = (SpaceMiner.Screens.Inventory.InformationScreen)typeof(SpaceMiner.Screens.Inventory.InventoryScreen)
+                .GetField("_information", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(inventory);
+            Press(Keys.Right); // onto the first backpack slot
+            Press(Keys.F2);
+            Assert.True(information.Visible);
+            Assert.Equal("Iron Ore", information.Item.Name);
+            Press(Keys.Escape);
+            Assert.False(information.Visible);
+
+            Press(Keys.Enter);
+            for (int i = 0; i < 3; i++)
+                Press(Keys.Down);
+            Press(Keys.Enter);
+            Assert.Equal(3, player.HotItems.GetAvailableTypes("Iron Ore").Amount);
+            Assert.Equal(0, player.PersonalStore.GetAvailableTypes("Iron Ore").Amount);
+        }
     }
 }
