@@ -139,7 +139,7 @@ namespace SpaceMiner.Tests
         static T Top<T>() where T : class { return GlobalHelpers.screenManager.GetScreens().Last() as T; }
 
         [Fact]
-        public void TheMiniForgeCraftsARecipeFromItsIngredientsAndNotWithoutThem()
+        public void TheMiniForgeAndAPlacedCentriforgeCraftFromTheIngredientsAndNotWithoutThem()
         {
             NewWorld();
             var player = Player.PlayerOne;
@@ -160,6 +160,22 @@ namespace SpaceMiner.Tests
             Press(Keys.Enter);
             Press(Keys.Enter);
             Assert.Equal(1, player.AvailableTypes("Centriforge 4D Fabricator").Amount);
+            Press(Keys.Escape);
+            Press(Keys.Escape);
+
+            // Placed, the Centriforge (processing power 1) makes a Steel Bar
+            var forge = Place<Centriforge>("Centriforge 4D Fabricator", 2);
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Iron Ore", 2)));
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Dark Basalt", 1)));
+            forge.PlayerInteract(player, true);
+            Frames(2);
+            var screen = Top<CraftingScreen>();
+            for (int i = 0; i < 20 && screen.LastCategory != "BARS"; i++)
+                Press(Keys.Right);
+            Press(Keys.Enter);
+            Press(Keys.Enter);
+            Assert.Equal(1, player.AvailableTypes("Steel Bar").Amount);
+            Assert.Equal(0, player.AvailableTypes("Iron Ore").Amount);
         }
 
         [Fact]
