@@ -334,5 +334,32 @@ namespace SpaceMiner.Tests
             Assert.Equal(3, player.HotItems.GetAvailableTypes("Iron Ore").Amount);
             Assert.Equal(0, player.PersonalStore.GetAvailableTypes("Iron Ore").Amount);
         }
+
+        [Fact]
+        public void NanotechMedAndRadAreUsedFromTheHotbarWithTheRightButton()
+        {
+            NewWorld();
+            var player = Player.PlayerOne;
+            player.TakeDamage(3);
+            Assert.True(player.HitPoints < player.MaxHitPoints && player.RadLevel > 0);
+            foreach (var name in new[] { "Nanotech Med", "Nanotech Rad" })
+            {
+                for (int i = 0; i < 9 && player.HotItems.CurrentItem?.Name != name; i++)
+                {
+                    Send(new Keys[0], wheel: 1);
+                    Frames(1);
+                }
+                int count = player.HotItems.GetAvailableTypes(name).Amount;
+                Assert.True(count > 0);
+                Send(new Keys[0]);
+                Input.Update(Frame, new KeyboardState(), new MouseState(Input.CurrentMouseState.X, Input.CurrentMouseState.Y, _wheel,
+                    ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released));
+                GlobalHelpers.screenManager.Update(Frame, false);
+                Frames(2);
+                Assert.Equal(count - 1, player.HotItems.GetAvailableTypes(name).Amount);
+            }
+            Assert.Equal(player.MaxHitPoints, player.HitPoints);
+            Assert.Equal(0, player.RadLevel);
+        }
     }
 }
