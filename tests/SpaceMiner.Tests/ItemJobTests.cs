@@ -361,5 +361,28 @@ namespace SpaceMiner.Tests
             Assert.Equal(player.MaxHitPoints, player.HitPoints);
             Assert.Equal(0, player.RadLevel);
         }
+
+        [Fact]
+        public void APlacedCentriforgeRepairsAWornPickForPartOfItsRecipe()
+        {
+            NewWorld();
+            var player = Player.PlayerOne;
+            var pick = player.GetEquipedItem(GearType.Tool);
+            pick.SetDamage(50);
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Steel Bar", 2)));
+            Assert.True(player.AddToInventory(ItemFactory.GetItem("Copper Bar", 1)));
+            var forge = Place<Centriforge>("Centriforge 4D Fabricator", 2);
+            forge.PlayerInteract(player, true);
+            Frames(2);
+            Press(Keys.E);
+            Assert.NotNull(Top<ItemFixScreen>());
+            for (int i = 0; i < 3 && pick.Damage > 0; i++)
+            {
+                Press(Keys.Enter);
+                Press(Keys.Down);
+            }
+            Assert.Equal(0, pick.Damage);
+            Assert.Equal(1, player.AvailableTypes("Steel Bar").Amount);
+        }
     }
 }
