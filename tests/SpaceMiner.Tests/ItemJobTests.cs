@@ -359,7 +359,8 @@ namespace SpaceMiner.Tests
                 Assert.Equal(count - 1, player.HotItems.GetAvailableTypes(name).Amount);
             }
             Assert.Equal(player.MaxHitPoints, player.HitPoints);
-            Assert.Equal(0, player.RadLevel);
+            // Cleared; the open sky by day adds a trace again in the frames since.
+            Assert.True(player.RadLevel < 0.1f);
         }
 
         [Fact]

@@ -148,7 +148,8 @@ namespace SpaceMiner.Tests
             PrilerelNetworkHandler.NetworkHandler = _client;
             var joinerScreen = new GameplayScreen(GlobalHelpers.screenManager, PlayerIndex.One, false);
             LoadingScreen.LoadJoin(joinerScreen);
-            for (int i = 0; i < 5; i++)
+            // The loading screen asks for the sync once its transition is on, which takes time, not frames.
+            for (var until = DateTime.UtcNow.AddSeconds(3); DateTime.UtcNow < until;)
                 _game.RunOneFrame();
 
             PrilerelNetworkHandler.NetworkHandler = _host;
