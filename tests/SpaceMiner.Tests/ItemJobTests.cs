@@ -385,5 +385,73 @@ namespace SpaceMiner.Tests
             Assert.Equal(0, pick.Damage);
             Assert.Equal(1, player.AvailableTypes("Steel Bar").Amount);
         }
+
+        [Fact]
+        public void TheBotDeployedFromItsItemWithTheTunnelProgramDigsTheTunnelItNames()
+        {
+            var world = NewWorld();
+            var player = Player.PlayerOne;
+            // The bot's item, as the hotbar gets it once the bot at its pilon has been taken.
+            player.HotItems.Add(new BotItem());
+            for (int i = 0; i < 9 && !(player.HotItems.CurrentItem is BotItem); i++)
+            {
+                Send(new Keys[0], wheel: 1);
+                Frames(1);
+            }
+            Send(new Keys[0]);
+            Input.Update(Frame, new KeyboardState(), new MouseState(Input.CurrentMouseState.X, Input.CurrentMouseState.Y, _wheel,
+                ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released));
+            GlobalHelpers.screenManager.Update(Frame, false);
+            Frames(2);
+            Assert.NotNull(Top<BotScreen>());
+            Frames(10);
+            Press(Keys.PageDown); // the first saved program: Tunnel
+            Press(Keys.F5);
+            Assert.Equal(1, world._bots.BotCount);
+            var bot = world._bots.GetBot(0);
+            // Tunnel: move down, then eleven times dig forward, dig up, move forward; then dig up.
+            var start = bot.iPosition + new Vector3i(0, -1, 0);
+            Func<int, int, Vector3i> at = (i, up) => start + new Vector3i((int)Math.Round(bot.facing.X) * i, up, (int)Math.Round(bot.facing.Z) * i);
+            for (int i = 0; i < 2000 && bot.iPosition != at(11, 0); i++)
+                Frames(1);
+            Assert.Equal(at(11, 0), bot.iPosition);
+            Frames(40);
+            for (int i = 0; i <= 11; i++)
+            {
+                Assert.Equal(0, VOXWorld.WORLD.VoxelAt(at(i, 0)));
+                Assert.Equal(0, VOXWorld.WORLD.VoxelAt(at(i, 1)));
+            }
+        }
+
+        [Fact]
+        public void AHunterSpawnedNearThePlayerHuntsAndHurtsHim()
+        {
+            var world = NewWorld();
+            var player = Player.PlayerOne;
+            Frames(10);
+            float health = player.HitPoints;
+            var camera = player.PlayerController.Camera;
+            LifeManager.LifeSystem.HostHandleSpawnRequest(0, camera.position + camera.LookVector * 5 - new Vector3(.5f, 1, .5f), player.UniqueId);
+            var clock = Stopwatch.StartNew();
+            while (player.HitPoints >= health && clock.Elapsed < TimeSpan.FromSeconds(60))
+            {
+                Thread.Sleep(20);
+                Frames(1);
+                GlobalHelpers.screenManager.Draw(Frame);
+            }
+            Assert.IsType<SpaceMiner.GameObjects.Mobs.HunterMob>(world.AIRenderList.FirstOrDefault());
+            Assert.True(player.HitPoints < health);
+        }
+
+        [Fact]
+        public void APlacedLightDiskLightsTheAreaAroundIt()
+        {
+            NewWorld();
+            var player = Player.PlayerOne;
+            Func<int> red = () => (VOXWorld.WORLD.LightLevelAt(player.Position) >> 12) & 0xF;
+            Assert.Equal(0, red());
+            Place<LightDisk>("Red Light", 2);
+            Assert.True(red() > 10);
+        }
     }
 }

@@ -332,7 +332,7 @@ namespace SpaceMiner.Screens
                 Select(button);
             if (clicked)
                 Press(button);
-            return true;
+            return clicked || MouseMoved;
         }
 
         /// <summary>
