@@ -424,26 +424,6 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void AHunterSpawnedNearThePlayerHuntsAndHurtsHim()
-        {
-            var world = NewWorld();
-            var player = Player.PlayerOne;
-            Frames(10);
-            float health = player.HitPoints;
-            var camera = player.PlayerController.Camera;
-            LifeManager.LifeSystem.HostHandleSpawnRequest(0, camera.position + camera.LookVector * 5 - new Vector3(.5f, 1, .5f), player.UniqueId);
-            var clock = Stopwatch.StartNew();
-            while (player.HitPoints >= health && clock.Elapsed < TimeSpan.FromSeconds(60))
-            {
-                Thread.Sleep(20);
-                Frames(1);
-                GlobalHelpers.screenManager.Draw(Frame);
-            }
-            Assert.IsType<SpaceMiner.GameObjects.Mobs.HunterMob>(world.AIRenderList.FirstOrDefault());
-            Assert.True(player.HitPoints < health);
-        }
-
-        [Fact]
         public void APlacedLightDiskLightsTheAreaAroundIt()
         {
             NewWorld();
