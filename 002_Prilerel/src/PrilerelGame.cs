@@ -12,7 +12,8 @@ namespace Prilerel {
 	/// </summary>
 	public abstract class PrilerelGame : SMasterGame {
 		private readonly GraphicsDeviceManager _graphics;
-		private bool _resetPending;
+		// the screens up when the reset was asked for; screens added after it stay, above the main menu
+		private GameScreen[] _resetScreens;
 		private ScreenManager _screenManager;
 
 		/// <summary>
@@ -72,14 +73,16 @@ namespace Prilerel {
 		/// inside a screen's update, reset once.
 		/// </summary>
 		public virtual void ResetGame() {
-			_resetPending = true;
+			_resetScreens ??= _screenManager.GetScreens();
 		}
 
 		protected override void Update(GameTime gameTime) {
-			if (_resetPending) {
-				_resetPending = false;
+			if (_resetScreens != null) {
+				GameScreen[] screens = _resetScreens;
+				_resetScreens = null;
 				CleanupResources();
-				_screenManager.ClearScreens(true);
+				foreach (GameScreen screen in screens)
+					_screenManager.RemoveScreen(screen);
 				ShowMainMenu();
 			}
 			base.Update(gameTime);
@@ -92,7 +95,7 @@ namespace Prilerel {
 
 		private void ShowMainMenu() {
 			_screenManager.DrawCursor = true;
-			_screenManager.AddScreen(LookAndFeel.MenuManager.GetMainMenu(), GlobalHelpers.ControllingPlayer);
+			_screenManager.AddScreen(LookAndFeel.MenuManager.GetMainMenu(), GlobalHelpers.ControllingPlayer, true);
 		}
 	}
 }

@@ -67,7 +67,7 @@ namespace Prilerel.Network {
 		/// <summary>
 		/// Adds what arrived since the last call to the end of the list; the list is not cleared.
 		/// </summary>
-		public void ReceiveMessages(List<NetworkMessage> into) {
+		public virtual void ReceiveMessages(List<NetworkMessage> into) {
 			lock (_received) {
 				into.AddRange(_received);
 				_received.Clear();

@@ -101,15 +101,15 @@ namespace Prilerel.Screens {
 		}
 
 		/// <summary>
-		/// Pushes a screen; null accepts input from any player.
+		/// Pushes a screen, or with below puts it under the others; null accepts input from any player.
 		/// </summary>
-		public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer) {
+		public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer, bool below = false) {
 			screen.ControllingPlayer = controllingPlayer;
 			screen.ScreenManager = this;
 			screen.IsExiting = false;
 			if (_isInitialized)
 				screen.LoadContent();
-			_screens.Add(screen);
+			_screens.Insert(below ? 0 : _screens.Count, screen);
 		}
 
 		/// <summary>

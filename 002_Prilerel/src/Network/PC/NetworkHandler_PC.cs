@@ -110,7 +110,7 @@ namespace Prilerel.Network.PC {
 			foreach (PeerConnection link in links)
 				link.Close();
 			// what the ended session left unread is dropped
-			ReceiveMessages(new List<NetworkMessage>());
+			base.ReceiveMessages(new List<NetworkMessage>());
 			if (wasClient)
 				ResetTHISGamer();
 		}
@@ -336,7 +336,18 @@ namespace Prilerel.Network.PC {
 				}
 			}
 			StopNetwork();
-			Deliver(new NetworkMessage { Code = NetCode.Reset });
+			Deliver(new NetworkMessage { Code = NetCode.Reset, Object = "The connection to the host was lost." });
+		}
+
+		/// <summary>
+		/// The game's handler hands a lost session (Closed's Reset, which names why) to a running world, which says so.
+		/// </summary>
+		public override void ReceiveMessages(List<NetworkMessage> into) {
+			int from = into.Count;
+			base.ReceiveMessages(into);
+			NetworkMessage lost = into.Skip(from).FirstOrDefault(m => m.Code == NetCode.Reset && m.Object is string);
+			if (lost != null && NetworkHandler == this && SpaceMiner.GameWorld.GAMEWORLD != null)
+				SpaceMiner.GameWorld.GAMEWORLD.SessionEnded((string)lost.Object);
 		}
 
 		void SendToLinks(byte[] packet, PeerConnection except) {
