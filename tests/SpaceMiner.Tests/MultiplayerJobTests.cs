@@ -8,6 +8,9 @@ using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using CaldeLix.EntityObjects;
+using CaldeLix.Networking.Mobs;
+using CaldeLix.WorldModel;
 using Prilerel;
 using Prilerel.GameObjects;
 using Prilerel.IO;
@@ -212,6 +215,55 @@ namespace SpaceMiner.Tests
             ClientGets(NetCode.Reset);
             Assert.False(_client.IsNetworkGame);
             RunUntil(() => _host.GetAllGamers().Count == 1 && !InWorld(avatar));
+        }
+
+        [Fact]
+        public void AMobSpawnedForTheJoinerIsItsAndFollowsItsUpdatesOnTheHost()
+        {
+            HostAndJoin();
+            RequestSync();
+            int uniqueId = SyncUniqueID.UnPackMessage(ClientGets(NetCode.SyncUniqueID));
+            Vector3 standing = Player.PlayerOne.Position;
+
+            // the joiner's world spawns a mob: the host makes it, owned by the joiner, and tells everyone
+            ClientSends(MobSpawnRequestMsg.PackMessage(0, new Vector3i((int)standing.X + 3, (int)standing.Y, (int)standing.Z), uniqueId));
+            var spawned = MobSpawnMsg.UnPack(ClientGets(NetCode.MobSpawn));
+            Assert.Equal(uniqueId, spawned.ownerID);
+            EntityBase mob = LifeManager.LifeSystem.Imp_FindEnity(spawned.mobID);
+
+            // the joiner moves it, as its LifeManager sends it: the host's copy follows
+            Vector3 to = spawned.position + new Vector3(2, 0, 1);
+            var buffer = new DynamicCustomBinaryBuffer(MobUpdateMsg.MSGPackLength);
+            buffer.Write(spawned.mobID);
+            buffer.Write(uniqueId);
+            buffer.Write(to);
+            ClientSends(new NetworkMessage { Code = NetCode.MobUpdate, Buffer = buffer, Broadcast = true });
+            RunUntil(() => Vector3.Distance(mob.Position, to) < 0.1f);
+        }
+
+        /// <summary>The game plays the joiner here: its world runs on the client handler when the host goes.</summary>
+        [Fact]
+        public void AJoinerWhoLosesTheHostIsToldDisconnectedOverTheMainMenu()
+        {
+            HostAndJoin();
+            PrilerelNetworkHandler.NetworkHandler = _client;
+            // the fixture's game is not run by GameManager, so its reset is pointed at it here
+            var running = typeof(GameManager).GetField("_game", BindingFlags.NonPublic | BindingFlags.Static);
+            running.SetValue(null, _game);
+            try
+            {
+                _host.StopNetwork();
+                RunUntil(() => GlobalHelpers.screenManager.GetScreens().OfType<MainMenu>().Any());
+            }
+            finally
+            {
+                running.SetValue(null, null);
+            }
+            GameScreen[] screens = GlobalHelpers.screenManager.GetScreens();
+            Assert.Equal(2, screens.Length);
+            Assert.IsType<MainMenu>(screens[0]);
+            Assert.IsType<MessageBox>(screens[1]);
+            Assert.False(_client.IsNetworkGame);
         }
 
         [Fact]
