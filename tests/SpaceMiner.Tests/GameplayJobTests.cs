@@ -239,5 +239,40 @@ namespace SpaceMiner.Tests
             Assert.True(new AwardListIO().Load(world));
             Assert.True(new TutorialListIO().Load(world));
         }
+
+        [Fact]
+        public void AfterSixHundredSecondsOfPlayTheWorldAutosavesOnlyWhenPaid()
+        {
+            string file = Path.Combine(_world.Home, "SavedGames", "Norrira", "Norrira", "AllPlayers", GameWorld.GAMEWORLD.WorldName, "WorldInfo.xm");
+            var step = new GameTime(TimeSpan.FromMinutes(30), TimeSpan.FromSeconds(0.1));
+            // Ten minutes at midnight with the clock stopped; a respawn first renews air and health.
+            Action tenMinutes = () =>
+            {
+                Me.Respawn();
+                _world.Until(() => GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Any() && Me.HitPoints > 0, 30);
+                GameWorld.ResetRespawn();
+                GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Single().ExitScreen();
+                _world.Frames(10);
+                GameWorld.GAMEWORLD.gameplayTime = GameWorld.GAMEWORLD.gameplayTime.Date;
+                for (int i = 0; i < 6010; i++)
+                    GameWorld.GAMEWORLD.Update(step, true, false);
+                _world.Until(() => !GameWorld.GAMEWORLD.IsSaving, 30);
+            };
+            File.Delete(file);
+            try
+            {
+                GameWorld.TIMEFACTOR = 0;
+                tenMinutes();
+                Assert.False(File.Exists(file));
+                Guide.SimulateTrialMode = false;
+                tenMinutes();
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+                GameWorld.TIMEFACTOR = 60;
+            }
+            Assert.True(File.Exists(file));
+        }
     }
 }
