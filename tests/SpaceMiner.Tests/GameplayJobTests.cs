@@ -157,6 +157,32 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void WithTheGravityBootsTheUpArrowMakesTheWallAheadTheFloor()
+        {
+            var input = new InputState();
+            Action<Keys> press = key =>
+            {
+                input.Update(Frame, new KeyboardState(key), new MouseState());
+                Me.HandleInput(Frame, input, PlayerIndex.One);
+                input.Update(Frame, new KeyboardState(), new MouseState());
+                Me.HandleInput(Frame, input, PlayerIndex.One);
+            };
+            // Down browses the suit's subsystems to the boots, Enter selects them.
+            bool selected = false;
+            for (int i = 0; i < 9 && !(Me.SubSystem.GetItem(out selected) is SpaceMiner.GameObjects.Items.GravityBoots); i++)
+                press(selected ? Keys.Enter : Keys.Down);
+            if (!selected)
+                press(Keys.Enter);
+            Me.PlayerController.Camera.RightLeftRotation = 0;
+            Vector3 ahead = Me.PlayerController.PersonalForward;
+            press(Keys.Up);
+            Assert.Equal(ahead, Me.PlayerController.PersonalDown);
+            press(Keys.Enter);
+            Me.ApplyGravity(GravityShift.Normal);
+            Assert.Equal(Vector3.Down, Me.PlayerController.PersonalDown);
+        }
+
+        [Fact]
         public void ABlockFromTheHotbarIsPlacedWhereAimedAndLeavesTheHotbar()
         {
             var pick = (SpaceMiner.GameObjects.Items.BasicMinerTool)Me.GetEquipedItem(GearType.Tool);
