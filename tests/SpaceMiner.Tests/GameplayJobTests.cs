@@ -167,7 +167,10 @@ namespace SpaceMiner.Tests
                 input.Update(Frame, new KeyboardState(), new MouseState());
                 Me.HandleInput(Frame, input, PlayerIndex.One);
             };
-            // Down browses the suit's subsystems to the boots, Enter selects them.
+            // A respawn kit has other boots. Down browses the suit's subsystems to the boots, Enter
+            // selects them.
+            Me.Equip((Gear)ItemFactory.GetItem(ItemNames.GravityBoots1), false);
+            Me.SubSystem.UpdateItems();
             bool selected = false;
             for (int i = 0; i < 9 && !(Me.SubSystem.GetItem(out selected) is SpaceMiner.GameObjects.Items.GravityBoots); i++)
                 press(selected ? Keys.Enter : Keys.Down);
