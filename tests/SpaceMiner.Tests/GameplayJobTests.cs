@@ -157,6 +157,35 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void WithTheGravityBootsTheUpArrowMakesTheWallAheadTheFloor()
+        {
+            var input = new InputState();
+            Action<Keys> press = key =>
+            {
+                input.Update(Frame, new KeyboardState(key), new MouseState());
+                Me.HandleInput(Frame, input, PlayerIndex.One);
+                input.Update(Frame, new KeyboardState(), new MouseState());
+                Me.HandleInput(Frame, input, PlayerIndex.One);
+            };
+            // A respawn kit has other boots. Down browses the suit's subsystems to the boots, Enter
+            // selects them.
+            Me.Equip((Gear)ItemFactory.GetItem(ItemNames.GravityBoots1), false);
+            Me.SubSystem.UpdateItems();
+            bool selected = false;
+            for (int i = 0; i < 9 && !(Me.SubSystem.GetItem(out selected) is SpaceMiner.GameObjects.Items.GravityBoots); i++)
+                press(selected ? Keys.Enter : Keys.Down);
+            if (!selected)
+                press(Keys.Enter);
+            Me.PlayerController.Camera.RightLeftRotation = 0;
+            Vector3 ahead = Me.PlayerController.PersonalForward;
+            press(Keys.Up);
+            Assert.Equal(ahead, Me.PlayerController.PersonalDown);
+            press(Keys.Enter);
+            Me.ApplyGravity(GravityShift.Normal);
+            Assert.Equal(Vector3.Down, Me.PlayerController.PersonalDown);
+        }
+
+        [Fact]
         public void ABlockFromTheHotbarIsPlacedWhereAimedAndLeavesTheHotbar()
         {
             var pick = (SpaceMiner.GameObjects.Items.BasicMinerTool)Me.GetEquipedItem(GearType.Tool);
@@ -238,6 +267,41 @@ namespace SpaceMiner.Tests
             Assert.True(new BotIOList().Load(world));
             Assert.True(new AwardListIO().Load(world));
             Assert.True(new TutorialListIO().Load(world));
+        }
+
+        [Fact]
+        public void AfterSixHundredSecondsOfPlayTheWorldAutosavesOnlyWhenPaid()
+        {
+            string file = Path.Combine(_world.Home, "SavedGames", "Norrira", "Norrira", "AllPlayers", GameWorld.GAMEWORLD.WorldName, "WorldInfo.xm");
+            var step = new GameTime(TimeSpan.FromMinutes(30), TimeSpan.FromSeconds(0.1));
+            // Ten minutes at midnight with the clock stopped; a respawn first renews air and health.
+            Action tenMinutes = () =>
+            {
+                Me.Respawn();
+                _world.Until(() => GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Any() && Me.HitPoints > 0, 30);
+                GameWorld.ResetRespawn();
+                GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Single().ExitScreen();
+                _world.Frames(10);
+                GameWorld.GAMEWORLD.gameplayTime = GameWorld.GAMEWORLD.gameplayTime.Date;
+                for (int i = 0; i < 6010; i++)
+                    GameWorld.GAMEWORLD.Update(step, true, false);
+                _world.Until(() => !GameWorld.GAMEWORLD.IsSaving, 30);
+            };
+            File.Delete(file);
+            try
+            {
+                GameWorld.TIMEFACTOR = 0;
+                tenMinutes();
+                Assert.False(File.Exists(file));
+                Guide.SimulateTrialMode = false;
+                tenMinutes();
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+                GameWorld.TIMEFACTOR = 60;
+            }
+            Assert.True(File.Exists(file));
         }
     }
 }
