@@ -13,7 +13,7 @@ namespace SpaceMiner.Screens
         public override void LoadContent()
         {
             _backGlass = Content.Load<Texture2D>("Sniper");
-            _reticleEnhancement = Content.Load<Texture2D>("Hud\\Outter_rings1");
+            _reticleEnhancement = Content.Load<Texture2D>("HUD\\Outter_Rings1");
             _reticlePosition = new Vector2(540, 284) * Scale;
             base.LoadContent();
         }
