@@ -199,6 +199,29 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void HostAndJoinerSeeEachOtherMove()
+        {
+            HostAndJoin();
+            RequestSync();
+            int uniqueId = SyncUniqueID.UnPackMessage(ClientGets(NetCode.SyncUniqueID));
+            var avatar = (Player)_host.GetAllGamers().Single(g => !g.IsHost).Tag;
+            Assert.Equal(uniqueId, avatar.UniqueId);
+
+            // the host's moves reach the joiner under the host's id
+            Assert.Equal(Player.PlayerOne.UniqueId, PlayerUpdateMessage.UnPackMessage(ClientGets(NetCode.PlayerUpdate), new GameTime()).PlayerUniqueId);
+
+            // the joiner's moves move the host's one copy of him
+            Vector3 to = avatar.Position + new Vector3(2, 0, 1);
+            var update = PlayerUpdateMessage.PackMessage(uniqueId, to, Vector3.Zero, 0.5f);
+            update.Broadcast = true;
+            _client.SendMessageIO(update);
+            RunUntil(() => Vector3.Distance(avatar.Position, to) < 0.1f);
+            var avatars = new WorldAvatarListSnapShot();
+            WorldAvatarList.WorldAvatars.CopyList(avatars);
+            Assert.Single(Enumerable.Range(0, avatars.Length), i => avatars.UnsafeAccess(i).Gamer == avatar.Gamer);
+        }
+
+        [Fact]
         public void AKickedJoinerIsRemovedOnBothSides()
         {
             HostAndJoin();

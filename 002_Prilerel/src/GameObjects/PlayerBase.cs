@@ -41,7 +41,10 @@ namespace Prilerel.GameObjects
         public AvatarAnimation avatarAnimation;
 
         public override PrilerelNetworkGamer Gamer { get; set; }
-        public override int UniqueId { get; set; }
+        /// <summary>
+        /// A player's unique id is its gamer's, which the host hands out (PlayerSystem files players under it).
+        /// </summary>
+        public override int UniqueId { get { return Gamer != null ? Gamer.UniqueID : 0; } set { } }
         public override bool CacheLocationInWorld { get { return false; } }
         public override string StringTag { get { return GamerTag; } }
 

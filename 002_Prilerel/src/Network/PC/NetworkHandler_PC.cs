@@ -279,7 +279,8 @@ namespace Prilerel.Network.PC {
 				byte id = 1;
 				while (_gamers.ContainsKey(id))
 					id++;
-				var gamer = new NetworkGamer_PC(gamertag, id);
+				// the host hands out the unique id at once, so the joiner's player is filed under it from the join sync on
+				var gamer = new NetworkGamer_PC(gamertag, id) { UniqueID = HostIO.HostInfo.GetUniqueId(gamertag) };
 				// a kicked gamer's link is closed: it leaves the session like one that quit, and its game resets
 				gamer.XNAGamer.Kicked += (sender, e) => link.Close();
 				link.Send(Write(Packet.Welcome, w => {
