@@ -15,6 +15,8 @@ using Prilerel;
 using Prilerel.GameObjects;
 using Prilerel.IO;
 using Prilerel.Network;
+using Prilerel.Network.IO;
+using Prilerel.Network.NetworkMessages;
 using Prilerel.Network.NetMessages;
 using Prilerel.Network.PC;
 using Prilerel.Primitive;
@@ -238,6 +240,47 @@ namespace SpaceMiner.Tests
             ClientGets(NetCode.Reset);
             Assert.False(_client.IsNetworkGame);
             RunUntil(() => _host.GetAllGamers().Count == 1 && !InWorld(avatar));
+        }
+
+        bool Joins()
+        {
+            bool? joined = null;
+            _client.JoinGame(_client.GetSessionList().List.Single(), ok => joined = ok);
+            RunUntil(() => joined.HasValue);
+            return joined.Value;
+        }
+
+        /// <summary>The host's player list, as its A and X and the ban's confirm call it.</summary>
+        [Fact]
+        public void TheHostsPlayerListLetsAWatchingJoinerPlayAndBansAndUnbansHim()
+        {
+            HostAndJoin();
+            RequestSync();
+            ClientGets(NetCode.BiomeTypeLog);
+            PrilerelNetworkGamer joiner = _host.GetAllGamers().Single(g => !g.IsHost);
+            var hostMenu = new HostMenu(GameWorld.GAMEWORLD);
+            GameWorld.AddScreen(hostMenu);
+            var index = typeof(MenuScreen).GetProperty("MenuIndex", BindingFlags.NonPublic | BindingFlags.Instance);
+            void Call(string name, params object[] args) => typeof(HostMenu).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(hostMenu, args);
+
+            // a joiner only watches until the host lets him play
+            Assert.True(((Player)joiner.Tag).IsObserver);
+            index.SetValue(hostMenu, 1);
+            Call("OnSelect", PlayerIndex.One, false);
+            Assert.Equal(ObserverMode.Off, ObserverMessage.UnPack(ClientGets(NetCode.ObserveSet)));
+            Assert.Equal(ObserverMode.Off, ObserverModeIO.GetObserverMode(joiner.Gamertag));
+
+            // banned: he is kicked and refused until X on his name in the banned crew
+            Call("BanPlayer", joiner);
+            ClientGets(NetCode.Reset);
+            RunUntil(() => _host.GetAllGamers().Count == 1);
+            Assert.False(Joins());
+            var entries = (List<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hostMenu);
+            RunUntil(() => entries.Last().Text == joiner.Gamertag && (int)index.GetValue(hostMenu) == 0);
+            index.SetValue(hostMenu, entries.Count - 1);
+            Call("OnXPressed", PlayerIndex.One);
+            Assert.Empty(HostIO.GetBannedPlayers());
+            Assert.True(Joins());
         }
 
         [Fact]
