@@ -156,33 +156,58 @@ namespace SpaceMiner.Tests
             Assert.Equal(slot, Me.HotItems.CurrentIndex);
         }
 
+        static readonly InputState Input = new InputState();
+
+        static void Press(Keys key)
+        {
+            Input.Update(Frame, new KeyboardState(key), new MouseState());
+            Me.HandleInput(Frame, Input, PlayerIndex.One);
+            Input.Update(Frame, new KeyboardState(), new MouseState());
+            Me.HandleInput(Frame, Input, PlayerIndex.One);
+        }
+
+        /// <summary>Wears the gear, then Down browses the suit's subsystems to it and Enter selects it.</summary>
+        static void Select<T>(string gear) where T : Gear
+        {
+            Me.Equip((Gear)ItemFactory.GetItem(gear), false);
+            Me.SubSystem.UpdateItems();
+            bool selected = false;
+            for (int i = 0; i < 9 && !(Me.SubSystem.GetItem(out selected) is T); i++)
+                Press(selected ? Keys.Enter : Keys.Down);
+            if (!selected)
+                Press(Keys.Enter);
+        }
+
         [Fact]
         public void WithTheGravityBootsTheUpArrowMakesTheWallAheadTheFloor()
         {
-            var input = new InputState();
-            Action<Keys> press = key =>
-            {
-                input.Update(Frame, new KeyboardState(key), new MouseState());
-                Me.HandleInput(Frame, input, PlayerIndex.One);
-                input.Update(Frame, new KeyboardState(), new MouseState());
-                Me.HandleInput(Frame, input, PlayerIndex.One);
-            };
-            // A respawn kit has other boots. Down browses the suit's subsystems to the boots, Enter
-            // selects them.
-            Me.Equip((Gear)ItemFactory.GetItem(ItemNames.GravityBoots1), false);
-            Me.SubSystem.UpdateItems();
-            bool selected = false;
-            for (int i = 0; i < 9 && !(Me.SubSystem.GetItem(out selected) is SpaceMiner.GameObjects.Items.GravityBoots); i++)
-                press(selected ? Keys.Enter : Keys.Down);
-            if (!selected)
-                press(Keys.Enter);
+            // A respawn kit has other boots.
+            Select<SpaceMiner.GameObjects.Items.GravityBoots>(ItemNames.GravityBoots1);
             Me.PlayerController.Camera.RightLeftRotation = 0;
             Vector3 ahead = Me.PlayerController.PersonalForward;
-            press(Keys.Up);
+            Press(Keys.Up);
             Assert.Equal(ahead, Me.PlayerController.PersonalDown);
-            press(Keys.Enter);
+            Press(Keys.Enter);
             Me.ApplyGravity(GravityShift.Normal);
             Assert.Equal(Vector3.Down, Me.PlayerController.PersonalDown);
+        }
+
+        [Fact]
+        public void AJetpackSuitLiftsThePlayerWhileLeftShiftIsHeldAndBurnsAir()
+        {
+            Select<SpaceMiner.GameObjects.Items.BodyArmor>("Prospector Mk. II");
+            Vector3 start = Me.Position;
+            float air = Me.GetHoursOfAir();
+            for (int i = 0; i < 60; i++)
+            {
+                Input.Update(Frame, new KeyboardState(Keys.LeftShift), new MouseState());
+                Me.HandleInput(Frame, Input, PlayerIndex.One);
+                Me.PlayerController.Update(Frame);
+            }
+            Input.Update(Frame, new KeyboardState(), new MouseState());
+            Assert.True(Me.Position.Y > start.Y + 1);
+            Assert.True(Me.GetHoursOfAir() < air);
+            Me.PlayerController.SetPosition(start, true);
         }
 
         [Fact]
