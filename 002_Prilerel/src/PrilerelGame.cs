@@ -1,4 +1,5 @@
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Prilerel.Audio;
 using Prilerel.IO;
 using Prilerel.Screens;
@@ -46,10 +47,43 @@ namespace Prilerel {
 			// The XACT project is named after the game (Content\Audio\Norrira.xgs, .xwb, .xsb).
 			AudioManager.Initialize(Content.RootDirectory, GameName);
 			StorageContainerIO.Initialize(GameName);
+			ApplySavedResolution();
 			GlobalHelpers.screenHeight = GraphicsDevice.Viewport.Height;
 			GameScreen.Scale = GlobalHelpers.GameScale = GraphicsDevice.Viewport.Height / 720f;
 			LoadResources();
 			ShowMainMenu();
+		}
+
+		/// <summary>
+		/// The options' resolution (the Options file at the container root, plain XML) takes effect at start,
+		/// as the resolution dialog says video changes need a restart.
+		/// </summary>
+		void ApplySavedResolution() {
+			string resolution = null;
+			StorageContainerIO.UseStorageContainer((sc, state) => {
+				if (sc == null || !sc.CheckFileExists("Options.xm"))
+					return false;
+				try {
+					using (var file = sc.SC.OpenFile("Options.xm", System.IO.FileMode.Open))
+						resolution = (string)System.Xml.Linq.XDocument.Load(file).Root.Element("Resolution");
+				} catch (System.Exception e) {
+					Logger.Log(e);
+				}
+				return true;
+			}, null);
+			if (resolution == null)
+				return;
+			int width = 0, height = 0;
+			bool fullScreen = false;
+			ResolutionHelper.Set(resolution, ref width, ref height, ref fullScreen);
+			if (fullScreen) {
+				width = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width;
+				height = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height;
+			}
+			_graphics.PreferredBackBufferWidth = width;
+			_graphics.PreferredBackBufferHeight = height;
+			_graphics.IsFullScreen = fullScreen;
+			_graphics.ApplyChanges();
 		}
 
 		protected override void UnloadContent() {
