@@ -384,6 +384,26 @@ namespace SpaceMiner.Tests
             }
             Assert.Equal(0, pick.Damage);
             Assert.Equal(1, player.AvailableTypes("Steel Bar").Amount);
+
+            // Reclaim (Right switches the mode) takes a worn spare pick from the backpack for
+            // part of its recipe: 75% of each material, less its 20% wear.
+            var spare = ItemFactory.GetItem(pick.Name);
+            spare.SetDamage(20);
+            Assert.True(player.PersonalStore.Add(spare));
+            var recipe = RecipeCodex.Codex.Properties[pick.Name];
+            var before = recipe.Items.ToDictionary(m => m.Item, m => player.AvailableTypes(m.Item).Amount);
+            Press(Keys.Right);
+            var list = (ScrollList)typeof(CentriforgeScreen).GetProperty("ItemList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Top<ItemFixScreen>());
+            for (int i = 0; i < 30 && (list.SelectedItem as RepairEntry)?.Item != spare; i++)
+                Press(Keys.Down);
+            Press(Keys.Enter);
+            Assert.NotNull(Top<Prilerel.Screens.Menu.MessageBox>());
+            Press(Keys.Enter); // Yes
+            Assert.NotNull(Top<ItemFixScreen>());
+            Assert.DoesNotContain(spare, player.GetItems());
+            Assert.True(recipe.Items.Sum(m => (int)(m.Amount * 0.8f * 0.75f / recipe.Amount)) > 0);
+            foreach (var mat in recipe.Items)
+                Assert.Equal(before[mat.Item] + (int)(mat.Amount * 0.8f * 0.75f / recipe.Amount), player.AvailableTypes(mat.Item).Amount);
         }
 
         [Fact]
@@ -432,6 +452,27 @@ namespace SpaceMiner.Tests
             Assert.Equal(0, red());
             Place<LightDisk>("Red Light", 2);
             Assert.True(red() > 10);
+        }
+
+        [Fact]
+        public void PlacedVenatorEggsHatchAHunterBesideThemWhileThePlayerIsNear()
+        {
+            NewWorld();
+            // Placed as the P.I.C.K. places them (WorldItems.SetVoxel), the eggs are a nest of the life manager,
+            // which tries to hatch a hunter every 5 to 10 s while a player is within 50 m (no nest of this
+            // world's terrain is that near).
+            var eggs = Place<VoxelStackItem>("Venator Eggs", 3);
+            var nest = new Vector2(eggs.Position.X + .5f, eggs.Position.Z + .5f);
+            EntityBase hunter = null;
+            for (int i = 0; i < 3000 && hunter == null; i++)
+            {
+                Frames(1);
+                Thread.Sleep(1);
+                // the life manager's list of mobs, as the game's draw takes it
+                hunter = LifeManager.LifeSystem.GetRenderList().FirstOrDefault(m => m.worldAvatar == null);
+            }
+            Assert.IsType<SpaceMiner.GameObjects.Mobs.HunterMob>(hunter);
+            Assert.True(Vector2.Distance(nest, new Vector2(hunter.Position.X, hunter.Position.Z)) < 2.5f, hunter.Position + " hatched away from the nest " + eggs.Position);
         }
     }
 }

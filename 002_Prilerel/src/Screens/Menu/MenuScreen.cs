@@ -317,6 +317,14 @@ namespace Prilerel.Screens.Menu {
 		/// </summary>
 		protected virtual void DrawScreen(GameTime gameTime) {
 			DrawMenu(gameTime);
+			DrawMouseButtons(gameTime);
+		}
+
+		/// <summary>
+		/// The mouse buttons (the close box, a screen's image buttons), for a screen that draws
+		/// itself without the base DrawScreen.
+		/// </summary>
+		protected void DrawMouseButtons(GameTime gameTime) {
 			foreach (var button in _mouseButtons)
 				button.Draw(this, gameTime);
 		}
