@@ -385,14 +385,17 @@ namespace SpaceMiner.Tests
             Assert.Equal(0, pick.Damage);
             Assert.Equal(1, player.AvailableTypes("Steel Bar").Amount);
 
-            // Reclaim (Right switches the mode) takes a worn spare pick from the backpack for
-            // part of its recipe: 75% of each material, less its 20% wear.
+            // Reclaim (its button clicked) takes a worn spare pick from the backpack for part of
+            // its recipe: 75% of each material, less its 20% wear.
             var spare = ItemFactory.GetItem(pick.Name);
             spare.SetDamage(20);
             Assert.True(player.PersonalStore.Add(spare));
             var recipe = RecipeCodex.Codex.Properties[pick.Name];
             var before = recipe.Items.ToDictionary(m => m.Item, m => player.AvailableTypes(m.Item).Amount);
-            Press(Keys.Right);
+            var reclaim = (Prilerel.Screens.Menu.MouseButton)typeof(ItemFixScreen).GetField("_reclaimButton", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Top<ItemFixScreen>());
+            var center = (Point)typeof(InputState).GetField("MouseCenter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Input);
+            Send(new Keys[0], true, reclaim.Bounds.Center.X - center.X, reclaim.Bounds.Center.Y - center.Y);
+            Frames(1);
             var list = (ScrollList)typeof(CentriforgeScreen).GetProperty("ItemList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Top<ItemFixScreen>());
             for (int i = 0; i < 30 && (list.SelectedItem as RepairEntry)?.Item != spare; i++)
                 Press(Keys.Down);

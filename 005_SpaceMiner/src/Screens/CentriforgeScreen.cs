@@ -280,9 +280,6 @@ namespace SpaceMiner.Screens
             }
 
             Draw(SpriteBatch, gameTime);
-            // The close box and a subclass's image buttons (Repair and Reclaim), which the mouse
-            // clicks; the base DrawScreen, which would draw them, is not called.
-            DrawMouseButtons(gameTime);
         }
 
         protected abstract void Draw(SpriteBatch spriteBatch, GameTime gameTime);

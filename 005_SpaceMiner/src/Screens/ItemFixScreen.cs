@@ -429,12 +429,9 @@ namespace SpaceMiner.Screens
             var playerIndex = ControllingPlayer.Value;
 
 
-            // Either shoulder button, or Left/Right on the keyboard as the crafting screen's
-            // category bumper takes them, toggles between the two modes and consumes the input.
+            // Either shoulder button toggles between the two modes and consumes the input.
             if (input.IsNewButtonPress(Buttons.RightShoulder, playerIndex) ||
-                input.IsNewButtonPress(Buttons.LeftShoulder, playerIndex) ||
-                input.IsNewKeyPress(Keys.Right, playerIndex) ||
-                input.IsNewKeyPress(Keys.Left, playerIndex))
+                input.IsNewButtonPress(Buttons.LeftShoulder, playerIndex))
             {
                 SetMode(_screenMode == ScreenMode.Reclaim
                     ? ScreenMode.Repair

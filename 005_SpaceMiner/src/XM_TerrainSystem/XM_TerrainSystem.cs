@@ -89,25 +89,20 @@ namespace SpaceMiner.XM_TerrainSystem
 
         public override void SyncItems(VLockData vlock, List<Vector3i> mobSpawnPoints, List<Vector3i> itemVects)
         {
-            // The nests are the mob-spawn voxels (Venator Eggs) of the vlock as it stands after the
-            // change log: the generator's own nests (mobSpawnPoints) less the eggs a player has dug
-            // out, plus the eggs a player has placed, so a nest that was mined stays gone and a
-            // placed one hatches again once its vlock is rebuilt (a reload, or a return from afar).
-            bool[] isMobSpawn = VET_TerrainSystem._voxelCodex.IsMobSpawn;
-            byte[] data = vlock.VoxelData;
-            List<MobSpawnPoint> spawnPoints = null;
-            for (int i = 0; i < data.Length; i++)
+            if (mobSpawnPoints.Count > 0)
             {
-                if (data[i] == 0 || !isMobSpawn[data[i]])
-                    continue;
-                if (spawnPoints == null)
-                    spawnPoints = new List<MobSpawnPoint>();
-                // Spawn points loaded from a chunk become nest-hunter spawns that are not
-                // anchored to a nest.
-                spawnPoints.Add(new MobSpawnPointNestHunter(new Vector3i(vlock.VLockX * 16 + (i & 15), i >> 8, vlock.VLockZ * 16 + ((i >> 4) & 15)), false));
+                if (mobSpawnPoints.Count != 0)
+                {
+                    List<MobSpawnPoint> spawnPoints = new List<MobSpawnPoint>();
+                    foreach (Vector3i spawn in mobSpawnPoints)
+                    {
+                        // Spawn points loaded from a chunk become nest-hunter spawns that are not
+                        // anchored to a nest.
+                        spawnPoints.Add(new MobSpawnPointNestHunter(spawn, false)); // This excludes the nest as an anchored location
+                    }
+                    LifeManager.LifeSystem.AddMobSpawnPoints(spawnPoints);
+                }
             }
-            if (spawnPoints != null)
-                LifeManager.LifeSystem.AddMobSpawnPoints(spawnPoints);
             if (itemVects.Count > 0)
             {
                 SpaceMiner.GameWorld.GAMEWORLD.WorldItems.SyncLights(vlock, itemVects);

@@ -309,24 +309,17 @@ namespace Prilerel.Screens.Menu {
 		public override void Draw(GameTime gameTime) {
 			SpriteBatch.Begin();
 			DrawScreen(gameTime);
+			// the mouse buttons over whatever the screen drew, also for a screen that draws itself
+			foreach (var button in _mouseButtons)
+				button.Draw(this, gameTime);
 			SpriteBatch.End();
 		}
 
 		/// <summary>
-		/// Draws inside the screen's sprite batch: the entries, then the mouse buttons.
+		/// Draws inside the screen's sprite batch, before the mouse buttons: the entries.
 		/// </summary>
 		protected virtual void DrawScreen(GameTime gameTime) {
 			DrawMenu(gameTime);
-			DrawMouseButtons(gameTime);
-		}
-
-		/// <summary>
-		/// The mouse buttons (the close box, a screen's image buttons), for a screen that draws
-		/// itself without the base DrawScreen.
-		/// </summary>
-		protected void DrawMouseButtons(GameTime gameTime) {
-			foreach (var button in _mouseButtons)
-				button.Draw(this, gameTime);
 		}
 
 		protected virtual void DrawMenu(GameTime gameTime) {
