@@ -271,7 +271,7 @@ namespace Prilerel.Screens.Menu {
 		}
 
 		/// <summary>
-		/// The background and title, the entries (DrawMenu), the mouse buttons, then the hints.
+		/// The background and title, the entries (DrawMenu), then the hints; the mouse buttons follow (MenuScreen.Draw).
 		/// </summary>
 		protected override void DrawScreen(GameTime gameTime) {
 			Background.Draw(SpriteBatch, _title, TitleColor, TransitionAlpha);
