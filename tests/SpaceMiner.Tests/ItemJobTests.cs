@@ -9,6 +9,7 @@ using CaldeLix.WorldModel;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Prilerel;
+using Prilerel.GameObjects;
 using Prilerel.IO;
 using Prilerel.Primitive;
 using Prilerel.Screens;
@@ -476,6 +477,15 @@ namespace SpaceMiner.Tests
             }
             Assert.IsType<SpaceMiner.GameObjects.Mobs.HunterMob>(hunter);
             Assert.True(Vector2.Distance(nest, new Vector2(hunter.Position.X, hunter.Position.Z)) < 2.5f, hunter.Position + " hatched away from the nest " + eggs.Position);
+
+            // Quitting leaves the player of this world out of the avatar list, where the next world's mobs would
+            // be handed to him for ever.
+            var player = Player.PlayerOne;
+            _fixture.Game.ResetGame();
+            _fixture.Game.RunOneFrame();
+            var avatars = new WorldAvatarListSnapShot();
+            WorldAvatarList.WorldAvatars.CopyList(avatars);
+            Assert.DoesNotContain(player, Enumerable.Range(0, avatars.Length).Select(avatars.UnsafeAccess));
         }
     }
 }

@@ -67,7 +67,7 @@ namespace SpaceMiner.Tests
 
         static void MakeWorld()
         {
-            var codex = new VoxelTypeCodex { Walkable = new bool[256], IsModel = new bool[256], IsLight = new bool[256] };
+            var codex = new VoxelTypeCodex { Walkable = new bool[256], IsModel = new bool[256], IsLight = new bool[256], IsMobSpawn = new bool[256] };
             codex.Walkable[0] = true;
             VET_TerrainSystem.LoadContent(codex, null, null);
             var world = new World(null, false, new Terrain(), false);

@@ -57,7 +57,7 @@ namespace SpaceMiner.Tests
         public void VoxelAndDoorMessagesRoundTrip()
         {
             if (VET_TerrainSystem._voxelCodex == null)
-                VET_TerrainSystem._voxelCodex = new VoxelTypeCodex { IsModel = new bool[256] };
+                VET_TerrainSystem._voxelCodex = new VoxelTypeCodex { IsModel = new bool[256], IsMobSpawn = new bool[256] };
             var at = new Vector3i { X = -70000, Y = 200, Z = 123456 };
             var set = SetVoxelMessage.UnPackMessage(Wire(SetVoxelMessage.PackMessage(new SetVoxelCommand { Position = at, VType = 5 }, null)));
             Assert.Equal(((byte)5, at, null), (set.VoxelType, set.Position, set.item));

@@ -359,6 +359,8 @@ namespace SpaceMiner.GameObjects.Players
 		{
 			// This clear runs without the lock, so it must not overlap network handlers. The
 			// snapshot is replaced so no stale avatar references remain.
+			foreach (Player player in _players.Values)
+				WorldAvatarList.WorldAvatars.RemoveWorldAvatar(player);
 			_players.Clear();
 			avatarSnapshot = new WorldAvatarListSnapShot();
 		}
