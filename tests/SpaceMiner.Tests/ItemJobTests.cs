@@ -433,5 +433,30 @@ namespace SpaceMiner.Tests
             Place<LightDisk>("Red Light", 2);
             Assert.True(red() > 10);
         }
+
+        [Fact]
+        public void TheBotWithTheTowerProgramBuildsItsTowerFromThePlayersStorage()
+        {
+            var world = NewWorld();
+            var player = Player.PlayerOne;
+            int basalt = player.PersonalStore.GetAvailableTypes("Light Basalt").Amount;
+            Assert.True(player.PersonalStore.Add(ItemFactory.GetItem("Light Basalt", 30)));
+            // Tower, expanded as Deploy expands it, run in the open air away from the player: each of its
+            // seven rounds builds a ring of four Light Basalt, 2 by 2, one floor higher than the last.
+            var tower = world.botPrograms["Tower"];
+            var start = Ground((int)player.Position.X + 4, (int)player.Position.Z + 4) + new Vector3i(0, 12, 0);
+            var bot = new Bot(start.asVector3(), Vector3.Forward, tower.BotCommands(), tower.types, player.Gamer);
+            world._bots.AddBot(bot);
+            for (int i = 0; i < 6000 && !bot.done; i++)
+                Frames(1);
+            Assert.True(bot.done);
+            // Down one, then forward (-z); the ring turns left (-x).
+            var corner = start + new Vector3i(0, -1, -1);
+            for (int floor = 0; floor < 7; floor++)
+                foreach (var cell in new[] { new Vector3i(0, floor, 0), new Vector3i(0, floor, -1), new Vector3i(-1, floor, -1), new Vector3i(-1, floor, 0) })
+                    Assert.Equal((byte)VoxelType.LIGHT_BASALT, VOXWorld.WORLD.VoxelAt(corner + cell));
+            Assert.Equal(0, VOXWorld.WORLD.VoxelAt(corner + new Vector3i(0, 7, 0)));
+            Assert.Equal(basalt + 30 - 28, player.PersonalStore.GetAvailableTypes("Light Basalt").Amount);
+        }
     }
 }

@@ -131,19 +131,29 @@ namespace SpaceMiner.GameObjects.BotScripts
         }
 
         /// <summary>
-        /// Only the first character that names a macro is followed.
+        /// True when the script names the macro, or any macro it names does, however deep. Each
+        /// macro is looked into once, so a loop among other macros ends the search too.
         /// </summary>
         public bool HasRecurrence( string script, char macro )
         {
+            return HasRecurrence( script, macro, new HashSet<char>() );
+        }
+
+        private bool HasRecurrence( string script, char macro, HashSet<char> visited )
+        {
+            if ( string.IsNullOrEmpty( script ) )
+            {
+                return false;
+            }
             if ( script.Contains( macro ) )
             {
                 return true;
             }
             foreach ( var sym in script )
             {
-                if ( _macros.ContainsKey( sym ) )
+                if ( _macros.ContainsKey( sym ) && visited.Add( sym ) && HasRecurrence( _macros[ sym ], macro, visited ) )
                 {
-                    return HasRecurrence( _macros[ sym ], macro );
+                    return true;
                 }
             }
             return false;
