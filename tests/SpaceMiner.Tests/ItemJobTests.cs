@@ -458,5 +458,16 @@ namespace SpaceMiner.Tests
             Assert.Equal(0, VOXWorld.WORLD.VoxelAt(corner + new Vector3i(0, 7, 0)));
             Assert.Equal(basalt + 30 - 28, player.PersonalStore.GetAvailableTypes("Light Basalt").Amount);
         }
+
+        [Fact]
+        public void ABotMacroMayNotReachTheMacroBeingEditedThroughAnyMacroItNames()
+        {
+            var script = new SpaceMiner.GameObjects.BotScripts.BotScript();
+            script.SetMacro('C', "mf");
+            script.SetMacro('D', "A");
+            // B = CD in macro A would expand for ever at Deploy: D, not only C, is looked into
+            Assert.True(script.HasRecurrence("CD", 'A'));
+            Assert.False(script.HasRecurrence("C", 'A'));
+        }
     }
 }

@@ -904,8 +904,8 @@ namespace SpaceMiner.GameObjects
 
         void RemoveFromStorage(BaseItem item)
         {
-            // Takes one from the first storage that has an item with this name (GetFirst removes
-            // it, or one of its stack).
+            // Returns at the first storage that has an item with this name; no count is taken from
+            // any storage.
             foreach (Storage st in GetStorages())
             {
                 if (st.GetFirst(item.Name) != null)

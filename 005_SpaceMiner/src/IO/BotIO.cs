@@ -59,12 +59,6 @@ namespace SpaceMiner.IO
         public Guid? BotId;
 
         /// <summary>
-        /// The names of the blocks the bot builds with, by slot; an empty name is an empty slot.
-        /// </summary>
-        [XmlElement("Types")]
-        public string[] Types;
-
-        /// <summary>
         /// Initializes a new instance of the <see cref="BotIO"/> class.
         /// </summary>
         public BotIO()
@@ -102,14 +96,6 @@ namespace SpaceMiner.IO
             this.ActionCursor = bb.botActionCursor;
             this.Repeat = bb.repeat;
             this.BotId = bb.BotId;
-            // The block slots go by name, as a program's do, so that a bot saved while building
-            // still has its blocks once loaded.
-            if (bb.voxelTypes != null)
-            {
-                this.Types = new string[bb.voxelTypes.Length];
-                for (int i = 0; i < bb.voxelTypes.Length; i++)
-                    this.Types[i] = bb.voxelTypes[i] == null ? string.Empty : bb.voxelTypes[i].Name;
-            }
         }
     }
 }

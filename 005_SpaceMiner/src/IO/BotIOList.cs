@@ -37,18 +37,9 @@ namespace SpaceMiner.IO
         {
             foreach (BotIO botIO in BotList)
             {
-                // Every restored bot is owned by the local gamer. Its block slots are made again
-                // from the saved names (a file without them leaves the ten slots empty).
-                var types = new VoxelTypeItem[10];
-                if (botIO.Types != null)
-                {
-                    for (int i = 0; i < botIO.Types.Length && i < types.Length; i++)
-                    {
-                        if (!string.IsNullOrEmpty(botIO.Types[i]))
-                            types[i] = ItemFactory.GetItem(botIO.Types[i]) as VoxelTypeItem;
-                    }
-                }
-                Bot newBot = new Bot(botIO.Position.GetVector3(), botIO.Facing.GetVector3(), botIO.Command, types, NetworkHandler.ThisGamer)
+                // Every restored bot gets a new 10-slot item array and is owned by the local
+                // gamer. Item contents aren't taken from botIO.
+                Bot newBot = new Bot(botIO.Position.GetVector3(), botIO.Facing.GetVector3(), botIO.Command, new VoxelTypeItem[10], NetworkHandler.ThisGamer)
                 {
                     newPosition = botIO.NewPosition.GetVector3(),
                     newFacing = botIO.NewFacing.GetVector3(),

@@ -211,14 +211,6 @@ namespace SpaceMiner.Screens
         /// </summary>
         private void Deploy()
         {
-            // A macro that reaches itself would expand for ever (a program read from a file is not
-            // checked when its macros are typed).
-            if ("ABCDEFGH".Any(m => _script.HasRecurrence(_script.GetMacro(m), m)))
-            {
-                AudioManager.PlaySound(SoundType.MenuReject);
-                ScreenManager.AddScreen(Prilerel.Screens.Menu.MessageBox.CreateOk("BOT", "A macro uses itself.", -1), ControllingPlayer);
-                return;
-            }
             var commands = _script.BotCommands();
             if (commands.Length < 2 || BotScript.IsValidString(commands, 1) != 0)
             {
@@ -402,10 +394,7 @@ namespace SpaceMiner.Screens
             var alpha = TransitionAlpha;
             SpriteBatch.Draw(StaticResources.BotBackground, _bounds, Scale, Color.White * alpha);
             foreach (var button in _buttons)
-            {
                 button.Draw(gameTime, SpriteBatch);
-                DrawLabel(button, alpha);
-            }
 
             // The program goes in the panel's text area, 162 by 396 at (205, 141) of the image.
             var area = new Rectangle(_bounds.X + 205, _bounds.Y + 141, 162, 396).Scale(Scale);
@@ -422,22 +411,6 @@ namespace SpaceMiner.Screens
             var pad = InputState.Instance != null && InputState.Instance.CurrentGamePadStates[(int)(ControllingPlayer ?? PlayerIndex.One)].IsConnected;
             SpriteBatch.DrawShadowString(Font, pad ? PadHints : KeyHints, new Vector2(_bounds.X + 40, _bounds.Bottom - 40) * Scale, Scale, Color.White, alpha);
             base.DrawScreen(gameTime);
-        }
-
-        /// <summary>
-        /// The button's letter over its picture, and a frame round the selected one, so the grid
-        /// reads the same whatever the button pictures show. The repeat button says whether the
-        /// program loops.
-        /// </summary>
-        private void DrawLabel(BotEditButton button, float alpha)
-        {
-            var text = button.buttonAction == BotEditButton.BotMenuActions.SetRepeat ? (button.isOn ? "Loop" : "Once") : button.Choose();
-            var size = Font.MeasureString(text) * Scale;
-            var box = button.Bounds;
-            var color = button.passiveSelected ? LookAndFeel.Hud : Color.Black;
-            SpriteBatch.DrawString(Font, text, new Vector2(box.Center.X - size.X / 2, box.Center.Y - size.Y / 2), Scale, color * alpha);
-            if (button.isSelected)
-                SpriteBatch.DrawRect(box, 3, 1, LookAndFeel.Highlight * alpha);
         }
     }
 }

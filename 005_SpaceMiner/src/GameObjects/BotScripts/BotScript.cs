@@ -131,27 +131,17 @@ namespace SpaceMiner.GameObjects.BotScripts
         }
 
         /// <summary>
-        /// True when the script names the macro, or any macro it names does, however deep. Each
-        /// macro is looked into once, so a loop among other macros ends the search too.
+        /// Every character that names a macro is followed.
         /// </summary>
         public bool HasRecurrence( string script, char macro )
         {
-            return HasRecurrence( script, macro, new HashSet<char>() );
-        }
-
-        private bool HasRecurrence( string script, char macro, HashSet<char> visited )
-        {
-            if ( string.IsNullOrEmpty( script ) )
-            {
-                return false;
-            }
             if ( script.Contains( macro ) )
             {
                 return true;
             }
             foreach ( var sym in script )
             {
-                if ( _macros.ContainsKey( sym ) && visited.Add( sym ) && HasRecurrence( _macros[ sym ], macro, visited ) )
+                if ( _macros.ContainsKey( sym ) && HasRecurrence( _macros[ sym ], macro ) )
                 {
                     return true;
                 }
