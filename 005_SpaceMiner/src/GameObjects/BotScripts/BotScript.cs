@@ -131,7 +131,7 @@ namespace SpaceMiner.GameObjects.BotScripts
         }
 
         /// <summary>
-        /// Only the first character that names a macro is followed.
+        /// Every character that names a macro is followed.
         /// </summary>
         public bool HasRecurrence( string script, char macro )
         {
@@ -141,9 +141,9 @@ namespace SpaceMiner.GameObjects.BotScripts
             }
             foreach ( var sym in script )
             {
-                if ( _macros.ContainsKey( sym ) )
+                if ( _macros.ContainsKey( sym ) && HasRecurrence( _macros[ sym ], macro ) )
                 {
-                    return HasRecurrence( _macros[ sym ], macro );
+                    return true;
                 }
             }
             return false;
