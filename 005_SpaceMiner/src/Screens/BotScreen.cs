@@ -26,8 +26,7 @@ namespace SpaceMiner.Screens
     public class BotScreen : MenuScreen
     {
         private const string CreateNew = "Create New";
-        private const string PadHints = "A press   X delete   Y save / edit macro   LB RB program   START deploy   B back";
-        private const string KeyHints = "Enter press   Del delete   F2 save / edit macro   PgUp PgDn program   F5 deploy   Esc back";
+        private const string Hints = "Enter press   Del delete   F2 save / edit macro   PgUp PgDn program   F5 deploy   Esc back";
 
         private readonly BotItem _botItem;
         private readonly List<BotEditButton> _buttons = new List<BotEditButton>();
@@ -408,8 +407,7 @@ namespace SpaceMiner.Screens
                 if (item != null)
                     SpriteBatch.DrawShadowString(Font, item.Name, new Vector2(485, 470) * Scale, Scale, LookAndFeel.Hud, alpha);
             }
-            var pad = InputState.Instance != null && InputState.Instance.CurrentGamePadStates[(int)(ControllingPlayer ?? PlayerIndex.One)].IsConnected;
-            SpriteBatch.DrawShadowString(Font, pad ? PadHints : KeyHints, new Vector2(_bounds.X + 40, _bounds.Bottom - 40) * Scale, Scale, Color.White, alpha);
+            SpriteBatch.DrawShadowString(Font, Hints, new Vector2(_bounds.X + 40, _bounds.Bottom - 40) * Scale, Scale, Color.White, alpha);
             base.DrawScreen(gameTime);
         }
     }
