@@ -23,10 +23,10 @@ namespace Prilerel {
 			{ GameActions.Inventory, Keys.I },
 			{ GameActions.Flashlight, Keys.F },
 			{ GameActions.DropItem, Keys.G },
-			{ GameActions.InteractionA, Keys.Z },
-			{ GameActions.InteractionB, Keys.X },
-			{ GameActions.InteractionC, Keys.C },
-			{ GameActions.InteractionD, Keys.V }
+			{ GameActions.InteractionA, Keys.Up },
+			{ GameActions.InteractionB, Keys.Down },
+			{ GameActions.InteractionC, Keys.Right },
+			{ GameActions.InteractionD, Keys.Left }
 		};
 
 		private static string Location {

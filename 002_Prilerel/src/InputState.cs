@@ -285,7 +285,7 @@ namespace Prilerel {
 		/// RT or E: the next of the inventory, crafting and repair screens.
 		/// </summary>
 		public bool NextMenu(PlayerIndex? controllingPlayer) {
-			return IsNewPress(controllingPlayer, Keys.E, Buttons.RightTrigger);
+			return IsNewPress(controllingPlayer, Keys.R, Buttons.RightTrigger);
 		}
 
 		public bool PreviousMenu(PlayerIndex? controllingPlayer) {

@@ -71,6 +71,11 @@ namespace Prilerel.Network.PC {
 		NetworkGamer_PC Me { get { return (NetworkGamer_PC)ThisGamer; } }
 
 		public override void LaunchGame(NetworkGameOptions options) {
+			// the service refused multiplayer in trial mode
+			if (IsTrialMode) {
+				Deliver(new NetworkMessage { Code = NetCode.Message, Object = "Multiplayer during Trial Mode prohibited by service." });
+				return;
+			}
 			lock (_lock) {
 				if (_inSession)
 					return;
