@@ -9,16 +9,15 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         public IList<Matrix> BoneTransforms { get; private set; }
         public AvatarExpression Expression { get; private set; }
-        public TimeSpan CurrentPosition { get; private set; }
 
         AvatarAnimation()
         {
             BoneTransforms = new Matrix[0];
         }
 
+        /// <summary>No avatar is ever made on this platform, so there is no animation to advance.</summary>
         public void Update(TimeSpan elapsed, bool loop)
         {
-            CurrentPosition += elapsed;
         }
     }
 }

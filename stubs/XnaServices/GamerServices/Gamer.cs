@@ -6,15 +6,6 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         public string Gamertag { get; protected set; }
 
-        public string DisplayName { get; protected set; }
-
-        public object Tag { get; set; }
-
         public static SignedInGamerCollection SignedInGamers { get; } = new SignedInGamerCollection( new SignedInGamer( PlayerIndex.One ) );
-
-        public override string ToString()
-        {
-            return Gamertag;
-        }
     }
 }

@@ -11,14 +11,11 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static IntPtr WindowHandle { get; set; }
 
-        public static IServiceProvider ServiceProvider { get; private set; }
-
         /// <summary>Starts the gamer services once per process; a second call throws, as XNA's did.</summary>
         public static void Initialize( IServiceProvider serviceProvider )
         {
             if ( IsInitialized )
                 throw new InvalidOperationException( "GamerServicesDispatcher is already initialized." );
-            ServiceProvider = serviceProvider;
             IsInitialized = true;
         }
     }

@@ -12,7 +12,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         {
             PlayerIndex = playerIndex;
             string tag = Environment.GetEnvironmentVariable( "SPACEMINER_GAMERTAG" );
-            Gamertag = DisplayName = string.IsNullOrEmpty( tag ) ? Environment.UserName : tag;
+            Gamertag = string.IsNullOrEmpty( tag ) ? Environment.UserName : tag;
         }
     }
 }

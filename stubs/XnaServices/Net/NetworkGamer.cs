@@ -8,11 +8,8 @@ namespace Microsoft.Xna.Framework.Net
     {
         public NetworkGamer( string gamertag )
         {
-            Gamertag = DisplayName = gamertag;
+            Gamertag = gamertag;
         }
-
-        /// <summary>True once the gamer is out of the session.</summary>
-        public bool HasLeftSession { get; private set; }
 
         /// <summary>Raised by Kick for the session that holds the gamer, which drops it.</summary>
         public event System.EventHandler Kicked;
@@ -20,7 +17,6 @@ namespace Microsoft.Xna.Framework.Net
         /// <summary>Removes the gamer from the session.</summary>
         public void Kick()
         {
-            HasLeftSession = true;
             Kicked?.Invoke( this, System.EventArgs.Empty );
         }
     }

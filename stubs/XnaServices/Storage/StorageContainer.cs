@@ -11,20 +11,13 @@ namespace Microsoft.Xna.Framework.Storage
     {
         readonly string _root;
 
-        public string DisplayName { get; private set; }
-
-        public bool IsDisposed { get; private set; }
-
-        internal StorageContainer( string displayName, string root )
+        internal StorageContainer( string root )
         {
-            DisplayName = displayName;
             _root = root;
         }
 
         string Full( string path )
         {
-            if ( IsDisposed )
-                throw new ObjectDisposedException( DisplayName );
             return Path.Combine( _root, ( path ?? "" ).Replace( '\\', Path.DirectorySeparatorChar ).TrimStart( Path.DirectorySeparatorChar ) );
         }
 
@@ -84,9 +77,9 @@ namespace Microsoft.Xna.Framework.Storage
             return Directory.GetDirectories( Full( directory ) ).Select( Relative ).ToArray();
         }
 
+        /// <summary>A folder holds nothing open between calls: each stream is the caller's to close.</summary>
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }

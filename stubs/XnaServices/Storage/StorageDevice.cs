@@ -25,7 +25,7 @@ namespace Microsoft.Xna.Framework.Storage
         {
             string root = Path.Combine( _titlePath, displayName, "AllPlayers" );
             Directory.CreateDirectory( root );
-            return new StorageContainer( displayName, root );
+            return new StorageContainer( root );
         }
     }
 }
