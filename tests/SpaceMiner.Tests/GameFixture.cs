@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace SpaceMiner.Tests
@@ -14,6 +17,16 @@ namespace SpaceMiner.Tests
         public GameFixture()
         {
             Game.RunOneFrame();
+        }
+
+        /// <summary>
+        /// Runs before any code of the tests, so before the game and the statics that read HOME once (ActionMap):
+        /// a fresh HOME, so keys, options and worlds saved on the machine change nothing here.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void UseAFreshHome()
+        {
+            Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("home").FullName);
         }
     }
 
