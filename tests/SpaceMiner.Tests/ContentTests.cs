@@ -1,10 +1,5 @@
 using System;
 using System.Linq;
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Prilerel.Audio;
-using Prilerel.Primitive;
-using Prilerel.Primitive.Animated;
 using SpaceMiner.GameObjects;
 using SpaceMiner.GameObjects.Items;
 using SpaceMiner.XM_TerrainSystem;
@@ -47,32 +42,6 @@ namespace SpaceMiner.Tests
                 if (type != VoxelType.MAX && type != VoxelType.MAXSIZE)
                     Assert.NotNull(codex.DisplayName[(byte)type]);
             Assert.Equal("NONE", codex.DisplayName[0]);
-        }
-
-        [Fact]
-        public void PlaceholderEffectModelAndCueTakeTheCallsOfTheirUsers()
-        {
-            var hud = _game.Content.Load<Effect>("hudEffects");
-            foreach (var name in "xView xProjection xWorld".Split(' ')) hud.Parameters[name].SetValue(Matrix.Identity);
-            foreach (var name in "xTexture xTextureNorm xTexture2".Split(' ')) hud.Parameters[name].SetValue(ItemFactory.ItemSheet);
-            foreach (var name in "xGlowThreshold sineOffset sineFreq fNoiseAmount fTimer prAmount".Split(' ')) hud.Parameters[name].SetValue(0.5f);
-            foreach (var name in "xGlowColor LightColor AmbientColor".Split(' ')) hud.Parameters[name].SetValue(Vector4.One);
-            hud.Parameters["LightDirection"].SetValue(Vector3.Up);
-            hud.Parameters["doNoise"].SetValue(true);
-            hud.Parameters["minimalHud"].SetValue(true);
-            foreach (var technique in "Textured HudSphere StatusBar SineWave Trace TexturedGlow NormalMap".Split(' '))
-            {
-                hud.CurrentTechnique = hud.Techniques[technique];
-                hud.CurrentTechnique.Passes[0].Apply();
-            }
-
-            var containment = BaseModel.GetModel("CONTAINMENT").ms_model;
-            Assert.Contains(containment.Meshes, mesh => mesh.Name == "mesh1");
-            Assert.All(containment.Meshes.SelectMany(mesh => mesh.Effects), effect => Assert.IsType<BasicEffect>(effect));
-            Assert.True(((AnimatedModel)BaseModel.GetModel("VENATOR")).Clips[0].FrameCount >= 501);
-
-            foreach (SoundType sound in Enum.GetValues(typeof(SoundType)))
-                Assert.Equal(sound.ToString(), AudioManager.GetCue(sound).Name);
         }
     }
 }

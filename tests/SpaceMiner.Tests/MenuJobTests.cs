@@ -172,6 +172,7 @@ namespace SpaceMiner.Tests
                     _manager.AddScreen(new UserOptions(), PlayerIndex.One);
                     Press(Keys.Down, Keys.Down, Keys.Enter, Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Right, Keys.Down, Keys.Down, Keys.Enter);
                     Assert.Equal("Game settings saved", Shown);
+                    Assert.True(CaldeLix.WorldModel.LifeManager.PeacefulMode);
                     var read = new OptionsIO();
                     Assert.True(read.Load());
                     Assert.Equal(before + 5, read.Sensitivity);

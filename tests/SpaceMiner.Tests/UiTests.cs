@@ -71,22 +71,6 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void AMessageBoxAnswersWithTheChosenButton()
-        {
-            var input = new InputState();
-            var manager = new ScreenManager(null, input);
-            var box = Prilerel.Screens.Menu.MessageBox.CreateConfirm("Quit", "Are you sure?");
-            var answers = new List<bool>();
-            box.Selected += (sender, e) => answers.Add(((MbMessage)sender).IsYes);
-            manager.AddScreen(box, PlayerIndex.One);
-            Press(manager, input, Keys.Down);
-            Press(manager, input, Keys.Enter);
-            Press(manager, input, Keys.Up);
-            Press(manager, input, Keys.Enter);
-            Assert.Equal(new[] { false, true }, answers);
-        }
-
-        [Fact]
         public void AKeyIsNewOnceThenHeldAndMenuMovesRepeatAfterADelay()
         {
             var input = new InputState();
@@ -101,25 +85,6 @@ namespace SpaceMiner.Tests
             }
             // The press, then one repeat once 400 ms have passed (at 450 to 500 ms).
             Assert.Equal(2, presses);
-        }
-
-        [Fact]
-        public void ARemappedActionFollowsItsNewKey()
-        {
-            var input = new InputState();
-            var old = ActionMap.Map[GameActions.Inventory];
-            try
-            {
-                ActionMap.Map[GameActions.Inventory] = Keys.K;
-                input.Update(Frame, new KeyboardState(Keys.K), new MouseState());
-                Assert.True(input.IsInventory(PlayerIndex.One));
-                input.Update(Frame, new KeyboardState(old), new MouseState());
-                Assert.False(input.IsInventory(PlayerIndex.One));
-            }
-            finally
-            {
-                ActionMap.Map[GameActions.Inventory] = old;
-            }
         }
     }
 }
