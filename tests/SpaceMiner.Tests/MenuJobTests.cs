@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -46,6 +47,11 @@ namespace SpaceMiner.Tests
 
         GameScreen Top { get { return _manager.GetScreens().Last(); } }
 
+        static List<string> Entries(GameScreen menu)
+        {
+            return ((List<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu)).Select(e => e.Text).ToList();
+        }
+
         string Shown
         {
             get { return (string)typeof(MessageBox).GetField("_message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Assert.IsAssignableFrom<MessageBox>(Top)); }
@@ -73,8 +79,7 @@ namespace SpaceMiner.Tests
             game.RunOneFrame();
             game.RunOneFrame();
             var gameScreens = game.Components.OfType<ScreenManager>().Single().GetScreens();
-            var entries = (System.Collections.Generic.List<MenuEntry>)typeof(MenuScreen).GetProperty("MenuEntries", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Assert.IsType<MainMenu>(gameScreens.Last()));
-            Assert.Equal(new[] { "New Game", "Saved Games", "Join Game", "User Options", "NEWS", "Quit" }, entries.Select(e => e.Text));
+            Assert.Equal(new[] { "New Game", "Saved Games", "Join Game", "User Options", "NEWS", "Quit" }, Entries(Assert.IsType<MainMenu>(gameScreens.Last())));
 
             // The fixture's game is not run by GameManager, so its Exit is pointed at it here and watched in MonoGame's flag.
             var running = typeof(GameManager).GetField("_game", BindingFlags.NonPublic | BindingFlags.Static);
@@ -122,41 +127,83 @@ namespace SpaceMiner.Tests
             });
         }
 
-        [Fact]
-        public void SavedGamesAreRefusedInTrialAndListedWhenPaid()
+        /// <summary>
+        /// In a fresh HOME: Saved Games pressed on the main menu in trial (the refusal is shown), then the job, paid;
+        /// the game's own return to the title ends a world it loaded.
+        /// </summary>
+        void PaidFromSavedGames(Action<string> job)
         {
             InNewHome(folder =>
             {
                 _manager.AddScreen(new MainMenu(), PlayerIndex.One);
                 Press(Keys.Down, Keys.Enter);
-                Assert.Equal("Saved games are not available in Trial Mode.", Shown);
                 Guide.SimulateTrialMode = false;
-                try
-                {
-                    Press(Keys.Enter, Keys.Enter);
-                    Assert.Equal("No saved worlds exist.", Shown);
-
-                    GlobalHelpers.WorldSeed = 4242;
-                    Assert.True(new WorldIO(true).Save("World01"));
-                    var player = new Player(null, false);
-                    Equipinator2000.DefaultEquip(player);
-                    player.Logger.TimesJumped = 7;
-                    Assert.True(new PlayerIO(player).Save("World01"));
-                    GlobalHelpers.WorldSeed = 1;
-                    Press(Keys.Enter, Keys.Enter);
-                    Assert.IsType<SavedGamesMenu>(Top);
-
-                    Press(Keys.Enter);
-                    Assert.Equal(4242u, GlobalHelpers.WorldSeed);
-                    Assert.Equal(7, Player.PlayerOne.Logger.TimesJumped);
-                }
+                try { job(folder); }
                 finally
                 {
                     Guide.SimulateTrialMode = true;
-                    // The game's own return to the title ends the loaded world.
                     _fixture.Game.ResetGame();
                     _fixture.Game.RunOneFrame();
                 }
+            });
+        }
+
+        static void SaveWorld01()
+        {
+            GlobalHelpers.WorldSeed = 4242;
+            Assert.True(new WorldIO(true).Save("World01"));
+            GlobalHelpers.WorldSeed = 1;
+        }
+
+        [Fact]
+        public void SavedGamesAreRefusedInTrialAndListedWhenPaid()
+        {
+            PaidFromSavedGames(folder =>
+            {
+                Assert.Equal("Saved games are not available in Trial Mode.", Shown);
+                Press(Keys.Enter, Keys.Enter);
+                Assert.Equal("No saved worlds exist.", Shown);
+
+                SaveWorld01();
+                var player = new Player(null, false);
+                Equipinator2000.DefaultEquip(player);
+                player.Logger.TimesJumped = 7;
+                Assert.True(new PlayerIO(player).Save("World01"));
+                Press(Keys.Enter, Keys.Enter);
+                Assert.IsType<SavedGamesMenu>(Top);
+
+                Press(Keys.Enter);
+                Assert.Equal(4242u, GlobalHelpers.WorldSeed);
+                Assert.Equal(7, Player.PlayerOne.Logger.TimesJumped);
+            });
+        }
+
+        /// <summary>Y (F2) names the copy; the menu closes, and Saved Games opened again lists it.</summary>
+        [Fact]
+        public void SavedGamesCopyIsListedAndLoadsTheSameSeed()
+        {
+            PaidFromSavedGames(folder =>
+            {
+                SaveWorld01();
+                Press(Keys.Enter, Keys.Enter, Keys.F2, Keys.C, Keys.O, Keys.P, Keys.Y, Keys.Enter, Keys.Enter);
+                List<string> worlds = Entries(Assert.IsType<SavedGamesMenu>(Top));
+                Assert.Equal(new[] { "World01", "copy" }, worlds.Order(StringComparer.Ordinal));
+
+                Press(Enumerable.Repeat(Keys.Down, worlds.IndexOf("copy")).Append(Keys.Enter).ToArray());
+                Assert.Equal(("copy", 4242u), (GlobalHelpers.worldName, GlobalHelpers.WorldSeed));
+            });
+        }
+
+        /// <summary>X (Delete) asks first; its box starts on No.</summary>
+        [Fact]
+        public void SavedGamesDeleteRemovesTheWorldAfterYes()
+        {
+            PaidFromSavedGames(folder =>
+            {
+                SaveWorld01();
+                Press(Keys.Enter, Keys.Enter, Keys.Delete, Keys.Left, Keys.Enter);
+                Assert.False(Directory.Exists(Path.Combine(folder, "World01")));
+                Assert.Empty(Entries(_manager.GetScreens().OfType<SavedGamesMenu>().Single()));
             });
         }
 
@@ -207,5 +254,6 @@ namespace SpaceMiner.Tests
                 }
             });
         }
+
     }
 }
