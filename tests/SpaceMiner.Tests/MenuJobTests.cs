@@ -255,5 +255,16 @@ namespace SpaceMiner.Tests
             });
         }
 
+        [Fact]
+        public void NewsShowsTheShippedFileUnderItsBuildVersionHeading()
+        {
+            _manager.AddScreen(new MainMenu(), PlayerIndex.One);
+            Press(Keys.Down, Keys.Down, Keys.Down, Keys.Down, Keys.Enter);
+            var lines = (List<KeyValuePair<string, bool>>)typeof(FadeDialog).GetField("_lines", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Assert.IsType<NewsDialog>(Top));
+            // Headings (true) are the file's '#' lines without the '#'; the first names the build as Stats shows it.
+            Assert.Equal(KeyValuePair.Create("Norrira, Build Version " + typeof(NorriraGame).Assembly.GetName().Version, true), lines[0]);
+            Assert.Equal(KeyValuePair.Create("Start a world from New Game, or load one", false), lines[1]);
+            Assert.Contains(KeyValuePair.Create("In game", true), lines);
+        }
     }
 }
