@@ -8,6 +8,7 @@ using System.Threading;
 using CaldeLix.EntityObjects;
 using CaldeLix.Networking.Mobs;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
 using Prilerel;
 using Prilerel.IO;
 using Prilerel.Network;
@@ -169,17 +170,19 @@ namespace SpaceMiner.Tests
         [Fact]
         public void ClientBroadcastReachesHostAndOtherClientFromItsSender()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            NetworkHandler_PC.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
+            int port = NetworkHandler_PC.Port;
             var host = new NetworkHandler_PC("host");
             var one = new NetworkHandler_PC("one");
             var two = new NetworkHandler_PC("two");
-            host.LaunchGame(new NetworkGameOptions { WorldName = "Loop", PrivacySettings = (int)Privacy.All, Difficulty = 3 });
             try
             {
+                // hosting is refused in trial
+                Guide.SimulateTrialMode = false;
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                NetworkHandler_PC.Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                host.LaunchGame(new NetworkGameOptions { WorldName = "Loop", PrivacySettings = (int)Privacy.All, Difficulty = 3 });
                 NetworkSessionInfo session = one.GetSessionList().List.Single();
                 Assert.Equal(((int?)3, "host"), (session.Properties(SessionProperties.SinglePlayerSeed), session.HostGamertag));
                 foreach (var client in new[] { one, two })
@@ -200,11 +203,17 @@ namespace SpaceMiner.Tests
                 Assert.Same(host.GetAllGamers().Single(g => g.Gamertag == "one"), hostGot.Gamer_From);
                 Assert.Same(two.GetAllGamers().Single(g => g.Gamertag == "one"), atTwo[0].Gamer_From);
                 Assert.Equal(2f, MobHitPlayer.UnPack(atTwo[0]).damage);
-                Thread.Sleep(100);
-                Assert.Empty(Received(one, new List<NetworkMessage>()));
+
+                // links keep their order: two's later broadcast is the first one gets, so his own did not come back
+                two.SendMessageR(MobHitPlayer.PackMessage(3f, 1));
+                var atOne = new List<NetworkMessage>();
+                WaitFor(() => Received(one, atOne).Any());
+                Assert.Equal(3f, MobHitPlayer.UnPack(atOne[0]).damage);
             }
             finally
             {
+                Guide.SimulateTrialMode = true;
+                NetworkHandler_PC.Port = port;
                 foreach (var handler in new[] { two, one, host })
                     handler.StopNetwork();
             }
