@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using CaldeLix.EntityObjects;
@@ -68,6 +67,7 @@ namespace SpaceMiner.Tests
 
         public void Dispose()
         {
+            Guide.SimulateTrialMode = true;
             _client.StopNetwork();
             _host.StopNetwork();
             _game.ResetGame();
@@ -75,7 +75,6 @@ namespace SpaceMiner.Tests
             PrilerelNetworkHandler.NetworkHandler = _offline;
             NetworkHandler_PC.Port = _port;
             Environment.SetEnvironmentVariable("HOME", _home);
-            Guide.SimulateTrialMode = true;
         }
 
         void RunUntil(Func<bool> done)
@@ -154,8 +153,8 @@ namespace SpaceMiner.Tests
             var joinerScreen = new GameplayScreen(GlobalHelpers.screenManager, PlayerIndex.One, false);
             LoadingScreen.LoadJoin(joinerScreen);
             // The loading screen asks for the sync once its transition is on, which takes time, not frames.
-            for (var until = DateTime.UtcNow.AddSeconds(3); DateTime.UtcNow < until;)
-                _game.RunOneFrame();
+            var asked = typeof(LoadingScreen).GetField("_syncRequestedFromHost", BindingFlags.NonPublic | BindingFlags.Instance);
+            RunUntil(() => GlobalHelpers.screenManager.GetScreens().OfType<LoadingScreen>().Any(screen => (bool)asked.GetValue(screen)));
 
             PrilerelNetworkHandler.NetworkHandler = _host;
             PrilerelNetworkGamer joiner = _host.GetAllGamers().Single(g => !g.IsHost);
