@@ -111,8 +111,8 @@ namespace SpaceMiner.Tests
             return new Button(GameFonts.SmallFont, text);
         }
 
-        /// <summary>New Game, Start, Launch; the joiner joins the listed session.</summary>
-        void HostAndJoin()
+        /// <summary>New Game, Start, then the pause menu's MULTIPLAYER Launch.</summary>
+        void Launch()
         {
             var newGame = new NewGameMenu();
             GlobalHelpers.screenManager.AddScreen(newGame, PlayerIndex.One);
@@ -122,12 +122,31 @@ namespace SpaceMiner.Tests
             var multiplayer = new MultiplayerMenu(GameWorld.GAMEWORLD);
             GameWorld.AddScreen(multiplayer);
             multiplayer.HandleClick(Click("Launch"));
+        }
+
+        /// <summary>Launched, the joiner joins the listed session.</summary>
+        void HostAndJoin()
+        {
+            Launch();
             Assert.True(_host.IsNetworkGame);
 
             NetworkSessionInfo session = _client.GetSessionList().List.Single();
             bool joined = false;
             _client.JoinGame(session, ok => joined = ok);
             RunUntil(() => joined);
+        }
+
+        /// <summary>A player's run is a trial run: Launch hosts nothing and the HUD's message box says why.</summary>
+        [Fact]
+        public void LaunchInTrialOpensNoSessionAndTellsThePlayer()
+        {
+            Guide.SimulateTrialMode = true;
+            Launch();
+            _game.RunOneFrame();
+            Assert.False(_host.IsNetworkGame);
+            Assert.Empty(_client.GetSessionList().List);
+            var lines = (List<SpaceMiner.Screens.Hud.HudMessageItem>)typeof(NorriraGame).Assembly.GetType("SpaceMiner.Screens.Hud.HudMessageBox").GetField("messageQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Contains("Multiplayer during Trial Mode prohibited by service.", string.Join(" ", lines.Select(line => line.message)));
         }
 
         /// <summary>As the joiner's loading screen asks for it.</summary>
