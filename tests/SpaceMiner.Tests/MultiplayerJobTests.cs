@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using CaldeLix.EntityObjects;
@@ -68,6 +67,7 @@ namespace SpaceMiner.Tests
 
         public void Dispose()
         {
+            Guide.SimulateTrialMode = true;
             _client.StopNetwork();
             _host.StopNetwork();
             _game.ResetGame();
@@ -75,7 +75,6 @@ namespace SpaceMiner.Tests
             PrilerelNetworkHandler.NetworkHandler = _offline;
             NetworkHandler_PC.Port = _port;
             Environment.SetEnvironmentVariable("HOME", _home);
-            Guide.SimulateTrialMode = true;
         }
 
         void RunUntil(Func<bool> done)
@@ -112,8 +111,8 @@ namespace SpaceMiner.Tests
             return new Button(GameFonts.SmallFont, text);
         }
 
-        /// <summary>New Game, Start, Launch; the joiner joins the listed session.</summary>
-        void HostAndJoin()
+        /// <summary>New Game, Start, then the pause menu's MULTIPLAYER Launch.</summary>
+        void Launch()
         {
             var newGame = new NewGameMenu();
             GlobalHelpers.screenManager.AddScreen(newGame, PlayerIndex.One);
@@ -123,12 +122,31 @@ namespace SpaceMiner.Tests
             var multiplayer = new MultiplayerMenu(GameWorld.GAMEWORLD);
             GameWorld.AddScreen(multiplayer);
             multiplayer.HandleClick(Click("Launch"));
+        }
+
+        /// <summary>Launched, the joiner joins the listed session.</summary>
+        void HostAndJoin()
+        {
+            Launch();
             Assert.True(_host.IsNetworkGame);
 
             NetworkSessionInfo session = _client.GetSessionList().List.Single();
             bool joined = false;
             _client.JoinGame(session, ok => joined = ok);
             RunUntil(() => joined);
+        }
+
+        /// <summary>A player's run is a trial run: Launch hosts nothing and the HUD's message box says why.</summary>
+        [Fact]
+        public void LaunchInTrialOpensNoSessionAndTellsThePlayer()
+        {
+            Guide.SimulateTrialMode = true;
+            Launch();
+            _game.RunOneFrame();
+            Assert.False(_host.IsNetworkGame);
+            Assert.Empty(_client.GetSessionList().List);
+            var lines = (List<SpaceMiner.Screens.Hud.HudMessageItem>)typeof(NorriraGame).Assembly.GetType("SpaceMiner.Screens.Hud.HudMessageBox").GetField("messageQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Contains("Multiplayer during Trial Mode prohibited by service.", string.Join(" ", lines.Select(line => line.message)));
         }
 
         /// <summary>As the joiner's loading screen asks for it.</summary>
@@ -154,8 +172,8 @@ namespace SpaceMiner.Tests
             var joinerScreen = new GameplayScreen(GlobalHelpers.screenManager, PlayerIndex.One, false);
             LoadingScreen.LoadJoin(joinerScreen);
             // The loading screen asks for the sync once its transition is on, which takes time, not frames.
-            for (var until = DateTime.UtcNow.AddSeconds(3); DateTime.UtcNow < until;)
-                _game.RunOneFrame();
+            var asked = typeof(LoadingScreen).GetField("_syncRequestedFromHost", BindingFlags.NonPublic | BindingFlags.Instance);
+            RunUntil(() => GlobalHelpers.screenManager.GetScreens().OfType<LoadingScreen>().Any(screen => (bool)asked.GetValue(screen)));
 
             PrilerelNetworkHandler.NetworkHandler = _host;
             PrilerelNetworkGamer joiner = _host.GetAllGamers().Single(g => !g.IsHost);
