@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -37,6 +38,8 @@ namespace SpaceMiner.Tests
             XM_TerrainSystem.Norrira_TerrainSystem.LoadContent(Game, Game.Content, Game.GraphicsDevice);
             var menu = new NewGameMenu();
             GlobalHelpers.screenManager.AddScreen(menu, PlayerIndex.One);
+            // The seed ItemJobTests' world has, as a player enters it: no nest of its terrain near the start.
+            typeof(NewGameMenu).GetMethod("SetWorldSeed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "91179" });
             menu.HandleClick(new Button(null, "Start"));
             Until(() => GlobalHelpers.screenManager.GetScreens().OfType<GameplayScreen>().Any(), 120);
             Frames(10);
@@ -59,11 +62,11 @@ namespace SpaceMiner.Tests
             Assert.True(done());
         }
 
+        /// <summary>Quit's end, as ItemJobTests': the game resets to the main menu and drops the world.</summary>
         public void Dispose()
         {
-            GlobalHelpers.screenManager.ClearScreens(true);
-            if (GameWorld.GAMEWORLD != null)
-                GameWorld.GAMEWORLD.StopWorld(true);
+            Game.ResetGame();
+            Game.RunOneFrame();
         }
     }
 
