@@ -110,7 +110,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void APlayerDroppedAboveTheGroundFallsAndLandsOnIt()
+        public void APlayerDroppedAboveTheGroundLandsOnItAndSpaceJumpsHimOffIt()
         {
             _world.Until(() => Me.PlayerController.RespawnHeightSet, 30);
             Vector3 ground = Me.Position;
@@ -119,6 +119,15 @@ namespace SpaceMiner.Tests
             _world.Frames(60);
             Assert.Equal(ground.Y, Me.Position.Y, 1);
             Assert.Equal(hp, Me.HitPoints);
+
+            Press(Keys.Space);
+            float top = 0;
+            for (int i = 0; i < 30; i++)
+            {
+                _world.Frames(1);
+                top = Math.Max(top, Me.Position.Y);
+            }
+            Assert.True(top > ground.Y + 1);
         }
 
         [Fact]
