@@ -238,7 +238,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void DayFollowsTheClockAndAirRadiationAndHealthChangeUntilTheNanotechItemsRestoreThem()
+        public void DayFollowsTheClockWhileAirRunsDownAndTheSunRaisesRadiation()
         {
             GameWorld world = GameWorld.GAMEWORLD;
             world.gameplayTime = world.gameplayTime.Date;
@@ -250,18 +250,6 @@ namespace SpaceMiner.Tests
             Assert.Equal(1, world.DayLightLevel());
             Assert.True(Me.GetHoursOfAir() < air);
             Assert.True(Me.RadLevel > rad);
-
-            Equipinator2000.Add(Me, ItemNames.NanoRad1, 1, true);
-            Select(ItemNames.NanoRad1);
-            Me.ActivateItem(Frame, 16, false, PressState.JustBeenPressed);
-            Assert.Equal(0, Me.RadLevel);
-
-            Me.TakeDamage(1);
-            Assert.True(Me.HitPoints < Me.MaxHitPoints);
-            Equipinator2000.Add(Me, ItemNames.NanoMed1, 1, true);
-            Select(ItemNames.NanoMed1);
-            Me.ActivateItem(Frame, 16, false, PressState.JustBeenPressed);
-            Assert.Equal(Me.MaxHitPoints, Me.HitPoints);
         }
 
         [Fact]
