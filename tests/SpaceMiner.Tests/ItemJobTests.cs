@@ -298,20 +298,6 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void ABotMinesTheVoxelItsScriptNamesIntoThePlayersStorage()
-        {
-            var world = NewWorld();
-            var player = Player.PlayerOne;
-            var spot = Ground((int)player.Position.X + 3, (int)player.Position.Z + 3);
-            var block = Place((VoxelTypeItem)ItemFactory.GetItem("Ferrocrete"), spot + new Vector3i(0, 1, -1));
-            // Dig forward, move up, dig forward: the bot faces -z
-            world._bots.AddBot(new Bot(spot.asVector3(), Vector3.Forward, "0mu" + "af", new VoxelTypeItem[8], player.Gamer));
-            Frames(80);
-            Assert.Equal(0, VOXWorld.WORLD.VoxelAt(block.Position));
-            Assert.Equal(1, player.AvailableTypes("Ferrocrete").Amount);
-        }
-
-        [Fact]
         public void TheInventoryShowsAnItemsInformationAndMovesItFromTheBackpackToTheHotbar()
         {
             NewWorld();
@@ -436,15 +422,18 @@ namespace SpaceMiner.Tests
             // Tunnel: move down, then eleven times dig forward, dig up, move forward; then dig up.
             var start = bot.iPosition + new Vector3i(0, -1, 0);
             Func<int, int, Vector3i> at = (i, up) => start + new Vector3i((int)Math.Round(bot.facing.X) * i, up, (int)Math.Round(bot.facing.Z) * i);
+            var cells = Enumerable.Range(0, 12).SelectMany(i => new[] { at(i, 0), at(i, 1) }).ToList();
+            // Each voxel it digs goes into the player's storage.
+            var dug = cells.Select(c => VOXWorld.WORLD.VoxelAt(c)).Where(v => v != 0).Select(v => ItemFactory.GetName((VoxelType)v)).ToList();
+            Assert.NotEmpty(dug);
+            var carried = dug.Distinct().ToDictionary(name => name, name => player.AvailableTypes(name).Amount);
             for (int i = 0; i < 2000 && bot.iPosition != at(11, 0); i++)
                 Frames(1);
             Assert.Equal(at(11, 0), bot.iPosition);
             Frames(40);
-            for (int i = 0; i <= 11; i++)
-            {
-                Assert.Equal(0, VOXWorld.WORLD.VoxelAt(at(i, 0)));
-                Assert.Equal(0, VOXWorld.WORLD.VoxelAt(at(i, 1)));
-            }
+            Assert.All(cells, c => Assert.Equal(0, VOXWorld.WORLD.VoxelAt(c)));
+            foreach (var name in carried.Keys)
+                Assert.Equal(carried[name] + dug.Count(n => n == name), player.AvailableTypes(name).Amount);
         }
 
         [Fact]
