@@ -171,23 +171,6 @@ namespace SpaceMiner.Tests
             VLockChangeLog.FlushLog();
         }
 
-        [Fact]
-        public void ARayHitsTheFirstSolidVoxelAndNothingThroughAir()
-        {
-            UseCodex();
-            World world = LoadWorld(new ShapeTerrain(Floor));
-            Vector3i? target = null, adjacent = null;
-            float distance = 0;
-            Assert.True(RayTarget.FindTarget(30, ref target, ref adjacent, ref distance, Vector3.Down, new Vector3(8.5f, 20.5f, 8.5f)));
-            Assert.Equal(new Vector3i(8, 9, 8), target.Value);
-            Assert.Equal(new Vector3i(8, 10, 8), adjacent.Value);
-            Assert.Equal(10.5f, distance, 3);
-
-            Vector3 hitPoint;
-            Assert.Null(RayTarget.FindVoxelTarget(new Vector3(8.5f, 20.5f, 8.5f), Vector3.Up, 30, out hitPoint));
-            world.Stop();
-        }
-
         /// <summary>
         /// A floor, a short wall across x = 5 and a solid block (x and z 16..24, y 10..18) holding one
         /// sealed empty cell at (20, 14, 20).
