@@ -139,7 +139,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void AVoxelSetByCommandIsLoggedSavedAndKeptWhenItsVlockIsRegenerated()
+        public void APlacedBlockIsLoggedSavedAndKeptWhenItsVlockIsRegenerated()
         {
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("home").FullName);
             StorageContainerIO.Initialize("Norrira");
@@ -149,9 +149,10 @@ namespace SpaceMiner.Tests
             var pos = new Vector3i(3, 10, -4);
             byte glass = (byte)VoxelType.GLASS;
 
-            Assert.True(VoxelLock.LockVoxel(VoxelLock.GetLockKey(pos), glass));
-            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, glass);
-            world.SetVoxel(SetVoxelCommand.AllocateCommand(pos, glass));
+            // Placed as the P.I.C.K. places a block: through the world items' SetVoxel.
+            var block = (VoxelTypeItem)ItemFactory.GetItem(VoxelType.GLASS);
+            block.Position = pos;
+            Assert.True(new WorldItems().SetVoxel(block, null));
             SetVoxelCommand.FinalizeCommands();
             Assert.Equal(glass, world.VoxelAt(pos));
             // The finished command released its voxel.
