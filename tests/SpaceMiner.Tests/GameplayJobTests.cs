@@ -295,38 +295,36 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void AfterSixHundredSecondsOfPlayTheWorldAutosavesOnlyWhenPaid()
+        public void AfterEachSixHundredSecondsOfPlayTheWorldAutosaves()
         {
             string file = Path.Combine(_world.Home, "SavedGames", "Norrira", "Norrira", "AllPlayers", GameWorld.GAMEWORLD.WorldName, "WorldInfo.xm");
             var step = new GameTime(TimeSpan.FromMinutes(30), TimeSpan.FromSeconds(0.1));
-            // Ten minutes at midnight with the clock stopped; a respawn first renews air and health.
-            Action tenMinutes = () =>
+            // Seconds of play with a full tank, up to a save; then whether that save wrote the world.
+            Func<int, bool> play = seconds =>
             {
-                Me.Respawn();
-                _world.Until(() => GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Any() && Me.HitPoints > 0, 30);
-                GameWorld.ResetRespawn();
-                GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Single().ExitScreen();
-                _world.Frames(10);
-                GameWorld.GAMEWORLD.gameplayTime = GameWorld.GAMEWORLD.gameplayTime.Date;
-                for (int i = 0; i < 6010; i++)
+                File.Delete(file);
+                Me.Tank.Fill();
+                for (int i = 0; i < seconds * 10 && !GameWorld.GAMEWORLD.IsSaving; i++)
                     GameWorld.GAMEWORLD.Update(step, true, false);
-                _world.Until(() => !GameWorld.GAMEWORLD.IsSaving, 30);
+                Assert.True(SpinWait.SpinUntil(() => !GameWorld.GAMEWORLD.IsSaving, 30000));
+                return File.Exists(file);
             };
-            File.Delete(file);
+            // At midnight with the clock stopped.
+            GameWorld.GAMEWORLD.gameplayTime = GameWorld.GAMEWORLD.gameplayTime.Date;
             try
             {
-                GameWorld.TIMEFACTOR = 0;
-                tenMinutes();
-                Assert.False(File.Exists(file));
                 Guide.SimulateTrialMode = false;
-                tenMinutes();
+                GameWorld.TIMEFACTOR = 0;
+                // The first comes within 600 s, however long was played before; the next 600 s after it.
+                Assert.True(play(601));
+                Assert.False(play(595));
+                Assert.True(play(6));
             }
             finally
             {
                 Guide.SimulateTrialMode = true;
                 GameWorld.TIMEFACTOR = 60;
             }
-            Assert.True(File.Exists(file));
         }
     }
 }
