@@ -103,6 +103,13 @@ namespace SpaceMiner.Tests
                 Send(new Keys[0]);
         }
 
+        /// <summary>Frames until done holds or the seconds have passed: the life manager's thread does its work between them.</summary>
+        static void Until(Func<bool> done, int seconds)
+        {
+            for (var clock = Stopwatch.StartNew(); !done() && clock.Elapsed.TotalSeconds < seconds;)
+                Frames(1);
+        }
+
         /// <summary>One frame with the keys down, then frames with none, each drawn.</summary>
         static void Press(params Keys[] keys)
         {
@@ -246,6 +253,7 @@ namespace SpaceMiner.Tests
 
             for (int shot = 0; shot < 40 && hunter.Health > 0; shot++)
             {
+                float before = hunter.Health;
                 // The player turns the mouse to look at the hunter's middle, then clicks.
                 var box = hunter.Bounds();
                 var to = (box.Min + box.Max) / 2 - camera.position;
@@ -256,12 +264,9 @@ namespace SpaceMiner.Tests
                 Frames(1);
                 Send(new Keys[0], left: true);
                 Frames(6);
-                Thread.Sleep(20);
+                Until(() => hunter.Health < before, 10);
                 if (shot == 0)
-                {
-                    Thread.Sleep(200);
                     Assert.True(hunter.Health < health);
-                }
             }
             Assert.True(hunter.Health <= 0);
         }
@@ -457,13 +462,8 @@ namespace SpaceMiner.Tests
             var eggs = Place<VoxelStackItem>("Venator Eggs", 3);
             var nest = new Vector2(eggs.Position.X + .5f, eggs.Position.Z + .5f);
             EntityBase hunter = null;
-            for (int i = 0; i < 3000 && hunter == null; i++)
-            {
-                Frames(1);
-                Thread.Sleep(1);
-                // the life manager's list of mobs, as the game's draw takes it
-                hunter = LifeManager.LifeSystem.GetRenderList().FirstOrDefault(m => m.worldAvatar == null);
-            }
+            // the life manager's list of mobs, as the game's draw takes it
+            Until(() => (hunter = LifeManager.LifeSystem.GetRenderList().FirstOrDefault(m => m.worldAvatar == null)) != null, 60);
             Assert.IsType<SpaceMiner.GameObjects.Mobs.HunterMob>(hunter);
             Assert.True(Vector2.Distance(nest, new Vector2(hunter.Position.X, hunter.Position.Z)) < 2.5f, hunter.Position + " hatched away from the nest " + eggs.Position);
 
