@@ -157,7 +157,7 @@ namespace SpaceMiner.Tests
 
             Press(Keys.I);
             Assert.NotNull(Top<SpaceMiner.Screens.Inventory.InventoryScreen>());
-            Press(Keys.E);
+            Press(Keys.R);
             Assert.NotNull(Top<CraftingScreen>());
             Press(Keys.Left); // REFILL -> MACHINES: the Centriforge
             Press(Keys.Enter);
@@ -367,7 +367,7 @@ namespace SpaceMiner.Tests
             var forge = Place<Centriforge>("Centriforge 4D Fabricator", 2);
             forge.PlayerInteract(player, true);
             Frames(2);
-            Press(Keys.E);
+            Press(Keys.R);
             Assert.NotNull(Top<ItemFixScreen>());
             for (int i = 0; i < 3 && pick.Damage > 0; i++)
             {
