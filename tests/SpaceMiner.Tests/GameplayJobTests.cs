@@ -205,6 +205,34 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void WithTheHelmetRightAndLeftZoomTheMinimapAndUpTheViewThroughBinoculars()
+        {
+            Select<SpaceMiner.GameObjects.Items.Helmet>(DefaultItems.Helmet);
+            Camera camera = Me.PlayerController.Camera;
+            float view = camera.projectionMatrix.M22;
+            int map = Me.PlayerController.MiniMapSize;
+            Press(Keys.Right);
+            Assert.True(Me.PlayerController.MiniMapSize < map);
+            Press(Keys.Left);
+            Press(Keys.Left);
+            int wider = Me.PlayerController.MiniMapSize;
+            Assert.True(wider > map);
+
+            Press(Keys.Up);
+            Func<bool> binoculars = () => GlobalHelpers.screenManager.GetScreens().OfType<SpaceMiner.Screens.Binoculars>().Any();
+            Assert.True(binoculars());
+            Assert.True(camera.projectionMatrix.M22 > view); // a narrower view
+            // While the view is zoomed the arrows leave the minimap alone.
+            Press(Keys.Right);
+            Assert.Equal(wider, Me.PlayerController.MiniMapSize);
+            // Unselected, the helmet drops the zoom and the binoculars.
+            Press(Keys.Enter);
+            Assert.Equal(view, camera.projectionMatrix.M22);
+            _world.Until(() => !binoculars(), 10);
+            Me.PlayerController.MiniMapSize = map;
+        }
+
+        [Fact]
         public void AJetpackSuitLiftsThePlayerWhileLeftShiftIsHeldAndBurnsAir()
         {
             Select<SpaceMiner.GameObjects.Items.BodyArmor>("Prospector Mk. II");
