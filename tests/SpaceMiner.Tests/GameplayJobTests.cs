@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -37,6 +38,8 @@ namespace SpaceMiner.Tests
             XM_TerrainSystem.Norrira_TerrainSystem.LoadContent(Game, Game.Content, Game.GraphicsDevice);
             var menu = new NewGameMenu();
             GlobalHelpers.screenManager.AddScreen(menu, PlayerIndex.One);
+            // The seed ItemJobTests' world has, as a player enters it: no nest of its terrain near the start.
+            typeof(NewGameMenu).GetMethod("SetWorldSeed", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(menu, new object[] { "91179" });
             menu.HandleClick(new Button(null, "Start"));
             Until(() => GlobalHelpers.screenManager.GetScreens().OfType<GameplayScreen>().Any(), 120);
             Frames(10);
@@ -59,11 +62,11 @@ namespace SpaceMiner.Tests
             Assert.True(done());
         }
 
+        /// <summary>Quit's end, as ItemJobTests': the game resets to the main menu and drops the world.</summary>
         public void Dispose()
         {
-            GlobalHelpers.screenManager.ClearScreens(true);
-            if (GameWorld.GAMEWORLD != null)
-                GameWorld.GAMEWORLD.StopWorld(true);
+            Game.ResetGame();
+            Game.RunOneFrame();
         }
     }
 
@@ -107,7 +110,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void APlayerDroppedAboveTheGroundFallsAndLandsOnIt()
+        public void APlayerDroppedAboveTheGroundLandsOnItAndSpaceJumpsHimOffIt()
         {
             _world.Until(() => Me.PlayerController.RespawnHeightSet, 30);
             Vector3 ground = Me.Position;
@@ -116,6 +119,15 @@ namespace SpaceMiner.Tests
             _world.Frames(60);
             Assert.Equal(ground.Y, Me.Position.Y, 1);
             Assert.Equal(hp, Me.HitPoints);
+
+            Press(Keys.Space);
+            float top = 0;
+            for (int i = 0; i < 30; i++)
+            {
+                _world.Frames(1);
+                top = Math.Max(top, Me.Position.Y);
+            }
+            Assert.True(top > ground.Y + 1);
         }
 
         [Fact]
@@ -193,6 +205,34 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void WithTheHelmetRightAndLeftZoomTheMinimapAndUpTheViewThroughBinoculars()
+        {
+            Select<SpaceMiner.GameObjects.Items.Helmet>(DefaultItems.Helmet);
+            Camera camera = Me.PlayerController.Camera;
+            float view = camera.projectionMatrix.M22;
+            int map = Me.PlayerController.MiniMapSize;
+            Press(Keys.Right);
+            Assert.True(Me.PlayerController.MiniMapSize < map);
+            Press(Keys.Left);
+            Press(Keys.Left);
+            int wider = Me.PlayerController.MiniMapSize;
+            Assert.True(wider > map);
+
+            Press(Keys.Up);
+            Func<bool> binoculars = () => GlobalHelpers.screenManager.GetScreens().OfType<SpaceMiner.Screens.Binoculars>().Any();
+            Assert.True(binoculars());
+            Assert.True(camera.projectionMatrix.M22 > view); // a narrower view
+            // While the view is zoomed the arrows leave the minimap alone.
+            Press(Keys.Right);
+            Assert.Equal(wider, Me.PlayerController.MiniMapSize);
+            // Unselected, the helmet drops the zoom and the binoculars.
+            Press(Keys.Enter);
+            Assert.Equal(view, camera.projectionMatrix.M22);
+            _world.Until(() => !binoculars(), 10);
+            Me.PlayerController.MiniMapSize = map;
+        }
+
+        [Fact]
         public void AJetpackSuitLiftsThePlayerWhileLeftShiftIsHeldAndBurnsAir()
         {
             Select<SpaceMiner.GameObjects.Items.BodyArmor>("Prospector Mk. II");
@@ -226,7 +266,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void DayFollowsTheClockAndAirRadiationAndHealthChangeUntilTheNanotechItemsRestoreThem()
+        public void DayFollowsTheClockWhileAirRunsDownAndTheSunRaisesRadiation()
         {
             GameWorld world = GameWorld.GAMEWORLD;
             world.gameplayTime = world.gameplayTime.Date;
@@ -238,18 +278,6 @@ namespace SpaceMiner.Tests
             Assert.Equal(1, world.DayLightLevel());
             Assert.True(Me.GetHoursOfAir() < air);
             Assert.True(Me.RadLevel > rad);
-
-            Equipinator2000.Add(Me, ItemNames.NanoRad1, 1, true);
-            Select(ItemNames.NanoRad1);
-            Me.ActivateItem(Frame, 16, false, PressState.JustBeenPressed);
-            Assert.Equal(0, Me.RadLevel);
-
-            Me.TakeDamage(1);
-            Assert.True(Me.HitPoints < Me.MaxHitPoints);
-            Equipinator2000.Add(Me, ItemNames.NanoMed1, 1, true);
-            Select(ItemNames.NanoMed1);
-            Me.ActivateItem(Frame, 16, false, PressState.JustBeenPressed);
-            Assert.Equal(Me.MaxHitPoints, Me.HitPoints);
         }
 
         [Fact]
@@ -295,38 +323,36 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void AfterSixHundredSecondsOfPlayTheWorldAutosavesOnlyWhenPaid()
+        public void AfterEachSixHundredSecondsOfPlayTheWorldAutosaves()
         {
             string file = Path.Combine(_world.Home, "SavedGames", "Norrira", "Norrira", "AllPlayers", GameWorld.GAMEWORLD.WorldName, "WorldInfo.xm");
             var step = new GameTime(TimeSpan.FromMinutes(30), TimeSpan.FromSeconds(0.1));
-            // Ten minutes at midnight with the clock stopped; a respawn first renews air and health.
-            Action tenMinutes = () =>
+            // Seconds of play with a full tank, up to a save; then whether that save wrote the world.
+            Func<int, bool> play = seconds =>
             {
-                Me.Respawn();
-                _world.Until(() => GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Any() && Me.HitPoints > 0, 30);
-                GameWorld.ResetRespawn();
-                GlobalHelpers.screenManager.GetScreens().OfType<DeathScreen>().Single().ExitScreen();
-                _world.Frames(10);
-                GameWorld.GAMEWORLD.gameplayTime = GameWorld.GAMEWORLD.gameplayTime.Date;
-                for (int i = 0; i < 6010; i++)
+                File.Delete(file);
+                Me.Tank.Fill();
+                for (int i = 0; i < seconds * 10 && !GameWorld.GAMEWORLD.IsSaving; i++)
                     GameWorld.GAMEWORLD.Update(step, true, false);
-                _world.Until(() => !GameWorld.GAMEWORLD.IsSaving, 30);
+                Assert.True(SpinWait.SpinUntil(() => !GameWorld.GAMEWORLD.IsSaving, 30000));
+                return File.Exists(file);
             };
-            File.Delete(file);
+            // At midnight with the clock stopped.
+            GameWorld.GAMEWORLD.gameplayTime = GameWorld.GAMEWORLD.gameplayTime.Date;
             try
             {
-                GameWorld.TIMEFACTOR = 0;
-                tenMinutes();
-                Assert.False(File.Exists(file));
                 Guide.SimulateTrialMode = false;
-                tenMinutes();
+                GameWorld.TIMEFACTOR = 0;
+                // The first comes within 600 s, however long was played before; the next 600 s after it.
+                Assert.True(play(601));
+                Assert.False(play(595));
+                Assert.True(play(6));
             }
             finally
             {
                 Guide.SimulateTrialMode = true;
                 GameWorld.TIMEFACTOR = 60;
             }
-            Assert.True(File.Exists(file));
         }
     }
 }

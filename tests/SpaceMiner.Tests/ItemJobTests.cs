@@ -103,6 +103,13 @@ namespace SpaceMiner.Tests
                 Send(new Keys[0]);
         }
 
+        /// <summary>Frames until done holds or the seconds have passed: the life manager's thread does its work between them.</summary>
+        static void Until(Func<bool> done, int seconds)
+        {
+            for (var clock = Stopwatch.StartNew(); !done() && clock.Elapsed.TotalSeconds < seconds;)
+                Frames(1);
+        }
+
         /// <summary>One frame with the keys down, then frames with none, each drawn.</summary>
         static void Press(params Keys[] keys)
         {
@@ -150,7 +157,7 @@ namespace SpaceMiner.Tests
 
             Press(Keys.I);
             Assert.NotNull(Top<SpaceMiner.Screens.Inventory.InventoryScreen>());
-            Press(Keys.E);
+            Press(Keys.R);
             Assert.NotNull(Top<CraftingScreen>());
             Press(Keys.Left); // REFILL -> MACHINES: the Centriforge
             Press(Keys.Enter);
@@ -246,6 +253,7 @@ namespace SpaceMiner.Tests
 
             for (int shot = 0; shot < 40 && hunter.Health > 0; shot++)
             {
+                float before = hunter.Health;
                 // The player turns the mouse to look at the hunter's middle, then clicks.
                 var box = hunter.Bounds();
                 var to = (box.Min + box.Max) / 2 - camera.position;
@@ -256,12 +264,9 @@ namespace SpaceMiner.Tests
                 Frames(1);
                 Send(new Keys[0], left: true);
                 Frames(6);
-                Thread.Sleep(20);
+                Until(() => hunter.Health < before, 10);
                 if (shot == 0)
-                {
-                    Thread.Sleep(200);
                     Assert.True(hunter.Health < health);
-                }
             }
             Assert.True(hunter.Health <= 0);
         }
@@ -295,20 +300,6 @@ namespace SpaceMiner.Tests
             doorSwitch.PlayerInteract(player, true);
             Frames(60);
             Assert.Equal(2, closed());
-        }
-
-        [Fact]
-        public void ABotMinesTheVoxelItsScriptNamesIntoThePlayersStorage()
-        {
-            var world = NewWorld();
-            var player = Player.PlayerOne;
-            var spot = Ground((int)player.Position.X + 3, (int)player.Position.Z + 3);
-            var block = Place((VoxelTypeItem)ItemFactory.GetItem("Ferrocrete"), spot + new Vector3i(0, 1, -1));
-            // Dig forward, move up, dig forward: the bot faces -z
-            world._bots.AddBot(new Bot(spot.asVector3(), Vector3.Forward, "0mu" + "af", new VoxelTypeItem[8], player.Gamer));
-            Frames(80);
-            Assert.Equal(0, VOXWorld.WORLD.VoxelAt(block.Position));
-            Assert.Equal(1, player.AvailableTypes("Ferrocrete").Amount);
         }
 
         [Fact]
@@ -376,7 +367,7 @@ namespace SpaceMiner.Tests
             var forge = Place<Centriforge>("Centriforge 4D Fabricator", 2);
             forge.PlayerInteract(player, true);
             Frames(2);
-            Press(Keys.E);
+            Press(Keys.R);
             Assert.NotNull(Top<ItemFixScreen>());
             for (int i = 0; i < 3 && pick.Damage > 0; i++)
             {
@@ -436,15 +427,18 @@ namespace SpaceMiner.Tests
             // Tunnel: move down, then eleven times dig forward, dig up, move forward; then dig up.
             var start = bot.iPosition + new Vector3i(0, -1, 0);
             Func<int, int, Vector3i> at = (i, up) => start + new Vector3i((int)Math.Round(bot.facing.X) * i, up, (int)Math.Round(bot.facing.Z) * i);
+            var cells = Enumerable.Range(0, 12).SelectMany(i => new[] { at(i, 0), at(i, 1) }).ToList();
+            // Each voxel it digs goes into the player's storage.
+            var dug = cells.Select(c => VOXWorld.WORLD.VoxelAt(c)).Where(v => v != 0).Select(v => ItemFactory.GetName((VoxelType)v)).ToList();
+            Assert.NotEmpty(dug);
+            var carried = dug.Distinct().ToDictionary(name => name, name => player.AvailableTypes(name).Amount);
             for (int i = 0; i < 2000 && bot.iPosition != at(11, 0); i++)
                 Frames(1);
             Assert.Equal(at(11, 0), bot.iPosition);
             Frames(40);
-            for (int i = 0; i <= 11; i++)
-            {
-                Assert.Equal(0, VOXWorld.WORLD.VoxelAt(at(i, 0)));
-                Assert.Equal(0, VOXWorld.WORLD.VoxelAt(at(i, 1)));
-            }
+            Assert.All(cells, c => Assert.Equal(0, VOXWorld.WORLD.VoxelAt(c)));
+            foreach (var name in carried.Keys)
+                Assert.Equal(carried[name] + dug.Count(n => n == name), player.AvailableTypes(name).Amount);
         }
 
         [Fact]
@@ -468,13 +462,8 @@ namespace SpaceMiner.Tests
             var eggs = Place<VoxelStackItem>("Venator Eggs", 3);
             var nest = new Vector2(eggs.Position.X + .5f, eggs.Position.Z + .5f);
             EntityBase hunter = null;
-            for (int i = 0; i < 3000 && hunter == null; i++)
-            {
-                Frames(1);
-                Thread.Sleep(1);
-                // the life manager's list of mobs, as the game's draw takes it
-                hunter = LifeManager.LifeSystem.GetRenderList().FirstOrDefault(m => m.worldAvatar == null);
-            }
+            // the life manager's list of mobs, as the game's draw takes it
+            Until(() => (hunter = LifeManager.LifeSystem.GetRenderList().FirstOrDefault(m => m.worldAvatar == null)) != null, 60);
             Assert.IsType<SpaceMiner.GameObjects.Mobs.HunterMob>(hunter);
             Assert.True(Vector2.Distance(nest, new Vector2(hunter.Position.X, hunter.Position.Z)) < 2.5f, hunter.Position + " hatched away from the nest " + eggs.Position);
 

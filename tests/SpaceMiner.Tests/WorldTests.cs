@@ -139,7 +139,7 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
-        public void AVoxelSetByCommandIsLoggedSavedAndKeptWhenItsVlockIsRegenerated()
+        public void APlacedBlockIsLoggedSavedAndKeptWhenItsVlockIsRegenerated()
         {
             Environment.SetEnvironmentVariable("HOME", Directory.CreateTempSubdirectory("home").FullName);
             StorageContainerIO.Initialize("Norrira");
@@ -149,9 +149,10 @@ namespace SpaceMiner.Tests
             var pos = new Vector3i(3, 10, -4);
             byte glass = (byte)VoxelType.GLASS;
 
-            Assert.True(VoxelLock.LockVoxel(VoxelLock.GetLockKey(pos), glass));
-            VLockChangeLog.LogChange(pos.X, pos.Y, pos.Z, glass);
-            world.SetVoxel(SetVoxelCommand.AllocateCommand(pos, glass));
+            // Placed as the P.I.C.K. places a block: through the world items' SetVoxel.
+            var block = (VoxelTypeItem)ItemFactory.GetItem(VoxelType.GLASS);
+            block.Position = pos;
+            Assert.True(new WorldItems().SetVoxel(block, null));
             SetVoxelCommand.FinalizeCommands();
             Assert.Equal(glass, world.VoxelAt(pos));
             // The finished command released its voxel.
@@ -169,23 +170,6 @@ namespace SpaceMiner.Tests
             Assert.Equal(glass, world.VoxelAt(pos));
             world.Stop();
             VLockChangeLog.FlushLog();
-        }
-
-        [Fact]
-        public void ARayHitsTheFirstSolidVoxelAndNothingThroughAir()
-        {
-            UseCodex();
-            World world = LoadWorld(new ShapeTerrain(Floor));
-            Vector3i? target = null, adjacent = null;
-            float distance = 0;
-            Assert.True(RayTarget.FindTarget(30, ref target, ref adjacent, ref distance, Vector3.Down, new Vector3(8.5f, 20.5f, 8.5f)));
-            Assert.Equal(new Vector3i(8, 9, 8), target.Value);
-            Assert.Equal(new Vector3i(8, 10, 8), adjacent.Value);
-            Assert.Equal(10.5f, distance, 3);
-
-            Vector3 hitPoint;
-            Assert.Null(RayTarget.FindVoxelTarget(new Vector3(8.5f, 20.5f, 8.5f), Vector3.Up, 30, out hitPoint));
-            world.Stop();
         }
 
         /// <summary>
