@@ -233,6 +233,24 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void TildeHidesAndShowsTheHudAndEscapePausesTheGame()
+        {
+            var screen = GlobalHelpers.screenManager.GetScreens().OfType<GameplayScreen>().Single();
+            foreach (bool shown in new[] { false, true })
+            {
+                Input.Update(Frame, new KeyboardState(Keys.OemTilde), new MouseState());
+                screen.HandleInput(Frame, Input);
+                Input.Update(Frame, new KeyboardState(), new MouseState());
+                Assert.Equal(shown, screen.ShowHud);
+            }
+            Input.Update(Frame, new KeyboardState(Keys.Escape), new MouseState());
+            screen.HandleInput(Frame, Input);
+            Input.Update(Frame, new KeyboardState(), new MouseState());
+            GlobalHelpers.screenManager.GetScreens().OfType<PauseMenu>().Single().ExitScreen();
+            _world.Frames(10);
+        }
+
+        [Fact]
         public void AJetpackSuitLiftsThePlayerWhileLeftShiftIsHeldAndBurnsAir()
         {
             Select<SpaceMiner.GameObjects.Items.BodyArmor>("Prospector Mk. II");
