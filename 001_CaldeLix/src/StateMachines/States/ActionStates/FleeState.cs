@@ -77,7 +77,8 @@ namespace CaldeLix.StateMachines.States.ActionStates
                         caller.thePath.ReleasePath();
                         caller.thePath = null;
                     }
-                    caller.retryDelay = Math.Max(.3f, caller.thePath.NodesRemaining() * (2 / caller.WalkSpeed)); // wait some seconds
+                    else
+                        caller.retryDelay = Math.Max(.3f, caller.thePath.NodesRemaining() * (2 / caller.WalkSpeed)); // wait some seconds
                 }
                 else
                 {
