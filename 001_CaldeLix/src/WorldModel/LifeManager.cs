@@ -175,15 +175,22 @@ namespace CaldeLix.WorldModel
                 }
                 for (i = 0; i < _activeQueue.Count; i++)
                 {
-                    _activeQueue[i]();
+                    try
+                    {
+                        _activeQueue[i]();
+                    }
+                    catch (Exception taskEx)
+                    {
+                        Console.WriteLine("Exception Caught in Life Manager {0}", taskEx.ToString());
+                    }
                 }
                 _activeQueue.Clear();
 
             }
             catch (Exception e)
             {
-                // Any exception ends this pass only. Tasks after the failing one are not run, but
-                // the queue is not cleared either.
+                // Any exception outside a queued task ends this pass only. A task that throws is
+                // logged and the remaining tasks still run before the queue is cleared.
                 Console.WriteLine("Exception Caught in Life Manager {0}", e.ToString());
             }
 
