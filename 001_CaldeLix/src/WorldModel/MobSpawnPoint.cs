@@ -135,14 +135,19 @@ namespace CaldeLix.WorldModel
 
             public override void Update(float lastDT, WorldAvatarListSnapShot waSnap)
             {
+                if (LifeManager.LifeSystem.MOB_EntitiesSize >= MOB_MAX)
+                {
+                    return;
+                }
                 for (int i = 0; i < waSnap.Length; i++)
                 {
                     WorldAvatar wa = waSnap.UnsafeAccess(i);
-                    // Distance is measured from the local client position, not from this spawn
-                    // point. It spawns once per avatar within 10 units, on every update.
-                    if (Microsoft.Xna.Framework.Vector3.DistanceSquared(LifeManager.ClientPos, wa.Position) < SWARMER_EXPLODE_RANGE_SQ)
+                    // Distance is measured from this spawn point. It spawns once per update
+                    // when any avatar is within 10 units.
+                    if (Vector3i.DistanceSquared(iPosition, wa.Position) < SWARMER_EXPLODE_RANGE_SQ)
                     {
                         Spawn(iPosition);
+                        break;
                     }
                 }
             }
