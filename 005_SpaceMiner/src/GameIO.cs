@@ -15,6 +15,7 @@ namespace SpaceMiner
         /// </summary>
         public static uint GetId()
         {
+            _loaded = false;
             StorageContainerIO.UseStorageContainer(LoadData, null);
             // Busy-waits on the calling thread until the container callback sets _loaded.
             do
