@@ -58,9 +58,9 @@ namespace SpaceMiner.GameObjects.Actions
 
 		public override int AdjustMax(Player player, int max)
 		{
-			// Looks only at oxygen tanks, whatever gas this action refills. Example: 10 missing at
+			// Looks only at tanks of the gas this action refills. Example: 10 missing at
 			// 4 per unit caps the count at 3.
-			float ammount = GetTanks(player, Items.GasType.Oxygen).Sum(x => x.Capacity - x.Time);
+			float ammount = GetTanks(player, _gasType).Sum(x => x.Capacity - x.Time);
 			return System.Math.Min(max,(int)System.Math.Ceiling(ammount / RefillAmount));
 		}
 
