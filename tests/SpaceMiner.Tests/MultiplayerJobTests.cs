@@ -358,8 +358,10 @@ namespace SpaceMiner.Tests
             PrilerelNetworkGamer joiner = _client.ThisGamer;
             var player = new Player(joiner, false);
             player.UnpackMessage(ClientGets(NetCode.PlayerFullUpdate).Buffer);
-            // the joiner turned round
+            // the joiner turned round, with his first hotbar item half worn
             player.PlayerController.Camera.RightLeftRotation = 1.25f;
+            var worn = player.HotItems.ItemAt(0);
+            worn.SetDamage(50);
 
             // Save and Quit on the host, as the pause menu does it
             GameWorld world = GameWorld.GAMEWORLD;
@@ -374,6 +376,7 @@ namespace SpaceMiner.Tests
             var saved = new Player(null, false);
             Assert.True(new PlayerIO(saved, joiner).Load(world.WorldName + "\\Network"));
             Assert.Equal(1.25f, saved.PlayerController.Camera.RightLeftRotation);
+            Assert.InRange(saved.HotItems.GetItem(worn.Name).Damage, 49f, 50f);
         }
     }
 }

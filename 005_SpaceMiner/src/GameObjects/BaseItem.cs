@@ -364,9 +364,9 @@ namespace SpaceMiner.GameObjects
             // Amount goes out as one byte, so only 0..255 survives; stacks stay within
             // MaxStackSize of 100.
             buffer.Write((byte)(Amount));
-            // Damage is scaled by 255 before the byte cast, and UnPack divides by 255, so the
-            // value received is not on the same scale as the 0..100 damage kept locally.
-            buffer.Write((byte)(Damage * 255));
+            // Damage on the 0..100 scale is mapped onto 0..255 before the byte cast, and UnPack
+            // maps it back, so the value received is on the same scale as the damage kept locally.
+            buffer.Write((byte)(Damage / 100f * 255));
             buffer.Write(Rotation);
         }
 
@@ -376,7 +376,7 @@ namespace SpaceMiner.GameObjects
             fPosition = buffer.ReadVector3();
             Position = new Vector3i( fPosition);
             this.Amount = buffer.ReadByte();
-            Damage = buffer.ReadByte() / 255f;
+            Damage = buffer.ReadByte() * 100f / 255f;
             Rotation = buffer.ReadFloat();
         }
 
