@@ -233,8 +233,11 @@ namespace SpaceMiner.GameObjects.Bullets
                     entity.Position.Z < max.Z &&
                     entity.worldAvatar == null)
                 {
-                    // The array holds 100 entries; more than 100 candidates in one frame would
-                    // throw.
+                    // The array starts with 100 entries and doubles when it is full.
+                    if (j == _mobIntersects.Length)
+                    {
+                        Array.Resize(ref _mobIntersects, j * 2);
+                    }
                     _mobIntersects[j] = entity;
                     j++;
                 }
