@@ -67,9 +67,8 @@ namespace SpaceMiner.GameObjects.GridItems
 				{
 					_isActivated = false;
 					_activatedMS = 0f;
-					// This re-enters ActivateSwitch, which only sets the flag again. The timer
-					// therefore restarts instead of forwarding the signal.
-					ActivateSwitch(Position);
+					// The delay has elapsed, so the signal is forwarded.
+					DoSwitchWork(Position);
 				}
 			}
 		}
