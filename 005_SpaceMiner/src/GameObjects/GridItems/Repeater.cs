@@ -73,9 +73,8 @@ namespace SpaceMiner.GameObjects.GridItems
 				if (_activatedMS >= REPEAT_TIME && _curRepeats < _queuedRepeats) 
 				{ 
 					_curRepeats++;
-					// Firing calls ActivateSwitch on itself, which adds _setRepeats to the queue
-					// again.
-					ActivateSwitch(Position);
+					// Firing forwards the signal from this position.
+					DoSwitchWork(Position);
 					// Subtracting the period instead of zeroing keeps leftover time, so the
 					// spacing stays on average.
 					_activatedMS -= REPEAT_TIME;
@@ -87,6 +86,7 @@ namespace SpaceMiner.GameObjects.GridItems
 					_isActivated = false;
 					_activatedMS = 0;
 					_curRepeats = 0;
+					_queuedRepeats = 0;
 				}
 			}
 		}
