@@ -161,7 +161,7 @@ namespace SpaceMiner.GameObjects
         public override bool Remove( BaseItem item )
         {
             int index = IndexOf( item );
-            bool removed = base.Remove( item );
+            bool removed = base.Remove( item ) || Bots.Remove( item );
             if ( index == CurrentIndex )
             {
                 HandleSwitchSelect( item, false );
@@ -319,7 +319,7 @@ namespace SpaceMiner.GameObjects
                 // The bot strip sits 540 pixels to the right of the ordinary slots.
                 _hotbarBots.Bounds = new Rectangle( ( int ) value.X + 540,
                                                     ( int ) value.Y,
-                                                     _hotbarBots.Bounds.Height, _hotbarInventory.Bounds.Height );
+                                                     _hotbarBots.Bounds.Width, _hotbarInventory.Bounds.Height );
 
             }
         }
