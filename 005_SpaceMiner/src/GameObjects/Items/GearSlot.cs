@@ -210,9 +210,8 @@ namespace SpaceMiner.GameObjects.Items
 		/// <returns></returns>
 		private bool SwitchBattery()
 		{
-			// Ranks by PercentPower rather than absolute power, so a small full battery beats a
-			// large half-empty one.
-			var battery = GetBatteries().OrderBy(x => -x.PercentPower).First();
+			// Ranks by absolute stored power, so the battery holding the most power comes first.
+			var battery = GetBatteries().OrderBy(x => -x.PowerAmount).First();
 			var index = Array.IndexOf(StoreItems, battery);
 
 			if (index == 1)
@@ -325,6 +324,7 @@ namespace SpaceMiner.GameObjects.Items
 
 			// The two gear slots still count as occupied after the free slots are cleared.
 			Count = FreeSlot;
+			UpdateItems();
 			return itemList;
 		}
 		#endregion
