@@ -86,6 +86,9 @@ namespace SpaceMiner.GameObjects.Items
             RayTarget.FindVoxelTarget(out targetVoxel, out targetPoint, player.PlayerController.Position, lookVector,
                 blastRange);
 
+            if (!targetVoxel.HasValue)
+                targetPoint = lookVector*blastRange + player.PlayerController.Position;
+
             FireBullet(toolTip, targetPoint, targetVoxel.HasValue, false);
         }
 
