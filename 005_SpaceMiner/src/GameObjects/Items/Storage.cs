@@ -321,13 +321,24 @@ namespace SpaceMiner.GameObjects.Items
                 if (stack.Any(y => y.Combine(item)))
                     return true;
 
-                // Oversized stacks are split and each part takes its own slot. All() stops at the
-                // first part that does not fit, so earlier parts stay stored.
+                // Oversized stacks are split and each part takes its own slot. If a part does not
+                // fit, the parts already stored are taken out again.
                 if (item.Amount > item.MaxAmount)
                 {
                     //Cannot combine item so split it up until we can add it.
                     var left = item.Split();
-                    return left.All(s => base.Add(s));
+                    var added = new List<BaseItem>();
+                    foreach (var s in left)
+                    {
+                        if (!base.Add(s))
+                        {
+                            foreach (var a in added)
+                                base.Remove(a);
+                            return false;
+                        }
+                        added.Add(s);
+                    }
+                    return true;
                 }
                 else if (item.Amount == 0)
                 {
