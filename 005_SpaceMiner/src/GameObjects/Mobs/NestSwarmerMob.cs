@@ -51,12 +51,12 @@ namespace SpaceMiner.GameObjects.Mobs
         }
 
         /// <summary>
-        /// This overload builds a HunterMob, not a NestSwarmerMob, so callers cloning by id and
-        /// position get a different mob type.
+        /// This overload builds a fresh NestSwarmerMob with the given id and
+        /// position.
         /// </summary>
         public override EntityBase Clone(int id, Vector3 pos)
         {
-            return new HunterMob(id, pos);
+            return new NestSwarmerMob(id, pos);
         }
 
 
