@@ -176,7 +176,7 @@ namespace SpaceMiner.GameObjects.Mobs
                 // Otherwise a 2.2 unit box centered on the snapped voxel corner, from -1.1 to
                 // +1.1.
                 box.Min = new Vector3i(Position).asVector3();
-                box.Max = box.Min + (Vector3.One * 2.2f);
+                box.Max = box.Min + (Vector3.One * 1.1f);
                 box.Min = box.Min - (Vector3.One * 1.1f);
             }
             return box;
