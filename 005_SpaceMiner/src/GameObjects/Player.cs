@@ -127,7 +127,7 @@ namespace SpaceMiner.GameObjects
             }
             // Any gamer other than the local one is always an observer, whatever IsLocalPlayer
             // says.
-            ObservationMode = IsLocalPlayer ? ObserverMode.Observer : ObserverMode.Active;
+            ObservationMode = IsLocalPlayer ? ObserverMode.Active : ObserverMode.Observer;
             if (gamer != PrilerelNetworkHandler.NetworkHandler.ThisGamer)
                 ObservationMode = ObserverMode.Observer;
 
