@@ -228,7 +228,7 @@ namespace SpaceMiner
             bool wiggle = World.doWigglePostProcess;
 
 
-            if (ShowHud)
+            if (ShowHud && Player.PlayerOne != null)
             {
                 // The minimap target is rebuilt whenever the controller's size setting changes; it
                 // is square, so only the width is compared.
