@@ -31,7 +31,7 @@ namespace SpaceMiner
         {
             // Without reset, a completed sequence stays at the end and ignores all later input, so
             // it awards once.
-            if (_index == _keys.Length)
+            if (_index >= _keys.Length)
                 return;
 
             if (_keys[_index] == key)
@@ -56,7 +56,7 @@ namespace SpaceMiner
         /// </summary>
         public void Check(Buttons button)
         {
-            if (_index == _buttons.Length)
+            if (_index >= _buttons.Length)
                 return;
 
             if (_buttons[_index] == button)
