@@ -264,7 +264,7 @@ namespace SpaceMiner.InventoryDisplay
 
         protected int Find(Rectangle rect)
         {
-            if (Boxes.Length == 0)
+            if (Boxes.Length == 0 || ScrollOffset >= ItemCount)
             {
                 return -1;
             }
