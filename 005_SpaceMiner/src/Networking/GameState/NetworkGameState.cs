@@ -69,7 +69,8 @@ namespace SpaceMiner.Networking.GameState
                         break;
 
                     case NetCode.HostAutoSaves:
-                        GameWorld.GAMEWORLD.HostAutoSavesClient(msg);
+                        if (GameWorld.GAMEWORLD == null) _RequeList.Add(msg);
+                        else GameWorld.GAMEWORLD.HostAutoSavesClient(msg);
                         break;
 
                     case NetCode.ClientQuit:
