@@ -78,6 +78,7 @@ namespace SpaceMiner.Screens
 
             if (_updateIndex)
             {
+                _updateIndex = false;
                 _imageIndex++;
                 // Wraps back to the first frame after the last one.
                 if (_imageIndex == AnimationImages)
