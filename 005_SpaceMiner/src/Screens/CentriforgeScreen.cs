@@ -62,6 +62,7 @@ namespace SpaceMiner.Screens
             TransitionOnTime = TimeSpan.FromSeconds(.5);
             TransitionOffTime = TimeSpan.Zero;
             Player = player;
+            _switchGfxFilename = switchGfx;
             DrawSwitch = true;
             new CloseButton(this) { Position = new Vector2(1013, 97) * Scale };
             CoresInRange = cores;
@@ -212,7 +213,7 @@ namespace SpaceMiner.Screens
             foreach (DisplayButtons button in buttons)
             {
                 button.Position = new Vector2(x, bounds.Y + (bounds.Height - button.Image.Height) / 2) * Scale;
-                x += (int)((button.Image.Width + space) * Scale);
+                x += button.Image.Width + space;
                 AddButton(button);
             }
         }
