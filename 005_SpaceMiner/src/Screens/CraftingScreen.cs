@@ -480,7 +480,7 @@ namespace SpaceMiner.Screens
             var count = 0;
             foreach (var list in _recipeList)
             {
-                if (list[0].Text.Equals(LastCategory))
+                if (list.Any() && list[0].Text.Equals(LastCategory))
                 {
                     _categoryIndex = count;
                     // -1 marks a match. Any other count means no match, which falls back to the
