@@ -16,6 +16,7 @@ namespace SpaceMiner.Screens.Inventory
         private readonly Rectangle _fromBounds;
         private readonly float _xDelta;
         private Point _position;
+        private float _positionX;
         private readonly float _length;
 
         private bool _animating;
@@ -33,6 +34,7 @@ namespace SpaceMiner.Screens.Inventory
             // Pixels per millisecond: a 200-pixel move over 400 ms gives 0.5.
             _xDelta = _length / msSpeed;
             _position = _fromBounds.Location;
+            _positionX = _position.X;
 
             _animating = _expand = true;
         }
@@ -91,13 +93,14 @@ namespace SpaceMiner.Screens.Inventory
         {
             float xMove = _xDelta*ms;
             if (shrink) xMove = -xMove;
-            // Truncating to an int drops fractional movement each frame. Progress is measured from
-            // the real position.
-            _position.X -= (int)xMove;
+            // Fractional movement is accumulated in a float, and the drawn position is truncated
+            // to an int. Progress is measured from the real position.
+            _positionX -= xMove;
+            _position.X = (int)_positionX;
 
             // Fraction of the path covered, from 0 at the start to 1 at the target. It can
             // overshoot, and the checks below clamp it to exact bounds.
-            float percent = (_fromBounds.X - _position.X)/_length;
+            float percent = (_fromBounds.X - _positionX)/_length;
 
             // Y is interpolated to follow the same fraction as X.
             _position.Y = (int)(_fromBounds.Y + (_toBounds.Y - _fromBounds.Y)*percent);
