@@ -157,6 +157,8 @@ namespace SpaceMiner.Screens
                 MenuEntries.Clear();
                 int newIndex = -1;
                 float scrollWidth = ScrollWidth;
+                lock (_lock)
+                {
                 foreach (var session in _sessions.List) 
                 { 
                   if ( CanJoin( session ) )
@@ -171,6 +173,7 @@ namespace SpaceMiner.Screens
                       entry.OnSelected += OnJoin;
                       MenuEntries.Add(entry);
                   }
+                }
                 }
                 if (!MenuEntries.Any())
                 {
