@@ -160,6 +160,7 @@ namespace SpaceMiner.Screens
 
             AddButton(MultiplayerMenu.Public);
             AddButton(MultiplayerMenu.FriendsOnly);
+            AddButton(MultiplayerMenu.InviteOnly);
 
 			base.LoadContent();
 		}
