@@ -222,6 +222,13 @@ namespace SpaceMiner.Screens
                 if (CurrentIndex < _items.Count && !_items[CurrentIndex].IsEnabled)
                     Check(Direction.Down, true);
             }
+            else if (i < CurrentIndex)
+            {
+                if (_scrollIndex > 0)
+                    _scrollIndex--;
+                else
+                    _selectedIndex--;
+            }
             _update = true;
             return true;
         }
