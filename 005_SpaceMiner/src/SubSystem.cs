@@ -42,7 +42,7 @@ namespace SpaceMiner
             var item = _player.GetEquipment();
             _subSystems.AddRange(item.Where(g => g.HasInteraction));
             // Starts on the last item; an empty list gives 0, and SelectedItem then returns null.
-            _selectionIndex = (int)MathHelper.Max(0, _subSystems.Count - 1);
+            _selectionIndex = MathHelper.Max(0, _subSystems.Count - 1);
         }
 
         public Gear GetItem(out bool selected)
@@ -140,10 +140,15 @@ namespace SpaceMiner
 
         private void SwitchSelected()
         {
+            if (SelectedItem == null)
+            {
+                _selected = false;
+                return;
+            }
             _selected = !_selected;
             if (!_selected)
             {
-                // Relies on SelectedItem being present; an empty list gives no item here.
+                // SelectedItem is present here; an empty list returns earlier.
                 SelectedItem.ResetInteraction();
             }
             else
@@ -173,7 +178,7 @@ namespace SpaceMiner
             }
             else if ((_selectionIndex = _selectionIndex - 1) < 0)
             {
-                _selectionIndex = _subSystems.Count - 1;
+                _selectionIndex = MathHelper.Max(0, _subSystems.Count - 1);
             }
         }
 

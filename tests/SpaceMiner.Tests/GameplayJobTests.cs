@@ -191,6 +191,26 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void WithNoGearThatHasASubsystemEnterAndUpSelectNothing()
+        {
+            var worn = Me.GetEquipment().Where(g => g.HasInteraction).ToList();
+            worn.ForEach(g => Me.Unequip(g));
+            Me.SubSystem.UpdateItems();
+            try
+            {
+                Press(Keys.Enter);
+                Press(Keys.Up);
+                Assert.Null(Me.SubSystem.GetItem(out bool selected));
+                Assert.False(selected);
+            }
+            finally
+            {
+                worn.ForEach(g => Me.Equip(g, false));
+                Me.SubSystem.UpdateItems();
+            }
+        }
+
+        [Fact]
         public void WithTheGravityBootsTheUpArrowMakesTheWallAheadTheFloor()
         {
             // A respawn kit has other boots.
