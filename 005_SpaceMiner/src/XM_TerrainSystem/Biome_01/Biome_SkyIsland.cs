@@ -273,9 +273,9 @@ namespace SpaceMiner.XM_TerrainSystem.Biome_01
             if (stoneType == 1)
                 b = kernel_skyisland_voxBrown;
 
-            // When hGround is below 31 the first loop does not run, and w starts at hGround's own
-            // slice.
-            w += (256 * Math.Min(31, hGround));
+            // When hGround is below 31 the first loop does not run, and w starts one slice above
+            // hGround.
+            w += (256 * Math.Min(31, hGround + 1));
 
             for (int h = 31; h <= hGround; h++)
             {
