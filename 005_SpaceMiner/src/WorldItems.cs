@@ -792,10 +792,10 @@ namespace SpaceMiner
             }
             
             var vhit = (ZalbeTo.VoxelType)VOXWorld.WORLD.VoxelAt(pos);
-            if (vhit == (ZalbeTo.VoxelType)VoxelType.ERROR)
+            if (vhit == VoxelType.ERROR)
             {
                 vhit = (ZalbeTo.VoxelType)VLockChangeLog.GatherTypeAt(pos.X, pos.Y, pos.Z);
-                if (vhit == (ZalbeTo.VoxelType)VoxelType.ERROR)
+                if (vhit == VoxelType.ERROR)
                 {
                     vhit = (ZalbeTo.VoxelType)remVoxType;
                 }

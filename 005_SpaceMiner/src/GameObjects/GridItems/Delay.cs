@@ -28,7 +28,7 @@ namespace SpaceMiner.GameObjects.GridItems
 		protected bool _isActivated;
 		protected int _numDelays = 1;
 
-		public Delay() : base("Signal Delay", (VoxelType)VoxelType.SIGNAL_DELAY)
+		public Delay() : base("Signal Delay", VoxelType.SIGNAL_DELAY)
 		{
 		}
 
