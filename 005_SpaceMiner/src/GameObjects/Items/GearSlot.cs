@@ -188,7 +188,7 @@ namespace SpaceMiner.GameObjects.Items
 
 			// The fullest tank is already the equipped one, so there is nothing better to switch
 			// to.
-			if (index == 0)
+			if (index == TankSlot)
 				return false;
 
 			Gear last = Owner.GetEquipedItem(GearType.Tank);
@@ -196,7 +196,7 @@ namespace SpaceMiner.GameObjects.Items
 			Owner.Equip(tank,false);
 			// Writes StoreItems directly and does not call UpdateItems; the cached lists stay
 			// valid because the same items only change slots.
-			StoreItems[0] = tank;
+			StoreItems[TankSlot] = tank;
 			// The tank that was equipped takes the emptied slot, so no item is lost in the swap.
 			StoreItems[index] = last;
  
@@ -214,13 +214,13 @@ namespace SpaceMiner.GameObjects.Items
 			var battery = GetBatteries().OrderBy(x => -x.PowerAmount).First();
 			var index = Array.IndexOf(StoreItems, battery);
 
-			if (index == 1)
+			if (index == BatterySlot)
 				return false;
 
 			Gear last = Owner.GetEquipedItem(GearType.Battery);
 
 			Owner.Equip(battery, false);
-			StoreItems[1] = battery;
+			StoreItems[BatterySlot] = battery;
 			StoreItems[index] = last;
  
 			return true;
