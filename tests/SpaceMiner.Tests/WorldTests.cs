@@ -202,6 +202,15 @@ namespace SpaceMiner.Tests
             }
             Assert.Equal(end, last);
 
+            // Searched from a goal in the air, the horizontal moves there are all refused; a step
+            // left from the last search is never taken in their place.
+            path = PathFinder.FindPath(world, new Vector3i(2, 10, 8), new Vector3i(6, 11, 12));
+            for (last = path.Position(); !path.PastEnd(); path.Next())
+            {
+                Assert.True(last.Distance(path.Position()) < 2);
+                last = path.Position();
+            }
+
             Assert.Null(PathFinder.FindPath(world, new Vector3i(12, 10, 20), new Vector3i(20, 14, 20)));
             world.Stop();
         }

@@ -229,17 +229,15 @@ namespace CaldeLix.Pathfinding
                 n = current.position + surrounding[x];
                 bool isWall = !VET_TerrainSystem._voxelCodex.Walkable[(int)world.VoxelAt(n)];
                 bool nBelowIsFree = VET_TerrainSystem._voxelCodex.Walkable[(int)world.VoxelAt(n.X, n.Y - 1, n.Z)];
-                // Horizontal moves are written only when something beneath supports them.
-                // Otherwise i still increases and the slot keeps whatever the last call left
-                // there.
+                // Horizontal moves are written and counted only when something beneath supports
+                // them.
                 if (!isFree || !nBelowIsFree)
                 {
                     _neighbors[i].pos = n;
                     _neighbors[i].length = 1.00f;
                     _neighbors[i].weight = (isWall ? WALLWEIGHT : 1) + (nBelowIsFree ? FALLWEIGHT : 0) + (isFree ? FALLWEIGHT : 0);
+                    i++;
                 }
-
-                i++;
 
             }
             return i;
