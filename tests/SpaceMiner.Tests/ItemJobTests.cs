@@ -511,6 +511,12 @@ namespace SpaceMiner.Tests
             // B = CD in macro A would expand for ever at Deploy: D, not only C, is looked into
             Assert.True(script.HasRecurrence("CD", 'A'));
             Assert.False(script.HasRecurrence("C", 'A'));
+            // a script may use macros; only a macro that reaches itself is refused
+            script.botScript = "C";
+            Assert.Equal(SpaceMiner.GameObjects.BotScripts.BotScript.BotScriptError.None, script.Valid());
+            script.SetMacro('A', "CD");
+            script.botScript = "CA";
+            Assert.Equal(SpaceMiner.GameObjects.BotScripts.BotScript.BotScriptError.Recurssion, script.Valid());
         }
     }
 }

@@ -111,13 +111,18 @@ namespace SpaceMiner.GameObjects.BotScripts
         }
 
         /// <summary>
-        /// Returns true as soon as any macro key appears in the given text.
+        /// Returns true when a macro used in the given text reaches itself again through the
+        /// macros it uses; alreadyFound holds the macros being expanded.
         /// </summary>
         private bool CheckRecurssion( string cmd, List<char> alreadyFound )
         {
             foreach ( var macro in MacroKeys )
             {
-                if ( cmd.Contains( macro ) )
+                if ( !cmd.Contains( macro ) )
+                {
+                    continue;
+                }
+                if ( alreadyFound.Contains( macro ) )
                 {
                     return true;
                 }
@@ -126,6 +131,7 @@ namespace SpaceMiner.GameObjects.BotScripts
                 {
                     return true;
                 }
+                alreadyFound.Remove( macro );
             }
             return false;
         }
