@@ -179,13 +179,13 @@ namespace SpaceMiner
                             {
                                 AudioManager.PlaySound(SoundType.DigUp);
                                 _droppedItems.RemoveAt(i);
+                                //picked up by the host: the joiners delete their copy
+                                NetworkMessage deleteMessage = NetMessages.DropItemMessage_Delete.PackMessage((BaseItem)item);
+                                deleteMessage.Broadcast = true;
+                                deleteMessage.Gamer_From = PrilerelNetworkHandler.NetworkHandler.Host;
+                                PrilerelNetworkHandler.NetworkHandler.SendMessageR(deleteMessage);
+                                item.NetworkId = 0;
                             }
-                            //there is a wonky hole here due to remote players not being able to pickup, must send delete message no matter what
-                            NetworkMessage deleteMessage = NetMessages.DropItemMessage_Delete.PackMessage((BaseItem)item);
-                            deleteMessage.Broadcast = true;
-                            deleteMessage.Gamer_From = PrilerelNetworkHandler.NetworkHandler.Host;
-                            PrilerelNetworkHandler.NetworkHandler.SendMessageR(deleteMessage);
-                            item.NetworkId = 0;
                         }
                         else
                         {
@@ -320,7 +320,7 @@ namespace SpaceMiner
             }
             else
             {
-                NetworkMessage rewindMessage = NetMessages.DropItemMessage_Rewind.PackMessage(msgItem);
+                NetworkMessage rewindMessage = NetMessages.DropItemMessage_Rewind.PackMessage(pickupMsg.NetworkId);
                 rewindMessage.Gamer_To = from;
                 rewindMessage.Gamer_From = PrilerelNetworkHandler.NetworkHandler.Host;
                 PrilerelNetworkHandler.NetworkHandler.SendMessageR(rewindMessage);

@@ -219,6 +219,33 @@ namespace SpaceMiner.Tests
         }
 
         [Fact]
+        public void AnItemTheHostCannotCarryStaysForTheJoinerWhosePickUpIsAcknowledgedOnce()
+        {
+            HostAndJoin();
+            RequestSync();
+            int uniqueId = SyncUniqueID.UnPackMessage(ClientGets(NetCode.SyncUniqueID));
+            GameWorld world = GameWorld.GAMEWORLD;
+            Player host = Player.PlayerOne;
+            for (int i = 0; i < 500 && host.AddToInventory(ItemFactory.GetItem("Gravity Boots")); i++) { }
+            BaseItem boots = ItemFactory.GetItem("Gravity Boots");
+            Assert.False(host.AddToInventory(boots));
+            world.WorldItems.Drop(boots, host.Position, Vector3.Zero, world.gameplayTime);
+            int id = DropItemMessage_Drop.UnPackMessage(ClientGets(NetCode.DropItem_Drop)).item.NetworkId;
+
+            // the host, his pack full, stands by it once it may be picked up: it stays, under its id
+            boots.fPosition = host.Position;
+            world.WorldItems.MaybePickupItem(host, world.gameplayTime.AddMinutes(10));
+            Assert.Equal(id, boots.NetworkId);
+
+            // the joiner takes it; a second request finds it gone and is rewound
+            ClientSends(DropItemMessage_PickUp.PackMessage(boots));
+            var ack = DropItemMessage_ACK.UnPackMessage(ClientGets(NetCode.DropItem_ACK));
+            Assert.Equal((id, uniqueId), (ack.NetworkId, ack.AckToThisPlayerUniqueId));
+            ClientSends(DropItemMessage_PickUp.PackMessage(boots));
+            Assert.Equal(id, DropItemMessage_Rewind.UnPackMessage(ClientGets(NetCode.DropItem_Rewind)).NetworkId);
+        }
+
+        [Fact]
         public void HostAndJoinerSeeEachOtherMove()
         {
             HostAndJoin();

@@ -67,6 +67,10 @@ namespace SpaceMiner.Tests
             Assert.Equal(((byte)5, at, 4), (setAck.VoxelType, setAck.Position, setAck.AckTargetPlayerUniqueId));
             var setRewind = SetVoxelMessage_REWIND.UnPackMessage(Wire(SetVoxelMessage_REWIND.PackMessage(at, 6, null)));
             Assert.Equal(((byte)6, at), (setRewind.VoxelType, setRewind.Position));
+            // type 41 carries an item; sent without one, each reader finds none
+            Assert.Null(SetVoxelMessage.UnPackMessage(Wire(SetVoxelMessage.PackMessage(new SetVoxelCommand { Position = at, VType = 41 }, null))).item);
+            Assert.Null(SetVoxelMessage_ACK.UnPackMessage(Wire(SetVoxelMessage_ACK.PackMessage(new SetVoxelCommand { Position = at, VType = 41 }, null, gamer))).item);
+            Assert.Null(SetVoxelMessage_REWIND.UnPackMessage(Wire(SetVoxelMessage_REWIND.PackMessage(at, 41, null))).item);
             var remove = RemoveVoxelMessage.UnPackMessage(Wire(RemoveVoxelMessage.PackMessage(at, 12)));
             Assert.Equal((at, (byte)12), (remove.Position, remove.RemoveVoxType));
             var removeAck = RemoveVoxelMessage_ACK.UnPackMessage(Wire(RemoveVoxelMessage_ACK.PackMessage(at, null, 12, 4)));
@@ -113,7 +117,7 @@ namespace SpaceMiner.Tests
             Assert.Equal(boots.NetworkId, DropItemMessage_PickUp.UnPackMessage(Wire(DropItemMessage_PickUp.PackMessage(boots))).NetworkId);
             var ack = DropItemMessage_ACK.UnPackMessage(Wire(DropItemMessage_ACK.PackMessage(boots, 3)));
             Assert.Equal((boots.NetworkId, 3), (ack.NetworkId, ack.AckToThisPlayerUniqueId));
-            Assert.Equal(boots.NetworkId, DropItemMessage_Rewind.UnPackMessage(Wire(DropItemMessage_Rewind.PackMessage(boots))).NetworkId);
+            Assert.Equal(boots.NetworkId, DropItemMessage_Rewind.UnPackMessage(Wire(DropItemMessage_Rewind.PackMessage(boots.NetworkId))).NetworkId);
             Assert.Equal(boots.NetworkId, DropItemMessage_Delete.UnPackMessage(Wire(DropItemMessage_Delete.PackMessage(boots))).NetworkId);
             Assert.Equal("Gravity Boots", TerraingGenMessage_NotifyClient.UnPackMessage(Wire(TerraingGenMessage_NotifyClient.PackMessage(boots))).item.Name);
             Assert.Equal(boots.NetworkId, TerraingGenMessage_NotifyHost.UnPackMessage(Wire(TerraingGenMessage_NotifyHost.PackMessage(boots))).item.NetworkId);

@@ -144,10 +144,10 @@ namespace SpaceMiner.Networking.NetMessages
     {
         public int NetworkId;
 
-        public static NetworkMessage PackMessage(BaseItem baseItem)
+        public static NetworkMessage PackMessage(int networkId)
         {
             DynamicCustomBinaryBuffer buffer = new DynamicCustomBinaryBuffer(4);
-            buffer.Write(baseItem.NetworkId);
+            buffer.Write(networkId);
 
             return new NetworkMessage
             {

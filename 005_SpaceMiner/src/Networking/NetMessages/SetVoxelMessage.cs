@@ -32,13 +32,15 @@ namespace SpaceMiner.Networking.NetMessages {
             buffer.Write((byte)svc.Position.Y);
             buffer.Write(svc.Position.Z);            
 
-            // Without a matching item, IsItem types go out with no item, and UnPackMessage would
-            // still try to read one.
+            // Without a matching item, IsItem types go out with an empty item id, which
+            // UnPackMessage reads back as no item.
             if (bi != null && IsItem(svc.VType))
             {
                 bi.Position = svc.Position;
                 bi.Pack(buffer);
             }
+            else if (IsItem(svc.VType))
+                buffer.Write((short)0);
             
             var netMsg = new NetworkMessage { Buffer = buffer, Code = NetCode.SetVoxel, Gamer_To = PrilerelNetworkHandler.NetworkHandler.Host };
             return netMsg;

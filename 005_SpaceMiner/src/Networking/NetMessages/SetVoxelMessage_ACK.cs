@@ -38,7 +38,9 @@ namespace SpaceMiner.Networking.NetMessages {
                 // match on the wire.
                 bi.Position = svc.Position;
                 bi.Pack(buffer);
-            }            
+            }
+            else if (SetVoxelMessage.IsItem(svc.VType))
+                buffer.Write((short)0);
 
             var netMsg = new NetworkMessage { Buffer = buffer, Code = NetCode.SetVoxel_ACK, Gamer_To = PrilerelNetworkHandler.NetworkHandler.Host };            
             return netMsg;

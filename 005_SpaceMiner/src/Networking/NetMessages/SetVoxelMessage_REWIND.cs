@@ -35,6 +35,8 @@ namespace SpaceMiner.Networking.NetMessages {
                 bi.Position = position;
                 bi.Pack(buffer);
             }
+            else if (SetVoxelMessage.IsItem(vType))
+                buffer.Write((short)0);
             
             var netMsg = new NetworkMessage { Buffer = buffer, Code = NetCode.SetVoxel_REWIND, Gamer_To = PrilerelNetworkHandler.NetworkHandler.Host };
             return netMsg;
