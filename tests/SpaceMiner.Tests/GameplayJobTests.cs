@@ -179,9 +179,11 @@ namespace SpaceMiner.Tests
         }
 
         /// <summary>Wears the gear, then Down browses the suit's subsystems to it and Enter selects it.</summary>
-        static void Select<T>(string gear) where T : Gear
+        static void Select<T>(string gear) where T : Gear => Select<T>((Gear)ItemFactory.GetItem(gear));
+
+        static void Select<T>(Gear gear) where T : Gear
         {
-            Me.Equip((Gear)ItemFactory.GetItem(gear), false);
+            Me.Equip(gear, false);
             Me.SubSystem.UpdateItems();
             bool selected = false;
             for (int i = 0; i < 9 && !(Me.SubSystem.GetItem(out selected) is T); i++)
@@ -250,6 +252,16 @@ namespace SpaceMiner.Tests
             Assert.Equal(view, camera.projectionMatrix.M22);
             _world.Until(() => !binoculars(), 10);
             Me.PlayerController.MiniMapSize = map;
+
+            // A helmet that allows no zoom refuses Up and opens no binoculars.
+            var noZoom = new SpaceMiner.GameObjects.Items.Helmet("No Zoom", 0, 0, 0, SpaceMiner.GameObjects.Items.Helmet.HelmColor.MetalHallide, 12, 1);
+            noZoom.Initialize();
+            Select<SpaceMiner.GameObjects.Items.Helmet>(noZoom);
+            Press(Keys.Up);
+            Press(Keys.Down);
+            _world.Frames(10);
+            Assert.False(binoculars());
+            Me.Equip((Gear)ItemFactory.GetItem(DefaultItems.Helmet), false);
         }
 
         [Fact]
@@ -358,6 +370,39 @@ namespace SpaceMiner.Tests
             Assert.True(new BotIOList().Load(world));
             Assert.True(new AwardListIO().Load(world));
             Assert.True(new TutorialListIO().Load(world));
+        }
+
+        [Fact]
+        public void AnEmptyTankSlotTakesAStoredTankToBreatheAndGoesOutInThePacketAsNoGear()
+        {
+            var slots = Me.PersonalStore.GearSlots;
+            var tank = Me.Tank;
+            tank.Fill();
+            int free = Enumerable.Range(2, slots.Size - 2).First(i => slots.ItemAt(i) == null);
+            // moved, as the inventory moves it, from the tank slot to a free one
+            slots.Remove(tank);
+            Me.Unequip(tank);
+            slots.Add(tank, free);
+            float hours = 0.5f;
+            Assert.True(slots.Breathe(ref hours));
+            Assert.True(tank.Time < tank.Capacity);
+            Assert.Same(tank, Me.Tank);
+            Assert.Same(tank, slots.ItemAt(0));
+            tank.Fill();
+
+            // and an empty slot goes out in the player's packet as no gear
+            Me.Unequip(tank);
+            Player copy;
+            try
+            {
+                copy = new Player(null, Me.PackMessage(Prilerel.Network.NetCode.PlayerFullUpdate));
+            }
+            finally
+            {
+                Me.Equip(tank, false);
+            }
+            Assert.Null(copy.Tank);
+            Assert.Equal(Me.Battery.Name, copy.Battery.Name);
         }
 
         [Fact]

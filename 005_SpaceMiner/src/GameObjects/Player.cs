@@ -1308,9 +1308,13 @@ namespace SpaceMiner.GameObjects
             // GearList.Length records, so the slot list and its order must match on both ends.
             foreach (GearType type in GearList)
             {
-                // GetEquipedItem returns null for an empty slot, so every slot in GearList must be
-                // filled before Write runs.
-                GetEquipedItem(type).Pack(buffer);
+                // GetEquipedItem returns null for an empty slot, which goes out as an empty item
+                // id that Read unpacks to null.
+                Gear gear = GetEquipedItem(type);
+                if (gear != null)
+                    gear.Pack(buffer);
+                else
+                    buffer.Write((short)0);
             }
             HotItems.Pack(buffer);
 

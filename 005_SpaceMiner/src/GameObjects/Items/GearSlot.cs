@@ -246,10 +246,12 @@ namespace SpaceMiner.GameObjects.Items
 				return false;
 
 			Tank current = StoreItems[TankSlot] as Tank;
-			// No tank in slot 0 counts as a successful breath, even when other tanks still hold
-			// air.
+			// With no tank in slot 0, the fullest stored tank is equipped first.
 			if (current == null)
-				return true;
+			{
+				SwitchTank();
+				current = StoreItems[TankSlot] as Tank;
+			}
  
 			// Keeps switching to the fullest tank until one covers the hours or no better tank is
 			// left. hours is passed by reference, so Use can reduce it on each pass.

@@ -101,14 +101,6 @@ namespace SpaceMiner.GameObjects.Items
         {
             if (zoomIn)
             {
-                // The binoculars screen opens on the first zoom-in request, even if the zoom step
-                // is refused below.
-                if (_binoculars == null)
-                {
-                    _binoculars = new Binoculars();
-                    GameWorld.AddScreen(_binoculars);
-                }
-
                 if (_currentZoom <= _zoomMax)
                 {
 
@@ -119,6 +111,12 @@ namespace SpaceMiner.GameObjects.Items
                     {
                         PlaySound();
                         return;
+                    }
+                    // The binoculars screen opens on the first zoom step that is allowed.
+                    if (_binoculars == null)
+                    {
+                        _binoculars = new Binoculars();
+                        GameWorld.AddScreen(_binoculars);
                     }
                     _currentZoom = newZoom;
                     SetZoom();
