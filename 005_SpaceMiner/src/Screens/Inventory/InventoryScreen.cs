@@ -243,12 +243,12 @@ namespace SpaceMiner.Screens.Inventory
         protected override void DrawScreen(GameTime gameTime)
         {
             Color color = Color.White * TransitionAlpha;
+            SpriteBatch.Draw(_background, _bounds, Scale, color);
+
             if (_currentItem != null)
             {
                 SpriteBatch.DrawString(_itemFont, _currentItem.Name, _itemTitlePosition, Scale, color);
             }
-
-            SpriteBatch.Draw(_background, _bounds, Scale, color);
 
             foreach (var inventory in _inventoryLists)
             {
