@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using static SpaceMiner.Screens.Hud.HudEffects;
 using Prilerel;
+using Prilerel.Screens;
 using System.Text;
 
 namespace SpaceMiner.Screens.Hud
@@ -78,6 +79,12 @@ namespace SpaceMiner.Screens.Hud
             matrix = Matrix.CreateScale(_texture.Width + 18, _texture.Height, 1) * Matrix.CreateTranslation(transVec);
             // The last numeric argument grows with Value; for example Value 30 gives 6.
             EffectsHelper.RenderSineWave(_texture, matrix, offset, Value / 30f + 5, Prilerel.GlobalHelpers.HudGreenColor);
+
+            // The number is queued after the wave, so it is drawn over it, right-aligned just left
+            // of the icon, with a 1 px black shadow as in RadiationBar.
+            var width = (int)GameFonts.MediumFont.MeasureString(Text).X;
+            spriteBatch.DrawString(GameFonts.MediumFont, Text, Position + new Vector2(187 - width, 3), Color.Black);
+            spriteBatch.DrawString(GameFonts.MediumFont, Text, Position + new Vector2(186 - width, 2), Prilerel.GlobalHelpers.HudGreenColor);
         }
 
 
