@@ -75,6 +75,7 @@ namespace SpaceMiner.Tests
             Assert.Equal((at, (byte)12), (remove.Position, remove.RemoveVoxType));
             var removeAck = RemoveVoxelMessage_ACK.UnPackMessage(Wire(RemoveVoxelMessage_ACK.PackMessage(at, null, 12, 4)));
             Assert.Equal((at, (byte)12, 4), (removeAck.Position, removeAck.VType, removeAck.AckTargetPlayerUniqueId));
+            Assert.Null(RemoveVoxelMessage_ACK.UnPackMessage(Wire(RemoveVoxelMessage_ACK.PackMessage(at, null, 41, 4))).Item);
             Assert.Equal(at, RemoveVoxelMessage_REWIND.UnPackMessage(Wire(RemoveVoxelMessage_REWIND.PackMessage(at))).Position);
             var door = DoorOperateMsg.UnPackMessage(Wire(DoorOperateMsg.PackMessage(DoorFrame.DoorState.Closing, at)));
             Assert.Equal((DoorFrame.DoorState.Closing, at), (door.State, door.Position));

@@ -33,12 +33,15 @@ namespace SpaceMiner.Networking.NetMessages {
             buffer.Write(ackTargetPlayerUniqueId);            
             buffer.Write(vType);
             
-            // Stack items are never written, so the item field is omitted for them and for null.
+            // Stack items are never written; for them and for null, an item type gets an empty
+            // item id, which the reader reads back as no item.
             if(item != null && !(item is VoxelStackItem)) {
                 // Overwrites the item's position with the voxel position before packing.
                 item.Position = position;
                 item.Pack(buffer);
             }
+            else if (SetVoxelMessage.IsItem(vType))
+                buffer.Write((short)0);
                        
             var netMsg = new NetworkMessage { Buffer = buffer, Code = NetCode.RemoveVoxel_ACK };
             return netMsg;
